@@ -1,0 +1,67 @@
+// Stand-in for the game's content server (the address at ResourcesEx.cs:43): it serves assetList.txt, built from its
+// bundle manifests, and each manifest as <BundleName>.assetbundle; anything else is not found.
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+
+namespace Servers
+{
+	public class ContentServer : LoopbackServer
+	{
+		// While set, every request is answered 503, as a server that is down.
+		public bool Refusing;
+
+		readonly string folder;
+
+		public ContentServer(string manifestFolder)
+		{
+			folder = manifestFolder;
+		}
+
+		protected override void Answer(HttpListenerRequest request, HttpListenerResponse response)
+		{
+			if (Refusing)
+			{
+				Reply(response, 503, "text/plain", "Service Unavailable");
+				return;
+			}
+			string path = request.Url.AbsolutePath;
+			string file = path.Substring(path.LastIndexOf('/') + 1);
+			if (file == "assetList.txt")
+			{
+				Reply(response, 200, "text/plain", AssetList());
+				return;
+			}
+			foreach (string manifest in Directory.GetFiles(folder, "*.assetbundle"))
+			{
+				if (Path.GetFileName(manifest) == file)
+				{
+					Reply(response, 200, "application/octet-stream", File.ReadAllText(manifest));
+					return;
+				}
+			}
+			Reply(response, 404, "text/plain", "Not Found");
+		}
+
+		// One line "<asset path>:<BundleName>" for every asset of every manifest, in manifest order; scenes are not assets.
+		string AssetList()
+		{
+			string[] manifests = Directory.GetFiles(folder, "*.assetbundle");
+			Array.Sort(manifests, StringComparer.Ordinal);
+			StringBuilder list = new StringBuilder();
+			foreach (string manifest in manifests)
+			{
+				string bundle = Path.GetFileNameWithoutExtension(manifest);
+				foreach (string raw in File.ReadAllLines(manifest))
+				{
+					string line = raw.Trim();
+					int sp = line.IndexOf(' ');
+					if (sp < 0 || line[0] == '#' || line.Substring(0, sp) == "Scene") continue;
+					list.Append(line.Substring(sp + 1).Trim()).Append(':').Append(bundle).Append('\n');
+				}
+			}
+			return list.ToString();
+		}
+	}
+}
