@@ -523,7 +523,7 @@ public class GameManager : MonoBehaviour
 		    || ModalDialogWindow.modalWindowStack.Count > 0
 		    || !btnPause.gameObject.active
 		    || (CustomRaceMenu.IsInstanceAvailable && CustomRaceMenu.InstanceTransform.gameObject.active
-		    && CustomRaceMenu.Instance.activeSubmenu != CustomRaceMenu.SubMenu.None))
+		    && CustomRaceMenu.Instance.activeSubmenu != CustomRaceMenu.Submenu.None))
 		{
 			if (!EndRaceMenuController.IsInstanceAvailable || !EndRaceMenuController.endRaceMenu.gameObject.active)
 				return;

@@ -10,7 +10,7 @@ public class ListItem {
 	/// <summary>
 	/// isChecked is not set by this constructor and starts false.
 	/// </summary>
-	public ListItem(Texture2D _itemIcon, bool _isSeparator, object _customData) {
+	public ListItem(Texture2D _itemIcon, bool _isSeparator, object _customData = null) {
 		icon = _itemIcon;
 		isSeparator = _isSeparator;
 		customData = _customData;

@@ -29,6 +29,7 @@ public class Menu3D : MonoBehaviour
 		Info,
 		MyCarLocked,
 		RaceLocked,
+		Scene,
 		Max_Submenus
 	};
 	
@@ -729,7 +730,7 @@ public class Menu3D : MonoBehaviour
 			if (isHD) {
 				//Info definition
 				
-				if (Globals.targetAndroidStore == EnumAndroidTargetStore.SWAMPY_GAMES_STORE) {
+				if (Globals.targetAndroidStore == EnumAndroidTargetStore.ANDROID_STORE) {
 					scrollSubmenu = Instantiate (Resources.Load ("Menu/Prefabs/Android/Submenu_Info_Android_HD")) as GameObject;
 				} else if (Globals.targetAndroidStore == EnumAndroidTargetStore.SAMSUNG_STORE) {
 					scrollSubmenu = Instantiate (Resources.Load ("Menu/Prefabs/Android/Submenu_Info_SamsungAndroid_HD")) as GameObject;
@@ -768,7 +769,7 @@ public class Menu3D : MonoBehaviour
 					InfoIphoneButtons [1] = (scrollSubmenu.transform.Find ("Submenu_Window/ButtonCredits")).gameObject;
 					InfoIphoneButtons [2] = (scrollSubmenu.transform.Find ("Submenu_Window/ButtonSubscribe")).gameObject;
 					
-				} else if (Globals.targetAndroidStore == EnumAndroidTargetStore.SWAMPY_GAMES_STORE) {
+				} else if (Globals.targetAndroidStore == EnumAndroidTargetStore.ANDROID_STORE) {
 					scrollSubmenu = Instantiate (Resources.Load ("Menu/Prefabs/Android/Submenu_Info_Android_SD")) as GameObject;
 					scrollCreditsIphone = scrollSubmenu.transform.Find ("Submenu_Window/Credits/ScrollBarCredits").gameObject;
 					scrollHelpIphone = scrollSubmenu.transform.Find ("Submenu_Window/Help/ScrollBarHelp").gameObject;
@@ -2500,7 +2501,7 @@ public class Menu3D : MonoBehaviour
 		}
 		if (activeSubmenu != Submenu.Info) {
 			AgeGateController.CreateWindow("Menu/AgeGateWindow/Prefabs/AgeGateWindow", menuCamera, delegate(AgeGateController.AgeGateResult closeResult) {
-				if (closeResult == AgeGateController.AgeGateResult.AGE_OK) {
+				if (closeResult == AgeGateController.AgeGateResult.ValidInput) {
 					ShowInfoScreen();
 				}
 			}, true);

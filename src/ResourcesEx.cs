@@ -665,7 +665,7 @@ public class ResourcesEx : MonoBehaviour
         }
     }
 
-    public static UnityEngine.Object TryLoadAssetBundle(string assetbundleName, Action onLoaded, Action onFault)
+    public static UnityEngine.Object TryLoadAssetBundle(string assetbundleName, Action onLoaded, Action onFault = null)
     {
         if (tryDownloadingBundleName.Contains(assetbundleName) == true)
         {

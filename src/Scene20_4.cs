@@ -178,7 +178,7 @@ public class Scene20_4 : StoryScene
             Destroy(menuCamera);
         }
 
-        AssetBundle bundle = ResourcesEx.TryLoadAssetBundle("MyCar",
+        UnityEngine.Object bundle = ResourcesEx.TryLoadAssetBundle("MyCar",
 				()=>{
 						// The level loads only from the success callback; a null bundle means the
 						// assets are not on the device, so the player is alerted instead.
@@ -186,7 +186,7 @@ public class Scene20_4 : StoryScene
 					});
 		
 		if(bundle == null){
-			Menu3D.AlarmAssetsUndownloaded();
+			Menu3D.AlarmAssetsUndownloaded(null);
 		}
 	}
 }

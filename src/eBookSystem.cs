@@ -262,7 +262,7 @@ public class eBookSystem : MonoBehaviour {
 			Globals.lastSceneName = sceneName;
 			HighlightText.goBaby = false;
 			if( Menu3D.CheckSceneNeedDownloaded(sceneName) ){
-				GameObject obj = ResourcesEx.TryLoadAssetBundle("StoryScene", delegate(){
+				UnityEngine.Object obj = ResourcesEx.TryLoadAssetBundle("StoryScene", delegate(){
 					Application.LoadLevel(sceneName);
 				});
 				// When the asset bundle is not there, a download notice is shown instead of
