@@ -64,7 +64,14 @@ namespace UnityEngine
 		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, null); }
 
-		public static Object[] FindObjectsOfType(Type type) { return Engine.FindObjectsOfType(type).ToArray(); }
+		// An array of the type asked for, as Unity's is, so callers may cast it.
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			List<Object> found = Engine.FindObjectsOfType(type);
+			Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+			for (int i = 0; i < found.Count; i++) result[i] = found[i];
+			return result;
+		}
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			List<Object> found = Engine.FindObjectsOfType(typeof(T));

@@ -1,0 +1,95 @@
+// Small helpers for the scene and prefab builders.
+using System;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+	public static class Build
+	{
+		public static GameObject Obj(string name) { return new GameObject(name); }
+		public static GameObject Obj(string name, GameObject parent) { return Obj(name, parent, Vector3.zero); }
+		public static GameObject Obj(string name, GameObject parent, Vector3 localPosition)
+		{
+			GameObject go = new GameObject(name);
+			if (parent != null)
+			{
+				go.transform.parent = parent.transform;
+				go.layer = parent.layer;
+			}
+			go.transform.localPosition = localPosition;
+			return go;
+		}
+		public static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
+
+		// A quad that a camera sees and a tap can hit: renderer and box collider.
+		public static GameObject Quad(string name, GameObject parent, Vector3 localPosition, Vector3 size)
+		{
+			GameObject go = Obj(name, parent, localPosition);
+			go.AddComponent<MeshFilter>();
+			go.AddComponent<MeshRenderer>();
+			BoxCollider box = go.AddComponent<BoxCollider>();
+			box.size = size;
+			return go;
+		}
+
+		public static TextMesh Text(string name, GameObject parent, Vector3 localPosition)
+		{
+			GameObject go = Obj(name, parent, localPosition);
+			go.AddComponent<MeshRenderer>();
+			return go.AddComponent<TextMesh>();
+		}
+
+		public static Camera Camera(string name, GameObject parent, bool orthographic, float size, int cullingMask, float depth)
+		{
+			GameObject go = Obj(name, parent, new Vector3(0f, 0f, -10f));
+			UnityEngine.Camera cam = go.AddComponent<UnityEngine.Camera>();
+			cam.orthographic = orthographic;
+			cam.orthographicSize = size;
+			cam.cullingMask = cullingMask;
+			cam.depth = depth;
+			return cam;
+		}
+
+		public static AnimationClip Clip(string name, float length)
+		{
+			AnimationClip c = new AnimationClip();
+			c.name = name;
+			c.length = length;
+			return c;
+		}
+
+		public static int Layer(string name) { return LayerMask.NameToLayer(name); }
+
+		// Fills the GameObject- and component-typed public fields left null with new children named after the field.
+		public static void Fill(Component c)
+		{
+			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+			{
+				if (f.GetValue(c) != null) continue;
+				Type t = f.FieldType;
+				if (t == typeof(GameObject))
+					f.SetValue(c, Obj(f.Name, c.gameObject));
+				else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
+				{
+					GameObject child = Obj(f.Name, c.gameObject);
+					f.SetValue(c, t == typeof(Transform) ? (object)child.transform : child.AddComponent(t));
+				}
+			}
+		}
+
+		// Sets a field or property by name, public or not (inspector data kept in private serialized fields).
+		public static void Set(object target, string member, object value)
+		{
+			Type t = target.GetType();
+			for (; t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly);
+				if (f != null) { f.SetValue(target, value); return; }
+				PropertyInfo p = t.GetProperty(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly);
+				if (p != null) { p.SetValue(target, value); return; }
+			}
+			throw new MissingMemberException(target.GetType().Name, member);
+		}
+	}
+}
