@@ -61,7 +61,8 @@ namespace Host
 
 		public static int Layer(string name) { return LayerMask.NameToLayer(name); }
 
-		// Fills the GameObject- and component-typed public fields left null with new children named after the field.
+		// Fills the GameObject- and component-typed public fields left null with new children named after the field (a
+		// GameObject gets a renderer, as the things the code shows have), and null arrays with empty ones.
 		public static void Fill(Component c)
 		{
 			foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
@@ -69,13 +70,24 @@ namespace Host
 				if (f.GetValue(c) != null) continue;
 				Type t = f.FieldType;
 				if (t == typeof(GameObject))
-					f.SetValue(c, Obj(f.Name, c.gameObject));
+					f.SetValue(c, Shown(f.Name, c.gameObject));
+				else if (t.IsArray && (typeof(UnityEngine.Object).IsAssignableFrom(t.GetElementType()) || t.GetElementType() == typeof(string)))
+					f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
 				else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
 				{
-					GameObject child = Obj(f.Name, c.gameObject);
-					f.SetValue(c, t == typeof(Transform) ? (object)child.transform : child.AddComponent(t));
+					GameObject child = t == typeof(GuiButton) ? Quad(f.Name, c.gameObject, Vector3.zero, Vector3.one) : Shown(f.Name, c.gameObject);
+					f.SetValue(c, t == typeof(Transform) ? (object)child.transform : child.GetComponent(t) ?? child.AddComponent(t));
 				}
 			}
+		}
+
+		// An object with a mesh renderer, at the parent's place.
+		public static GameObject Shown(string name, GameObject parent)
+		{
+			GameObject go = Obj(name, parent);
+			go.AddComponent<MeshFilter>();
+			go.AddComponent<MeshRenderer>();
+			return go;
 		}
 
 		// Sets a field or property by name, public or not (inspector data kept in private serialized fields).

@@ -8,6 +8,19 @@ namespace Host
 	{
 		public static void Register()
 		{
+			Engine.Assets["Story/Prefabs/TouchHighlight"] = TouchHighlight;
+			RegisterMenu();
+		}
+
+		// The tap hint shown over a page's tap targets: it plays once and hides.
+		static UnityEngine.Object TouchHighlight()
+		{
+			GameObject go = Build.Shown("TouchHighlight", null);
+			Animation anim = go.AddComponent<Animation>();
+			anim.clip = Build.Clip("highlight", 0.6f);
+			anim.playAutomatically = false;
+			go.AddComponent<TimedAnimations>().animations = new Animation[] { anim };
+			return go;
 		}
 	}
 }

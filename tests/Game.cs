@@ -26,8 +26,9 @@ namespace Tests
 		public readonly string Data;
 		public readonly StringWriter Output = new StringWriter();
 
-		public Game(params string[] args) : this(null, args) { }
-		public Game(string data, params string[] args)
+		public Game(params string[] args) : this(args, null) { }
+		// A restart keeps the data folder of an earlier run.
+		public Game(string[] args, string data)
 		{
 			Data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 			string[] all = new string[args.Length + 2];

@@ -6,6 +6,28 @@ namespace Tests
 {
 	public class StartTests
 	{
+		// A first start: the installer downloads the content list and the first bundles, Launch sets the language and fades to
+		// the cover, whose narration plays before the first page opens with the menu on top.
+		[Fact]
+		public void FirstStartDownloadsTheContentAndOpensTheFirstPageWithTheMenu()
+		{
+			using (Game game = new Game("--language", "French"))
+			{
+				string seen = game.Run("wait 25\nscene\nprefs");
+				Assert.Contains("StartupScene.assetbundle -> 200", seen);
+				Assert.Contains("[scene] loaded Launch", seen);
+				Assert.Contains("[audio] play engine_roar on EngineRoar", seen);
+				Assert.Contains("[audio] play Cover on Locutor", seen);
+				Assert.Contains("[scene] loaded Scene1_1", seen);
+				Assert.Contains("[scene] loaded app_menu (additive)", seen);
+				Assert.Contains("[scene] Scene1_1", seen);
+				Assert.Contains("[root] Menu Container", seen);
+				Assert.Contains("[prefs] Language=14", seen);
+				Assert.DoesNotContain("[exception]", seen);
+				Assert.True(File.Exists(Path.Combine(game.Data, "assetList.txt")));
+			}
+		}
+
 		// The content server is down: the installer brings its button back as RECONNECT with the error; once the server is
 		// back, a tap on it downloads the content and goes on to Launch.
 		[Fact]
