@@ -10,6 +10,8 @@ namespace Host
 		{
 			Engine.Assets["Story/Prefabs/TouchHighlight"] = TouchHighlight;
 			RegisterMenu();
+			RegisterCars();
+			RegisterRace();
 		}
 
 		// The tap hint shown over a page's tap targets: it plays once and hides.

@@ -14,6 +14,8 @@ namespace Host
 			Engine.Scenes["Cover"] = Cover;
 			RegisterPages();
 			Engine.Scenes["app_menu"] = AppMenu;
+			RegisterGarage();
+			RegisterRace();
 		}
 
 		// A main camera tagged MainCamera, orthographic, looking along +z at the scene.
