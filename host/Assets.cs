@@ -11,6 +11,43 @@ namespace Host
 			foreach (string res in new string[] { "HD", "SD" })
 				Engine.RegisterPlaceholder("Installer/install_font_" + res, typeof(Font));
 			RegisterLocutions();
+			RegisterPartsBar();
+		}
+
+		// The garage's parts strip: its skin (the bar's background gives the strip's height), the part icons (the first
+		// one gives every item's size), the check mark, the separator and the arrows, at HD and SD sizes.
+		static void RegisterPartsBar()
+		{
+			foreach (string res in new string[] { "HD", "SD" })
+			{
+				bool hd = res == "HD";
+				int bar = hd ? 145 : 96, icon = hd ? 110 : 72;
+				string skinPath = "MyCar/customize_bar_" + res.ToLower();
+				Engine.Assets[skinPath] = delegate
+				{
+					GUISkin skin = (GUISkin)Engine.Placeholder(typeof(GUISkin), skinPath);
+					skin.scrollView.normal.background = new Texture2D(16, bar);
+					skin.verticalScrollbar.fixedWidth = hd ? 15f : 10f;
+					return skin;
+				};
+				string path = "MyCar/Textures/interface/" + res + "/";
+				foreach (CarPart part in PartsListData.parts)
+					if (part.iconName != "") Sized(path + "parts/" + part.iconName, icon, icon);
+				Sized(path + "check", icon, icon);
+				Sized(path + "separator", hd ? 20 : 14, icon);
+				Sized(path + "bar_left", hd ? 40 : 26, bar);
+				Sized(path + "bar_right", hd ? 40 : 26, bar);
+			}
+		}
+
+		static void Sized(string path, int width, int height)
+		{
+			Engine.Assets[path] = delegate
+			{
+				Texture2D t = new Texture2D(width, height);
+				t.name = path.Substring(path.LastIndexOf('/') + 1);
+				return t;
+			};
 		}
 
 		// The narration: a blank clip per name in every offered language, as LocalizationManager builds its paths.

@@ -3280,7 +3280,7 @@ public class Menu3D : MonoBehaviour
 		}
 		
 		public static void AlarmAssetsUndownloaded(System.Action onButtonClicked) {
-			if (alarmDialogue != null) {
+			if (alarmDialogue != null || instance == null) {
 				return;
 			}
 			

@@ -166,6 +166,7 @@ namespace UnityEngine
 			}
 			foreach (Camera c in cams)
 				if ((object)c.targetTexture == null) Engine.SendMessageTo(c.gameObject, "OnPostRender", null, false);
+				else c.Render();
 		}
 	}
 

@@ -94,6 +94,9 @@ namespace UnityEngine
 		static GUISkin m_Skin;
 		static readonly Stack<Vector2> offsets = new Stack<Vector2>();
 		static Vector2 offset;
+		// What a scroll view shows, on the screen: a button reacts only inside it.
+		static readonly Stack<Rect> clips = new Stack<Rect>();
+		static Rect clip = new Rect(-1e6f, -1e6f, 2e6f, 2e6f);
 		static Vector2 downPosition = new Vector2(-1e6f, -1e6f);
 		public static Color color = Color.white;
 		public static Color backgroundColor = Color.white;
@@ -128,7 +131,7 @@ namespace UnityEngine
 			Event e = Event.current;
 			if (e == null || !enabled || e.type != EventType.MouseUp) return false;
 			Rect r = ToScreen(position);
-			if (!r.Contains(e.mousePosition) || !r.Contains(downPosition)) return false;
+			if (!r.Contains(e.mousePosition) || !r.Contains(downPosition) || !clip.Contains(e.mousePosition)) return false;
 			return true;
 		}
 		public static void Label(Rect position, string text) { }
@@ -152,10 +155,18 @@ namespace UnityEngine
 			scrollPosition.x = Mathf.Clamp(scrollPosition.x, 0f, Mathf.Max(0f, viewRect.width - position.width));
 			scrollPosition.y = Mathf.Clamp(scrollPosition.y, 0f, Mathf.Max(0f, viewRect.height - position.height));
 			offsets.Push(offset);
+			clips.Push(clip);
+			Rect shown = ToScreen(position);
+			float x = Mathf.Max(clip.xMin, shown.xMin), y = Mathf.Max(clip.yMin, shown.yMin);
+			clip = new Rect(x, y, Mathf.Min(clip.xMax, shown.xMax) - x, Mathf.Min(clip.yMax, shown.yMax) - y);
 			offset = new Vector2(offset.x + position.x + viewRect.x - scrollPosition.x, offset.y + position.y + viewRect.y - scrollPosition.y);
 			return scrollPosition;
 		}
-		public static void EndScrollView() { if (offsets.Count > 0) offset = offsets.Pop(); }
+		public static void EndScrollView()
+		{
+			if (offsets.Count > 0) offset = offsets.Pop();
+			if (clips.Count > 0) clip = clips.Pop();
+		}
 		public static void BeginGroup(Rect position) { offsets.Push(offset); offset = new Vector2(offset.x + position.x, offset.y + position.y); }
 		public static void EndGroup() { if (offsets.Count > 0) offset = offsets.Pop(); }
 
@@ -187,6 +198,8 @@ namespace UnityEngine
 				m_Skin = null;
 				offsets.Clear();
 				offset = Vector2.zero;
+				clips.Clear();
+				clip = new Rect(-1e6f, -1e6f, 2e6f, 2e6f);
 				color = Color.white;
 				enabled = true;
 				matrix = Matrix4x4.identity;

@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace Tests
+{
+	// The way into the car game, shared by the garage, favourites and race-menu tests.
+	public static class Cars
+	{
+		// A player who has read the book up to Scene8_1 (UnlockIdx 6: My Car and Race open, the RACE buttons shown).
+		public static Game Start()
+		{
+			string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(data);
+			File.WriteAllText(Path.Combine(data, "PlayerPrefs.txt"), "i\tUnlockIdx\t6\n");
+			return new Game(new string[0], data);
+		}
+
+		// From a fresh start to the first page, then the menu's My Car window and its select button, to the garage after
+		// its intro turn.
+		public const string ToGarage = "wait 25\n" + MyCar;
+		public const string MyCar = "tap LogoCyteraGrey\nwait 1\ntap button_mycar\nwait 1\ntap MyCarSelectButton\nwait 5\n";
+		public const string WaitsForMenu = "waits for the menu's My Car button";
+
+		// A tap on the garage's parts strip: the item at x in the strip (HD: 110 pixels an item, items begin at 30) after
+		// the strip has scrolled by `scrolled` pixels.
+		public static string Part(int x, int scrolled) { return "tap " + (30 + x - scrolled + 55) + " 64\nwait 1\n"; }
+		// Taps on the strip's right arrow: 25 pixels each.
+		public static string Scroll(int taps)
+		{
+			string s = "";
+			for (int i = 0; i < taps; i++) s += "tap 1004 72\n";
+			return s;
+		}
+
+		// A saved car: (id, type) of each part, in slot order, after the version (or the part count of an old save).
+		public static List<int[]> Config(string file, out int first, out int carId)
+		{
+			List<int[]> parts = new List<int[]>();
+			using (BinaryReader r = new BinaryReader(File.OpenRead(file)))
+			{
+				first = r.ReadInt32();
+				int count = r.ReadInt32();
+				carId = r.ReadInt32();
+				for (int i = 0; i < count; i++)
+				{
+					int id = r.ReadInt32(), type = r.ReadInt32();
+					r.ReadInt32(); r.ReadInt32(); r.ReadString(); r.ReadInt32();
+					parts.Add(new int[] { id, type });
+				}
+			}
+			return parts;
+		}
+
+		public static string Ids(List<int[]> parts)
+		{
+			string s = "";
+			foreach (int[] p in parts) s += p[0] + ":" + p[1] + " ";
+			return s.Trim();
+		}
+
+		// A PNG's width and height.
+		public static string PngSize(string file)
+		{
+			byte[] b = File.ReadAllBytes(file);
+			Assert.Equal(0x89, b[0]);
+			Assert.Equal((byte)'P', b[1]);
+			return ((b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19]) + "x" + ((b[20] << 24) | (b[21] << 16) | (b[22] << 8) | b[23]);
+		}
+	}
+
+	public class GarageTests
+	{
+		// Parts of three types chosen in the strip are on the car; Exit saves the config and a thumbnail and goes back to
+		// the page with the menu; the next visit builds the car with the same parts.
+		[Fact(Skip = Cars.WaitsForMenu)]
+		public void ChosenPartsAreSavedOnExitAndComeBack()
+		{
+			using (Game game = Cars.Start())
+			{
+				string seen = game.Run(Cars.ToGarage + "find mesh\n" + Cars.Part(110, 0) + Cars.Part(580, 0) + Cars.Scroll(4)
+					+ Cars.Part(940, 100) + "find mesh\nfind engine_front_1(Clone)\ntap ExitButton\nwait 3");
+				Assert.Contains("[scene] loaded myCar", seen);
+				Assert.Contains("texture=car_1_diffuse_1", seen);
+				Assert.Contains("[audio] play change_headlights on CustomCarManager", seen);
+				Assert.Contains("[find] PlayerCar/mesh active=True pos=(0.0, 0.0, 0.0) enabled=True color=RGBA(1.000, 1.000, 1.000, 1.000) texture=car_1_diffuse_3", seen);
+				Assert.Contains("[find] PlayerCar/engine_front_1/engine_front_1(Clone) active=True", seen);
+				Assert.Contains("[scene] loaded Scene1_1", seen);
+				Assert.Contains("[scene] loaded app_menu (additive)", seen);
+				Assert.DoesNotContain("[exception]", seen);
+				int version, carId;
+				List<int[]> parts = Cars.Config(Path.Combine(game.Data, "customcars", "customCar1"), out version, out carId);
+				Assert.Equal(1000, version);
+				Assert.Equal(1, carId);
+				Assert.Equal("2:0 7:1 10:2 18:4 23:5", Cars.Ids(parts));
+				Assert.Equal("431x246", Cars.PngSize(Path.Combine(game.Data, "customcars", "thumb_customCar1.png")));
+
+				seen = game.Run(Cars.MyCar + "find mesh\nfind engine_front_1(Clone)");
+				Assert.Contains("texture=car_1_diffuse_3", seen);
+				Assert.Contains("[find] PlayerCar/engine_front_1/engine_front_1(Clone) active=True", seen);
+			}
+		}
+
+		// Choosing a part again unchooses it: the engine is taken off, the headlights go back to the default; Reset
+		// takes every part back to its default and removes the rest, as the saved config shows.
+		[Fact(Skip = Cars.WaitsForMenu)]
+		public void UnchoosingAndResetGoBackToTheDefaults()
+		{
+			using (Game game = Cars.Start())
+			{
+				string seen = game.Run(Cars.ToGarage + Cars.Part(330, 0) + Cars.Part(690, 0) + Cars.Part(690, 0) + Cars.Scroll(12)
+					+ Cars.Part(1050, 300) + "find engine_front_2(Clone)\n" + Cars.Part(1050, 300) + "find engine_front_2(Clone)\n"
+					+ Cars.Part(1160, 300) + "tap ResetButton\nwait 1\nfind mesh\nfind engine_front_3(Clone)\ntap ExitButton\nwait 3");
+				Assert.Contains("[find] PlayerCar/engine_front_2/engine_front_2(Clone) active=True", seen);
+				Assert.Contains("[find] engine_front_2(Clone) not found", seen);
+				Assert.Contains("[find] engine_front_3(Clone) not found", seen);
+				Assert.Contains("texture=car_1_diffuse_1", seen);
+				Assert.DoesNotContain("[exception]", seen);
+				int version, carId;
+				Assert.Equal("0:0 5:1 18:4 23:5", Cars.Ids(Cars.Config(Path.Combine(game.Data, "customcars", "customCar1"), out version, out carId)));
+			}
+		}
+
+		// A save of the old format (no version; the part count first, the types one lower) is read with its types and ids
+		// moved up and the default headlights, and is written back in the current format.
+		[Fact(Skip = Cars.WaitsForMenu)]
+		public void OldFormatSaveIsReadAndWrittenBackInTheCurrentFormat()
+		{
+			using (Game game = Cars.Start())
+			{
+				string dir = Path.Combine(game.Data, "customcars");
+				Directory.CreateDirectory(dir);
+				using (BinaryWriter w = new BinaryWriter(File.Create(Path.Combine(dir, "customCar1"))))
+				{
+					w.Write(3); w.Write(1);
+					object[][] parts = { new object[] { 3, 0, 1, 4, "color_4", -1 }, new object[] { 6, 1, 2, 1, "engine_front_2_diffuse_1", -1 },
+						new object[] { 1, 4, 1, 2, "wheel_1_diffuse_2", -1 } };
+					foreach (object[] p in parts)
+					{
+						w.Write((int)p[0]); w.Write((int)p[1]); w.Write((int)p[2]); w.Write((int)p[3]); w.Write((string)p[4]); w.Write((int)p[5]);
+					}
+				}
+				string seen = game.Run(Cars.ToGarage + "find mesh\nfind engine_front_2(Clone)\ntap ExitButton\nwait 3");
+				Assert.Contains("texture=car_1_diffuse_4", seen);
+				Assert.Contains("[find] PlayerCar/engine_front_2/engine_front_2(Clone) active=True", seen);
+				Assert.DoesNotContain("[exception]", seen);
+				int version, carId;
+				List<int[]> saved = Cars.Config(Path.Combine(dir, "customCar1"), out version, out carId);
+				Assert.Equal(1000, version);
+				Assert.Equal("3:0 5:1 11:2 6:5", Cars.Ids(saved));
+			}
+		}
+	}
+}
