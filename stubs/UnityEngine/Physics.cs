@@ -471,24 +471,25 @@ namespace UnityEngine
 		{
 			foreach (Object o in Engine.FindObjectsOfType(typeof(Rigidbody))) ((Rigidbody)o).Step(dt);
 			List<Collider> all = AllColliders();
+			all.RemoveAll(c => c is WheelCollider);
+			Rigidbody[] bodies = new Rigidbody[all.Count];
+			Bounds[] boxes = new Bounds[all.Count];
+			for (int i = 0; i < all.Count; i++) { bodies[i] = all[i].attachedRigidbody; boxes[i] = all[i].bounds; }
 			Dictionary<long, bool> now = new Dictionary<long, bool>();
 			for (int i = 0; i < all.Count; i++)
 			{
 				Collider a = all[i];
-				if (a is WheelCollider) continue;
-				Rigidbody ra = a.attachedRigidbody;
-				Bounds ba = a.bounds;
+				Rigidbody ra = bodies[i];
 				for (int j = i + 1; j < all.Count; j++)
 				{
+					Rigidbody rb = bodies[j];
+					if ((object)ra == null && (object)rb == null) continue;
+					if ((object)ra == (object)rb) continue;
 					Collider b = all[j];
-					if (b is WheelCollider) continue;
-					Rigidbody rb = b.attachedRigidbody;
-					if (ra == null && rb == null) continue;
-					if (ra != null && ra == rb) continue;
 					if (IgnoredLayers(a.gameObject.layer, b.gameObject.layer)) continue;
 					bool trigger = a.isTrigger || b.isTrigger;
 					if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
-					if (!ba.Intersects(b.bounds)) continue;
+					if (!boxes[i].Intersects(boxes[j])) continue;
 					long key = ((long)Math.Min(a.instanceId, b.instanceId) << 32) | (uint)Math.Max(a.instanceId, b.instanceId);
 					now[key] = trigger;
 					bool stay = contacts.ContainsKey(key);
