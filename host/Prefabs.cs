@@ -12,6 +12,7 @@ namespace Host
 			RegisterMenu();
 			RegisterCars();
 			RegisterRace();
+			RegisterPages();
 		}
 
 		// The tap hint shown over a page's tap targets: it plays once and hides.

@@ -812,6 +812,7 @@ namespace UnityEngine
 			Camera.RenderFrame();
 			GUI.RunFrame();
 			RunCoroutines(typeof(WaitForEndOfFrame));
+			ParticleAnimator.DestroySpent();
 			RunDestroys();
 			RunLevelLoads();
 			Input.EndFrame();

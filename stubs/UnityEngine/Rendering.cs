@@ -415,6 +415,21 @@ namespace UnityEngine
 	public class ParticleAnimator : Component
 	{
 		public bool autodestruct;
+		[NonSerialized] float spentAt = -1f;
+
+		// autodestruct: the object goes once its emitter has stopped emitting and the last particles have lived out
+		// their energy.
+		internal static void DestroySpent()
+		{
+			foreach (Object o in Engine.FindObjectsOfType(typeof(ParticleAnimator)))
+			{
+				ParticleAnimator a = (ParticleAnimator)o;
+				ParticleEmitter e = a.particleEmitter;
+				if (!a.autodestruct || (object)e == null || e.emit) a.spentAt = -1f;
+				else if (a.spentAt < 0f) a.spentAt = Time.time;
+				else if (Time.time - a.spentAt >= e.maxEnergy) Destroy(a.gameObject);
+			}
+		}
 	}
 
 	public class ParticleRenderer : Renderer { }
