@@ -179,13 +179,12 @@ namespace Host
 		// Builds the page's own objects from its table line and sets its fields to them.
 		static void PageFill(StoryScene page, string spec)
 		{
-			GameObject container = page.gameObject;
+			string[] entries = spec.Split(';');
 			List<string> taps = new List<string>();
-			foreach (string entry in spec.Split(';'))
-				foreach (string word in entry.Trim().Split(' '))
-					if (word == "tap") taps.Add(entry);
+			foreach (string entry in entries)
+				if (Array.IndexOf(entry.Trim().Split(' '), "tap") >= 0) taps.Add(entry);
 			List<Transform> hints = new List<Transform>();
-			foreach (string entry in spec.Split(';'))
+			foreach (string entry in entries)
 			{
 				string[] words = entry.Trim().Split(' ');
 				string head = words[0], value = null, field = head;
@@ -196,32 +195,27 @@ namespace Host
 				FieldInfo f = page.GetType().GetField(field);
 				Type t = f == null ? typeof(GameObject) : f.FieldType;
 				Type element = t.IsArray ? t.GetElementType() : t;
-				if (element == typeof(float) || element == typeof(string))
+				Array values;
+				if (element == typeof(float) || element == typeof(string) || Array.IndexOf(words, "fx") >= 0)
 				{
 					string[] parts = value.Length == 0 ? new string[0] : value.Split(',');
-					Array values = Array.CreateInstance(element, parts.Length);
+					values = Array.CreateInstance(element, parts.Length);
 					for (int i = 0; i < parts.Length; i++)
-						values.SetValue(element == typeof(float) ? (object)float.Parse(parts[i], CultureInfo.InvariantCulture) : parts[i], i);
-					f.SetValue(page, t.IsArray ? values : values.GetValue(0));
-					continue;
+						values.SetValue(element == typeof(float) ? float.Parse(parts[i], CultureInfo.InvariantCulture)
+							: element == typeof(string) ? (object)parts[i] : Resources.Load(parts[i]), i);
 				}
-				if (Array.IndexOf(words, "fx") >= 0)
+				else
 				{
-					string[] paths = value.Split(',');
-					Array prefabs = Array.CreateInstance(typeof(GameObject), paths.Length);
-					for (int i = 0; i < paths.Length; i++) prefabs.SetValue(Resources.Load(paths[i]), i);
-					f.SetValue(page, t.IsArray ? prefabs : prefabs.GetValue(0));
-					continue;
+					string name = value ?? field;
+					values = Array.CreateInstance(element, Math.Max(count, 1));
+					for (int i = 0; i < values.Length; i++)
+					{
+						GameObject go = PageObject(page.gameObject, count < 0 ? name : name + i, words, taps.IndexOf(entry), taps.Count);
+						if (taps.Contains(entry)) hints.Add(go.transform);
+						values.SetValue(element == typeof(GameObject) ? (object)go : element == typeof(Transform) ? go.transform : (object)go.GetComponent(element), i);
+					}
 				}
-				string name = value ?? field;
-				Array made = Array.CreateInstance(element, Math.Max(count, 1));
-				for (int i = 0; i < made.Length; i++)
-				{
-					GameObject go = PageObject(container, count < 0 ? name : name + i, words, taps.IndexOf(entry), taps.Count);
-					if (taps.Contains(entry)) hints.Add(go.transform);
-					made.SetValue(element == typeof(GameObject) ? (object)go : element == typeof(Transform) ? go.transform : (object)go.GetComponent(element), i);
-				}
-				if (f != null) f.SetValue(page, t.IsArray ? made : made.GetValue(0));
+				if (f != null) f.SetValue(page, t.IsArray ? values : values.GetValue(0));
 			}
 			page.toucheableObjects = hints.ToArray();
 		}
@@ -260,7 +254,7 @@ namespace Host
 			{
 				string[] kv = word.Split(':');
 				float length = kv.Length > 1 ? float.Parse(kv[1], CultureInfo.InvariantCulture) : 2f;
-				if (kv[0] == "snd") Sound(go, "Story/Sounds/" + container.GetComponent<StoryScene>().GetType().Name + "/" + name, length);
+				if (kv[0] == "snd") Sound(go, "Story/Sounds/" + name, length);
 				else if (kv[0] == "off") go.SetActive(false);
 				else if (kv[0] == "anim")
 				{

@@ -1,0 +1,88 @@
+using System;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests
+{
+	public class PagesTests
+	{
+		static object Static(Game game, string type, string field)
+		{
+			return game.Type("Game", type).GetField(field).GetValue(null);
+		}
+
+		// Scene2_1: a tap on a car before touch opens does nothing; once its sequence has run, the tap plays the car's
+		// sound and its line, and the car comes forward and goes back.
+		[Fact]
+		public void ATapOnAPageTargetPlaysItOnceTouchHasOpened()
+		{
+			using (Game game = new Game())
+			{
+				string seen = game.Run("wait 25\n" + BookTests.Swipes(2, -300, 1) + "tap Car_Camino\nwait 2");
+				Assert.Contains("[scene] loaded Scene2_1", seen);
+				Assert.DoesNotContain("on Car_Camino", seen);
+
+				seen = game.Run("wait 13\ntap Car_Camino\nframes 20\nfind Car_Camino\nwait 2\nfind Car_Camino");
+				Assert.Contains("[audio] play Car_Camino on Car_Camino", seen);
+				Assert.Contains("[audio] play Scene2_1 Camino on Locution", seen);
+				Assert.Matches("Car_Camino active=True pos=\\(-8.0, -5.0, -9.0\\)(.|\\n)*Car_Camino active=True pos=\\(-8.0, -5.0, -0.2\\)", seen);
+				Assert.DoesNotContain("[exception]", seen);
+			}
+		}
+
+		// Scene8_1: a tap sets off a firework where it hit; once the fireworks are gone the activity button shows, and its
+		// tap opens the garage with the second car, the story off while the book is locked: loading dialog, the menu gone,
+		// the MyCar bundle, the level "myCar" (not built here).
+		[Fact]
+		public void TheChapterEndFireworksAndActivityButton()
+		{
+			using (Game game = new Game())
+			{
+				string seen = game.Run("wait 25\n" + BookTests.Swipes(13, -300, 2) + "wait 9\ntap 700 500\nframes 1\nfind FireworksRed(Clone)\nfind FireworksGold(Clone)");
+				Assert.Contains("[scene] loaded Scene8_1", seen);
+				Assert.Matches("Fireworks(Red|Gold)\\(Clone\\) active=True pos=\\(6.2, 5.2, -0.5\\)", seen);
+
+				seen = game.Run("wait 4\nfind activityButton\ntap activityButton\nwait 3\nscene");
+				Assert.Contains("[find] SceneContainer/activityButton active=True", seen);
+				Assert.Contains("MyCar.assetbundle -> 200", seen);
+				Assert.Contains("Level 'myCar' (-1) couldn't be loaded", seen);
+				Assert.Contains("[root] DlgWindowContainer", seen);
+				Assert.DoesNotContain("[root] Menu Container", seen);
+				object slots = Static(game, "Menu3D", "myCarsSlotInfo");
+				Assert.Same(slots.GetType().GetProperty("Item").GetValue(slots, new object[] { 1 }), Static(game, "CustomCarManager", "selectedCar"));
+				Assert.Equal(false, Static(game, "CustomCarManager", "showStory"));
+				Assert.DoesNotContain("[exception]", seen);
+			}
+		}
+
+		// Scene6_1: a blowout replays only once the particles of the last one have burnt out.
+		[Fact]
+		public void ABlowoutReplaysOnlyOnceItsParticlesAreGone()
+		{
+			using (Game game = new Game())
+			{
+				string seen = game.Run("wait 25\n" + BookTests.Swipes(10, -300, 2) + "wait 12\ntap Blowout_1\nwait 1\ntap Blowout_1\nwait 4\ntap Blowout_1\nframes 1");
+				Assert.Contains("[scene] loaded Scene6_1", seen);
+				string taps = seen.Substring(seen.IndexOf("play engine on engine"));
+				Assert.Equal(2, Regex.Matches(taps, "play Blowout_1 on Blowout_1").Count);
+			}
+		}
+
+		// The last page: its activity button swaps the text for the end text, plays "Race A" then "Race B", and opens
+		// the menu's race window.
+		[Fact]
+		public void TheLastPageLeadsToTheRace()
+		{
+			using (Game game = BookTests.WithPrefs("LockBook", "0"))
+			{
+				string seen = game.Run("wait 25\n" + BookTests.Swipes(36, -300, 2) + "wait 12\ntap activityButton\nwait 2\nfind Text\nwait 10\nfind raceTrackSubwindow\nprefs");
+				Assert.Contains("[scene] loaded Scene24_1", seen);
+				Assert.Contains("text=\"Page 25_2, line 1.", seen);
+				Assert.Matches("play Race A on Locution(.|\\n)*play Race B on Locution", seen);
+				Assert.Contains("[find] Menu Container/raceTrackSubwindow active=True", seen);
+				Assert.Equal(true, game.Type("Game", "Menu3D").GetField("raceFromStory").GetValue(game.Type("Game", "Menu3D").GetProperty("Instance").GetValue(null)));
+				Assert.Contains("[prefs] UnlockIdx=6", seen);
+			}
+		}
+	}
+}
