@@ -207,11 +207,12 @@ namespace Host
 				else
 				{
 					string name = value ?? field;
+					int row = taps.IndexOf(entry);
 					values = Array.CreateInstance(element, Math.Max(count, 1));
 					for (int i = 0; i < values.Length; i++)
 					{
-						GameObject go = PageObject(page.gameObject, count < 0 ? name : name + i, words, taps.IndexOf(entry), taps.Count);
-						if (taps.Contains(entry)) hints.Add(go.transform);
+						GameObject go = PageObject(page.gameObject, count < 0 ? name : name + i, words, row, taps.Count);
+						if (row >= 0) hints.Add(go.transform);
 						values.SetValue(element == typeof(GameObject) ? (object)go : element == typeof(Transform) ? go.transform : (object)go.GetComponent(element), i);
 					}
 				}

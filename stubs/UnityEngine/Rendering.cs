@@ -416,14 +416,18 @@ namespace UnityEngine
 	{
 		public bool autodestruct;
 		[NonSerialized] float spentAt = -1f;
+		static readonly List<ParticleAnimator> live = new List<ParticleAnimator>();
+
+		internal override void OnEngineEnable() { live.Add(this); }
+		internal override void OnEngineDisable() { live.Remove(this); }
+		internal override void EngineRemoved() { live.Remove(this); }
 
 		// autodestruct: the object goes once its emitter has stopped emitting and the last particles have lived out
 		// their energy.
 		internal static void DestroySpent()
 		{
-			foreach (Object o in Engine.FindObjectsOfType(typeof(ParticleAnimator)))
+			foreach (ParticleAnimator a in live.ToArray())
 			{
-				ParticleAnimator a = (ParticleAnimator)o;
 				ParticleEmitter e = a.particleEmitter;
 				if (!a.autodestruct || (object)e == null || e.emit) a.spentAt = -1f;
 				else if (a.spentAt < 0f) a.spentAt = Time.time;
