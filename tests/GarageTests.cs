@@ -8,7 +8,7 @@ namespace Tests
 	// The way into the car game, shared by the garage, favourites and race-menu tests.
 	public static class Cars
 	{
-		// A player who has read the book up to Scene8_1 (UnlockIdx 6: My Car and Race open, the RACE buttons shown).
+		// A player who has read the book up to Scene8_1 in an earlier session (UnlockIdx 6: the RACE buttons shown).
 		public static Game Start()
 		{
 			string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
@@ -17,11 +17,11 @@ namespace Tests
 			return new Game(new string[0], data);
 		}
 
-		// From a fresh start to the first page, then the menu's My Car window and its select button, to the garage after
-		// its intro turn.
-		public const string ToGarage = "wait 25\n" + MyCar;
-		public const string MyCar = "tap LogoCyteraGrey\nwait 1\ntap button_mycar\nwait 1\ntap MyCarSelectButton\nwait 5\n";
-		public const string WaitsForMenu = "waits for the menu's My Car button";
+		// From a fresh start to Scene4_2, whose activity button opens the garage with the first car and its story text; a
+		// tap takes the text away, and the car makes its intro turn.
+		public const string ToGarage = "wait 25\nswipe -300 0\nwait 2\nswipe -300 0\nwait 2\nswipe -300 0\nwait 2\nswipe -300 0\nwait 2\n"
+			+ "swipe -300 0\nwait 2\nswipe -300 0\nwait 2\n" + Activity;
+		public const string Activity = "wait 5\ntap activityButton\nwait 4\ntap 500 400\nwait 4\n";
 
 		// A tap on the garage's parts strip: the item at x in the strip (HD: 110 pixels an item, items begin at 30) after
 		// the strip has scrolled by `scrolled` pixels.
@@ -72,9 +72,9 @@ namespace Tests
 
 	public class GarageTests
 	{
-		// Parts of three types chosen in the strip are on the car; Exit saves the config and a thumbnail and goes back to
-		// the page with the menu; the next visit builds the car with the same parts.
-		[Fact(Skip = Cars.WaitsForMenu)]
+		// Parts of three types chosen in the strip are on the car; Exit saves the config and a thumbnail and goes on to the
+		// story's next page with the menu; the next visit builds the car with the same parts.
+		[Fact]//SKIPMENU
 		public void ChosenPartsAreSavedOnExitAndComeBack()
 		{
 			using (Game game = Cars.Start())
@@ -86,7 +86,7 @@ namespace Tests
 				Assert.Contains("[audio] play change_headlights on CustomCarManager", seen);
 				Assert.Contains("[find] PlayerCar/mesh active=True pos=(0.0, 0.0, 0.0) enabled=True color=RGBA(1.000, 1.000, 1.000, 1.000) texture=car_1_diffuse_3", seen);
 				Assert.Contains("[find] PlayerCar/engine_front_1/engine_front_1(Clone) active=True", seen);
-				Assert.Contains("[scene] loaded Scene1_1", seen);
+				Assert.Contains("[scene] loaded Scene5_1", seen);
 				Assert.Contains("[scene] loaded app_menu (additive)", seen);
 				Assert.DoesNotContain("[exception]", seen);
 				int version, carId;
@@ -96,7 +96,7 @@ namespace Tests
 				Assert.Equal("2:0 7:1 10:2 18:4 23:5", Cars.Ids(parts));
 				Assert.Equal("431x246", Cars.PngSize(Path.Combine(game.Data, "customcars", "thumb_customCar1.png")));
 
-				seen = game.Run(Cars.MyCar + "find mesh\nfind engine_front_1(Clone)");
+				seen = game.Run("swipe 300 0\nwait 2\n" + Cars.Activity + "find mesh\nfind engine_front_1(Clone)");
 				Assert.Contains("texture=car_1_diffuse_3", seen);
 				Assert.Contains("[find] PlayerCar/engine_front_1/engine_front_1(Clone) active=True", seen);
 			}
@@ -104,7 +104,7 @@ namespace Tests
 
 		// Choosing a part again unchooses it: the engine is taken off, the headlights go back to the default; Reset
 		// takes every part back to its default and removes the rest, as the saved config shows.
-		[Fact(Skip = Cars.WaitsForMenu)]
+		[Fact]//SKIPMENU
 		public void UnchoosingAndResetGoBackToTheDefaults()
 		{
 			using (Game game = Cars.Start())
@@ -124,7 +124,7 @@ namespace Tests
 
 		// A save of the old format (no version; the part count first, the types one lower) is read with its types and ids
 		// moved up and the default headlights, and is written back in the current format.
-		[Fact(Skip = Cars.WaitsForMenu)]
+		[Fact]//SKIPMENU
 		public void OldFormatSaveIsReadAndWrittenBackInTheCurrentFormat()
 		{
 			using (Game game = Cars.Start())

@@ -32,7 +32,7 @@ namespace Tests
 
 		// Scene8_1: a tap sets off a firework where it hit; once the fireworks are gone the activity button shows, and its
 		// tap opens the garage with the second car, the story off while the book is locked: loading dialog, the menu gone,
-		// the MyCar bundle, the level "myCar" (not built here).
+		// the MyCar bundle, the level "myCar".
 		[Fact]
 		public void TheChapterEndFireworksAndActivityButton()
 		{
@@ -45,8 +45,8 @@ namespace Tests
 				seen = game.Run("wait 4\nfind activityButton\ntap activityButton\nwait 3\nscene");
 				Assert.Contains("[find] SceneContainer/activityButton active=True", seen);
 				Assert.Contains("MyCar.assetbundle -> 200", seen);
-				Assert.Contains("Level 'myCar' (-1) couldn't be loaded", seen);
-				Assert.Contains("[root] DlgWindowContainer", seen);
+				Assert.Contains("[scene] loaded myCar", seen);
+				Assert.Contains("[root] CustomCarManager", seen);
 				Assert.DoesNotContain("[root] Menu Container", seen);
 				object slots = Static(game, "Menu3D", "myCarsSlotInfo");
 				Assert.Same(slots.GetType().GetProperty("Item").GetValue(slots, new object[] { 1 }), Static(game, "CustomCarManager", "selectedCar"));

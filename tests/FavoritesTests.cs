@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace Tests
+{
+	public class FavoritesTests
+	{
+		// FAVORITES in the garage saves the car to the first free slot: the low and high resolution photos, the slot's
+		// PlayerPrefs entry and config; the favourites scene shows the photo; back goes on to the story's next page.
+		[Fact]//SKIPMENU
+		public void SavingAFavouriteFillsAFreeSlot()
+		{
+			using (Game game = Cars.Start())
+			{
+				string seen = game.Run(Cars.ToGarage + Cars.Part(110, 0) + "tap FavoritesButton\nwait 5\nprefs\nfind photo\ntap BackButton\nwait 2");
+				Assert.Contains("[audio] play photo_flash on CustomCarManager", seen);
+				Assert.Contains("[scene] loaded favoriteCars", seen);
+				Assert.Contains("[prefs] FavoriteIndex1=1", seen);
+				Assert.DoesNotContain("FavoriteIndex2", seen);
+				Assert.Contains("[find] FavoriteFrame(Clone)/photo active=True", seen);
+				Assert.Contains("texture=favorites_highres_customCar1.png", seen);
+				Assert.Contains("[scene] loaded Scene5_1", seen);
+				Assert.DoesNotContain("[exception]", seen);
+				string dir = Path.Combine(game.Data, "customcars");
+				Assert.Equal("431x246", Cars.PngSize(Path.Combine(dir, "favorites_customCar1.png")));
+				Assert.Equal("1083x807", Cars.PngSize(Path.Combine(dir, "favorites_highres_customCar1.png")));
+				int version, slot;
+				List<int[]> parts = Cars.Config(Path.Combine(dir, "favorite_customCar1"), out version, out slot);
+				Assert.Equal(1, slot);
+				Assert.Equal("2:0 5:1 18:4 23:5", Cars.Ids(parts));
+			}
+		}
+
+		// With two favourites a swipe moves to the other one; mail encodes its photo as a JPEG beside the PNG and opens the
+		// mail composer with it.
+		[Fact]//SKIPMENU
+		public void MailSendsTheShownFavouriteAsJpeg()
+		{
+			using (Game game = Cars.Start())
+			{
+				string seen = game.Run(Cars.ToGarage + "tap FavoritesButton\nwait 5\ntap MyCarButton\nwait 5\ntap FavoritesButton\nwait 5\n"
+					+ "prefs\nswipe -200 0\nwait 1\ntap MailButton\nwait 2");
+				Assert.Contains("[prefs] FavoriteIndex2=1", seen);
+				Assert.Contains("[log] Starting jpg encoding of file " + game.Data + "/customcars/favorites_highres_customCar1.png", seen);
+				Assert.Contains("[mail] subject=My favourite car attachment=file://" + game.Data + "/customcars/favorites_highres_customCar1.jpg", seen);
+				Assert.DoesNotContain("[exception]", seen);
+				byte[] jpg = File.ReadAllBytes(Path.Combine(game.Data, "customcars", "favorites_highres_customCar1.jpg"));
+				Assert.Equal(0xFF, jpg[0]);
+				Assert.Equal(0xD8, jpg[1]);
+				Assert.False(File.Exists(Path.Combine(game.Data, "customcars", "favorites_highres_customCar2.jpg")));
+			}
+		}
+
+		// With all five slots full, FAVORITES opens the picker on the car's own slot; the arrow moves to another slot and
+		// Save replaces that favourite.
+		[Fact]//SKIPMENU
+		public void WithFiveFavouritesThePickerChoosesTheSlotToReplace()
+		{
+			using (Game game = Cars.Start())
+			{
+				string script = Cars.ToGarage;
+				for (int i = 0; i < 5; i++) script += "tap FavoritesButton\nwait 5\ntap MyCarButton\nwait 5\n";
+				string seen = game.Run(script + Cars.Part(220, 0) + "tap FavoritesButton\nwait 1\nfind FavoritesTitle\nfind MsgWindow\n"
+					+ "tap FavoritesRightButton\nwait 1\nfind FavoritesTitle\ntap FavoritesSaveButton\nwait 5\nprefs");
+				Assert.Contains("FavoritesTitle active=True pos=(0.0, 5110.0, 1.0) text=\"Favourite 5\"", seen);
+				Assert.Contains("[find] MsgWindow active=True", seen);
+				Assert.Contains("FavoritesTitle active=True pos=(0.0, 5110.0, 1.0) text=\"Favourite 1\"", seen);
+				Assert.Contains("[prefs] FavoriteIndex5=1", seen);
+				Assert.Contains("[scene] loaded favoriteCars", seen);
+				Assert.DoesNotContain("[exception]", seen);
+				string dir = Path.Combine(game.Data, "customcars");
+				int version, slot;
+				Assert.Equal("3:0 5:1 18:4 23:5", Cars.Ids(Cars.Config(Path.Combine(dir, "favorite_customCar1"), out version, out slot)));
+				Assert.Equal("0:0 5:1 18:4 23:5", Cars.Ids(Cars.Config(Path.Combine(dir, "favorite_customCar5"), out version, out slot)));
+			}
+		}
+	}
+}
