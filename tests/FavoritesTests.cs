@@ -9,7 +9,7 @@ namespace Tests
 	{
 		// FAVORITES in the garage saves the car to the first free slot: the low and high resolution photos, the slot's
 		// PlayerPrefs entry and config; the favourites scene shows the photo; back goes on to the story's next page.
-		[Fact]//SKIPMENU
+		[Fact]
 		public void SavingAFavouriteFillsAFreeSlot()
 		{
 			using (Game game = Cars.Start())
@@ -35,7 +35,7 @@ namespace Tests
 
 		// With two favourites a swipe moves to the other one; mail encodes its photo as a JPEG beside the PNG and opens the
 		// mail composer with it.
-		[Fact]//SKIPMENU
+		[Fact]
 		public void MailSendsTheShownFavouriteAsJpeg()
 		{
 			using (Game game = Cars.Start())
@@ -55,7 +55,7 @@ namespace Tests
 
 		// With all five slots full, FAVORITES opens the picker on the car's own slot; the arrow moves to another slot and
 		// Save replaces that favourite.
-		[Fact]//SKIPMENU
+		[Fact]
 		public void WithFiveFavouritesThePickerChoosesTheSlotToReplace()
 		{
 			using (Game game = Cars.Start())

@@ -74,7 +74,7 @@ namespace Tests
 	{
 		// Parts of three types chosen in the strip are on the car; Exit saves the config and a thumbnail and goes on to the
 		// story's next page with the menu; the next visit builds the car with the same parts.
-		[Fact]//SKIPMENU
+		[Fact]
 		public void ChosenPartsAreSavedOnExitAndComeBack()
 		{
 			using (Game game = Cars.Start())
@@ -104,7 +104,7 @@ namespace Tests
 
 		// Choosing a part again unchooses it: the engine is taken off, the headlights go back to the default; Reset
 		// takes every part back to its default and removes the rest, as the saved config shows.
-		[Fact]//SKIPMENU
+		[Fact]
 		public void UnchoosingAndResetGoBackToTheDefaults()
 		{
 			using (Game game = Cars.Start())
@@ -124,7 +124,7 @@ namespace Tests
 
 		// A save of the old format (no version; the part count first, the types one lower) is read with its types and ids
 		// moved up and the default headlights, and is written back in the current format.
-		[Fact]//SKIPMENU
+		[Fact]
 		public void OldFormatSaveIsReadAndWrittenBackInTheCurrentFormat()
 		{
 			using (Game game = Cars.Start())

@@ -27,7 +27,7 @@ namespace Tests
 
 		// The garage's RACE: the track menu takes input only once it has slid in; a locked track asks the store (which
 		// refuses, so it stays locked); Tokyo and a difficulty save the car and its thumbnail and load race_tko.
-		[Fact]//SKIPMENU
+		[Fact]
 		public void GarageRaceAsksTheStoreForALockedTrackAndRacesAnOpenOne()
 		{
 			using (Game game = Cars.Start())
@@ -72,7 +72,7 @@ namespace Tests
 		}
 
 		// The favourites' race menu has no locks: London goes straight to the difficulty and its race.
-		[Fact]//SKIPMENU
+		[Fact]
 		public void FavouritesRaceMenuRacesAnyTrack()
 		{
 			using (Game game = Cars.Start())
