@@ -19,8 +19,9 @@ namespace Tests
 
 		// From a fresh start to Scene4_2, whose activity button opens the garage with the first car and its story text; a
 		// tap takes the text away, and the car makes its intro turn.
-		public const string ToGarage = "wait 25\nswipe -300 0\nwait 2\nswipe -300 0\nwait 2\nswipe -300 0\nwait 2\nswipe -300 0\nwait 2\n"
-			+ "swipe -300 0\nwait 2\nswipe -300 0\nwait 2\n" + Activity;
+		public const string ToStory = "wait 25\nswipe -300 0\nwait 2\nswipe -300 0\nwait 2\nswipe -300 0\nwait 2\nswipe -300 0\nwait 2\n"
+			+ "swipe -300 0\nwait 2\nswipe -300 0\nwait 2\nwait 5\ntap activityButton\nwait 4\n";
+		public const string ToGarage = ToStory + "tap 500 400\nwait 4\n";
 		public const string Activity = "wait 5\ntap activityButton\nwait 4\ntap 500 400\nwait 4\n";
 
 		// A tap on the garage's parts strip: the item at x in the strip (HD: 110 pixels an item, items begin at 30) after
@@ -72,16 +73,18 @@ namespace Tests
 
 	public class GarageTests
 	{
-		// Parts of three types chosen in the strip are on the car; Exit saves the config and a thumbnail and goes on to the
+		// The story text shows until a tap; parts of three types chosen in the strip are on the car; Exit saves the config and a thumbnail and goes on to the
 		// story's next page with the menu; the next visit builds the car with the same parts.
 		[Fact]
 		public void ChosenPartsAreSavedOnExitAndComeBack()
 		{
 			using (Game game = Cars.Start())
 			{
-				string seen = game.Run(Cars.ToGarage + "find mesh\n" + Cars.Part(110, 0) + Cars.Part(580, 0) + Cars.Scroll(4)
+				string seen = game.Run(Cars.ToStory + "find Text Paragraph/Text\nfind ExitButton\ntap 500 400\nwait 4\nfind mesh\n" + Cars.Part(110, 0) + Cars.Part(580, 0) + Cars.Scroll(4)
 					+ Cars.Part(940, 100) + "find mesh\nfind engine_front_1(Clone)\ntap ExitButton\nwait 3");
 				Assert.Contains("[scene] loaded myCar", seen);
+				Assert.Contains("StoryText/Text Paragraph/Text active=True pos=(0.0, 100.0, -2.0) text=\"Page 4_3, line 1.", seen);
+				Assert.Contains("[find] ExitButton not found", seen);
 				Assert.Contains("texture=car_1_diffuse_1", seen);
 				Assert.Contains("[audio] play change_headlights on CustomCarManager", seen);
 				Assert.Contains("[find] PlayerCar/mesh active=True pos=(0.0, 0.0, 0.0) enabled=True color=RGBA(1.000, 1.000, 1.000, 1.000) texture=car_1_diffuse_3", seen);
