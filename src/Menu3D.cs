@@ -2155,6 +2155,7 @@ public class Menu3D : MonoBehaviour
 			}
 			
 			pagesSubwindow.active = true;
+			pagesSubwindow.transform.FindChild("Thumbnails").gameObject.active = true;
 			
 			if (pagesWindowPos == Vector3.zero) {
 				pagesWindowPos = pagesSubwindow.transform.position;
@@ -3246,6 +3247,7 @@ public class Menu3D : MonoBehaviour
 	
 		public void OnDestroy() {
 			instance = null;
+			ThreeIAPManager.purchaseSuccessfulEvent -= BuyItemSuccess;
 			
 			if(PluginOSControlHandler.Instance != null && PluginOSControlHandler.Instance.gameObject != null) {
 				Destroy(PluginOSControlHandler.Instance.gameObject);

@@ -50,7 +50,7 @@ namespace UnityEngine
 		Dictionary<string, string> headers = new Dictionary<string, string>();
 		string cacheFile;
 		bool logged;
-		bool fromCache;
+		bool fromCache, post;
 		AssetBundle m_Bundle;
 		bool bundleMade;
 		public ThreadPriority threadPriority = ThreadPriority.Normal;
@@ -61,6 +61,7 @@ namespace UnityEngine
 		public WWW(string url, byte[] postData, Hashtable headers)
 		{
 			m_Url = url;
+			post = postData != null;
 			task = Task.Run(() => Request(url, postData, headers));
 			Engine.pendingRequests.Add(this);
 		}
@@ -148,7 +149,7 @@ namespace UnityEngine
 			try { task.Wait(TimeSpan.FromSeconds(60)); } catch (Exception) { }
 			if (logged || !task.IsCompleted) return;
 			logged = true;
-			Engine.Log("[www] " + (fromCache ? "CACHE" : "GET") + " " + m_Url + " -> " + (m_Error != null && status == 0 ? "failed" : status.ToString()));
+			Engine.Log("[www] " + (fromCache ? "CACHE" : post ? "POST" : "GET") + " " + m_Url + " -> " + (m_Error != null && status == 0 ? "failed" : status.ToString()));
 		}
 
 		public string url { get { return m_Url; } }
