@@ -10,7 +10,7 @@ namespace Tests
 
 		// The menu's race button: the track (Tokyo), the car, then a difficulty load the track's race scene through the
 		// Race bundle with the track and difficulty set.
-		[Fact(Skip = "waits for the menu's race windows")]
+		[Fact]
 		public void MenuRaceButtonLoadsTheChosenTrackWithTheDifficulty()
 		{
 			using (Game game = Cars.Start())
@@ -53,7 +53,7 @@ namespace Tests
 
 		// When the store answers paid (the test's own call), the bought track shows unlocked in the garage's race menu and
 		// its race starts.
-		[Fact(Skip = "waits for the purchase job's ThreeIAPManager")]
+		[Fact]
 		public void BoughtTrackOpensInTheGarageRaceMenu()
 		{
 			using (Game game = Cars.Start())
