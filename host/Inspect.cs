@@ -49,7 +49,8 @@ namespace Host
 			foreach (GameObject go in Engine.SceneObjects())
 			{
 				if (!go.activeInHierarchy) continue;
-				if (go.name != name && !Path(go).EndsWith("/" + name)) continue;
+				string path = Path(go);
+				if (go.name != name && path != name && !path.EndsWith("/" + name)) continue;
 				if (!tappable) return go;
 				Collider c = go.GetComponent<Collider>();
 				if ((c != null && c.enabled) || go.GetComponent<GUITexture>() != null) return go;

@@ -122,24 +122,25 @@ namespace Tests
 			}
 		}
 
-		// The pages after chapter 1 load through the StoryScene bundle: with it downloaded the book goes on to Scene9_1;
-		// when its download failed, the turn shows the "not downloaded" dialog and the page stays.
+		// The pages after chapter 1 load through the StoryScene bundle: with it downloaded the bought book goes on from
+		// Scene9_1 to Scene10_1; when its download failed, the turn shows the "not downloaded" dialog and the page stays.
 		[Fact]
 		public void PagesAfterChapterOneNeedTheStorySceneBundle()
 		{
-			using (Game game = WithPrefs("LockBook", "0"))
+			using (Game game = new Game())
 			{
-				string seen = game.Run("wait 25\n" + Swipes(14, -300, 2) + "prefs");
+				string seen = game.Run(Steps.ToFirstPage) + Steps.BuyTheBook(game) + game.Run(Swipes(1, -300, 3) + "prefs");
 				Assert.Contains("StoryScene.assetbundle -> 200", seen);
 				Assert.Contains("[scene] loaded Scene9_1", seen);
+				Assert.Contains("[scene] loaded Scene10_1", seen);
 				Assert.Contains("[prefs] UnlockIdx=6", seen);
 			}
-			using (Game game = WithPrefs("LockBook", "0"))
+			using (Game game = new Game())
 			{
 				string seen = game.Run("wait 3");
 				object content = game.Field("Content");
 				content.GetType().GetField("Refusing").SetValue(content, true);
-				seen = game.Run("wait 22\n" + Swipes(14, -300, 2) + "scene\nfind DialogWindow(Clone)/Text");
+				seen = game.Run("wait 22\n") + Steps.BuyTheBook(game) + game.Run(Swipes(1, -300, 2) + "scene\nfind DialogWindow(Clone)/Text");
 				Assert.Contains("StoryScene.assetbundle -> 503", seen);
 				Assert.Contains("[scene] loaded Scene8_1", seen);
 				Assert.DoesNotContain("[scene] loaded Scene9_1", seen);

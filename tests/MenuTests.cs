@@ -11,6 +11,15 @@ namespace Tests
 		public const string OpenMenu = "tap LogoCyteraGrey\nwait 1\n";
 		// The pages window: chapter 1's fifteenth page is Scene8_1.
 		public const string JumpTo8_1 = OpenMenu + "tap button_pages\nwait 1\ntap Thumbnail15\ntap PagesPicture\nwait 4\n";
+
+		// From the first page: to Scene8_1, where the test's own call makes the store answer paid and the player buys the
+		// rest of the book through the purchase dialog.
+		public static string BuyTheBook(Game game)
+		{
+			string seen = game.Run(JumpTo8_1);
+			game.Type("Plugins", "IAPInterface").GetMethod("AnswerPaidInTests").Invoke(null, new object[] { true });
+			return seen + game.Run("swipe -300 0\nwait 2\ntap BtnContinue\nwait 3\n");
+		}
 	}
 
 	public class MenuTests

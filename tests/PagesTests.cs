@@ -73,13 +73,14 @@ namespace Tests
 		[Fact]
 		public void TheLastPageLeadsToTheRace()
 		{
-			using (Game game = BookTests.WithPrefs("LockBook", "0"))
+			using (Game game = new Game())
 			{
-				string seen = game.Run("wait 25\n" + BookTests.Swipes(36, -300, 2) + "wait 12\ntap activityButton\nwait 2\nfind Text\nwait 10\nfind raceTrackSubwindow\nprefs");
+				string seen = game.Run(Steps.ToFirstPage) + Steps.BuyTheBook(game)
+					+ game.Run(BookTests.Swipes(22, -300, 2) + "wait 12\ntap activityButton\nwait 2\nfind Text\nwait 10\nfind Submenu_RaceTrack\nprefs");
 				Assert.Contains("[scene] loaded Scene24_1", seen);
 				Assert.Contains("text=\"Page 25_2, line 1.", seen);
 				Assert.Matches("play Race A on Locution(.|\\n)*play Race B on Locution", seen);
-				Assert.Contains("[find] Menu Container/raceTrackSubwindow active=True", seen);
+				Assert.Contains("[find] Menu Container/Submenu_RaceTrack active=True", seen);
 				Assert.Equal(true, game.Type("Game", "Menu3D").GetField("raceFromStory").GetValue(game.Type("Game", "Menu3D").GetProperty("Instance").GetValue(null)));
 				Assert.Contains("[prefs] UnlockIdx=6", seen);
 			}
