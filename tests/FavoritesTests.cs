@@ -12,7 +12,7 @@ namespace Tests
 		[Fact]
 		public void SavingAFavouriteFillsAFreeSlot()
 		{
-			using (Game game = Cars.Start())
+			using (Game game = new Game())
 			{
 				string seen = game.Run(Cars.ToGarage + Cars.Part(110, 0) + "tap FavoritesButton\nwait 5\nprefs\nfind photo\ntap BackButton\nwait 2");
 				Assert.Contains("[audio] play photo_flash on CustomCarManager", seen);
@@ -38,7 +38,7 @@ namespace Tests
 		[Fact]
 		public void MailSendsTheShownFavouriteAsJpeg()
 		{
-			using (Game game = Cars.Start())
+			using (Game game = new Game())
 			{
 				string seen = game.Run(Cars.ToGarage + "tap FavoritesButton\nwait 5\ntap MyCarButton\nwait 5\ntap FavoritesButton\nwait 5\n"
 					+ "prefs\nswipe -200 0\nwait 1\ntap MailButton\nwait 2");
@@ -58,7 +58,7 @@ namespace Tests
 		[Fact]
 		public void WithFiveFavouritesThePickerChoosesTheSlotToReplace()
 		{
-			using (Game game = Cars.Start())
+			using (Game game = new Game())
 			{
 				string script = Cars.ToGarage;
 				for (int i = 0; i < 5; i++) script += "tap FavoritesButton\nwait 5\ntap MyCarButton\nwait 5\n";

@@ -8,20 +8,22 @@ namespace Tests
 	// The way into the car game, shared by the garage, favourites and race-menu tests.
 	public static class Cars
 	{
-		// A player who has read the book up to Scene8_1 in an earlier session (UnlockIdx 6: the RACE buttons shown).
-		public static Game Start()
+		// From a fresh start to Scene8_1, whose reading opens the race (UnlockIdx 6): a tap sets off its fireworks, then
+		// its activity button opens the garage with the second car, without the story while the book is locked.
+		public static readonly string ToChapterEnd = "wait 25\n" + Swipes(13);
+		public static readonly string ToGarageWithRace = ToChapterEnd + "wait 9\ntap 700 500\nwait 4\ntap activityButton\nwait 8\n";
+
+		static string Swipes(int count)
 		{
-			string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(data);
-			File.WriteAllText(Path.Combine(data, "PlayerPrefs.txt"), "i\tUnlockIdx\t6\n");
-			return new Game(new string[0], data);
+			string s = "";
+			for (int i = 0; i < count; i++) s += "swipe -300 0\nwait 2\n";
+			return s;
 		}
 
 		// From a fresh start to Scene4_2, whose activity button opens the garage with the first car and its story text; a
 		// tap takes the text away, and the car makes its intro turn.
-		public const string ToStory = "wait 25\nswipe -300 0\nwait 2\nswipe -300 0\nwait 2\nswipe -300 0\nwait 2\nswipe -300 0\nwait 2\n"
-			+ "swipe -300 0\nwait 2\nswipe -300 0\nwait 2\nwait 5\ntap activityButton\nwait 4\n";
-		public const string ToGarage = ToStory + "tap 500 400\nwait 4\n";
+		public static readonly string ToStory = "wait 25\n" + Swipes(6) + "wait 5\ntap activityButton\nwait 4\n";
+		public static readonly string ToGarage = ToStory + "tap 500 400\nwait 4\n";
 		public const string Activity = "wait 5\ntap activityButton\nwait 4\ntap 500 400\nwait 4\n";
 
 		// A tap on the garage's parts strip: the item at x in the strip (HD: 110 pixels an item, items begin at 30) after
@@ -78,7 +80,7 @@ namespace Tests
 		[Fact]
 		public void ChosenPartsAreSavedOnExitAndComeBack()
 		{
-			using (Game game = Cars.Start())
+			using (Game game = new Game())
 			{
 				string seen = game.Run(Cars.ToStory + "find Text Paragraph/Text\nfind ExitButton\ntap 500 400\nwait 4\nfind mesh\n" + Cars.Part(110, 0) + Cars.Part(580, 0) + Cars.Scroll(4)
 					+ Cars.Part(940, 100) + "find mesh\nfind engine_front_1(Clone)\ntap ExitButton\nwait 3");
@@ -110,7 +112,7 @@ namespace Tests
 		[Fact]
 		public void UnchoosingAndResetGoBackToTheDefaults()
 		{
-			using (Game game = Cars.Start())
+			using (Game game = new Game())
 			{
 				string seen = game.Run(Cars.ToGarage + Cars.Part(330, 0) + Cars.Part(690, 0) + Cars.Part(690, 0) + Cars.Scroll(12)
 					+ Cars.Part(1050, 300) + "find engine_front_2(Clone)\n" + Cars.Part(1050, 300) + "find engine_front_2(Clone)\n"
@@ -130,7 +132,7 @@ namespace Tests
 		[Fact]
 		public void OldFormatSaveIsReadAndWrittenBackInTheCurrentFormat()
 		{
-			using (Game game = Cars.Start())
+			using (Game game = new Game())
 			{
 				string dir = Path.Combine(game.Data, "customcars");
 				Directory.CreateDirectory(dir);

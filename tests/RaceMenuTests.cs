@@ -8,14 +8,14 @@ namespace Tests
 	{
 		static object Global(Game game, string name) { return game.Type("Game", "Globals").GetField(name).GetValue(null); }
 
-		// The menu's race button: the track (Tokyo), the car, then a difficulty load the track's race scene through the
+		// Once Scene8_1 is read, the menu's race button: the track (Tokyo), the car, then a difficulty load the track's race scene through the
 		// Race bundle with the track and difficulty set.
 		[Fact]
 		public void MenuRaceButtonLoadsTheChosenTrackWithTheDifficulty()
 		{
-			using (Game game = Cars.Start())
+			using (Game game = new Game())
 			{
-				string seen = game.Run("wait 25\ntap LogoCyteraGrey\nwait 1\ntap button_race\nwait 1\ntap RaceTrackSelectButton\nwait 1\n"
+				string seen = game.Run(Cars.ToChapterEnd + "tap LogoCyteraGrey\nwait 1\ntap button_race\nwait 1\ntap RaceTrackSelectButton\nwait 1\n"
 					+ "tap RaceCarSelectButton\nwait 1\ntap DifficultyHard\nwait 3");
 				Assert.Contains("[www] GET http://res.example/Car2_assetbundle/Race.assetbundle -> 200", seen);
 				Assert.Contains("[scene] loaded race_tko", seen);
@@ -30,9 +30,9 @@ namespace Tests
 		[Fact]
 		public void GarageRaceAsksTheStoreForALockedTrackAndRacesAnOpenOne()
 		{
-			using (Game game = Cars.Start())
+			using (Game game = new Game())
 			{
-				string seen = game.Run(Cars.ToGarage + "tap RaceButton\ntap TrackRight\nfind RaceTrackTitle\nwait 1\ntap TrackRight\n"
+				string seen = game.Run(Cars.ToGarageWithRace + "tap RaceButton\ntap TrackRight\nfind RaceTrackTitle\nwait 1\ntap TrackRight\n"
 					+ "find RaceTrackTitle\ntap RaceTrackSelect\nwait 1\nfind RaceTrackSelectText\nfind DifficultyNormal\ntap TrackLeft\n"
 					+ "find RaceTrackSelectText\ntap RaceTrackSelect\nwait 1\ntap DifficultyNormal\nwait 3\nprefs");
 				Assert.Contains("RaceTrack/RaceTrackTitle active=True pos=(49.6, 5095.0, 0.0) text=\"Tokyo\"", seen);
@@ -45,8 +45,8 @@ namespace Tests
 				Assert.DoesNotContain("[prefs] LockPorto", seen);
 				Assert.Equal(0, Global(game, "raceIndex"));
 				Assert.Equal(1, Global(game, "selectedRaceDifficulty"));
-				Assert.True(File.Exists(Path.Combine(game.Data, "customcars", "customCar1")));
-				Assert.Equal("431x246", Cars.PngSize(Path.Combine(game.Data, "customcars", "thumb_customCar1.png")));
+				Assert.True(File.Exists(Path.Combine(game.Data, "customcars", "customCar2")));
+				Assert.Equal("431x246", Cars.PngSize(Path.Combine(game.Data, "customcars", "thumb_customCar2.png")));
 				Assert.DoesNotContain("[exception]", seen);
 			}
 		}
@@ -56,9 +56,9 @@ namespace Tests
 		[Fact]
 		public void BoughtTrackOpensInTheGarageRaceMenu()
 		{
-			using (Game game = Cars.Start())
+			using (Game game = new Game())
 			{
-				string seen = game.Run(Cars.ToGarage);
+				string seen = game.Run(Cars.ToGarageWithRace);
 				game.Type("Plugins", "IAPInterface").GetMethod("AnswerPaidInTests").Invoke(null, new object[] { true });
 				seen = game.Run("tap RaceButton\nwait 1\ntap TrackRight\ntap RaceTrackSelect\nwait 1\nfind RaceTrackSelectText\nprefs\n"
 					+ "tap RaceTrackSelect\nwait 1\ntap DifficultyHard\nwait 3");
@@ -75,9 +75,9 @@ namespace Tests
 		[Fact]
 		public void FavouritesRaceMenuRacesAnyTrack()
 		{
-			using (Game game = Cars.Start())
+			using (Game game = new Game())
 			{
-				string seen = game.Run(Cars.ToGarage + "tap FavoritesButton\nwait 5\ntap RaceButton\nwait 1\ntap TrackRight\ntap TrackRight\n"
+				string seen = game.Run(Cars.ToGarageWithRace + "tap FavoritesButton\nwait 5\ntap RaceButton\nwait 1\ntap TrackRight\ntap TrackRight\n"
 					+ "find RaceTrackTitle\ntap RaceTrackSelect\nwait 1\ntap DifficultyEasy\nwait 3");
 				Assert.Contains("text=\"London\"", seen);
 				Assert.DoesNotContain("[store]", seen);
