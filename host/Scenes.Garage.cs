@@ -55,7 +55,7 @@ namespace Host
 			m.guiParent = root.transform;
 			m.guiButtons = GuiButtons(root, guiCam, new string[] { "Exit", "Reset", "Race", "Favorites" },
 				new float[] { -190f, -83.09f, -190f, 120f, 190f, -60f, 90f, -60f });
-			m.carTitle = Scenes.Title("CarTitle", root);
+			m.carTitle = Title("CarTitle", root);
 			m.carTitle.transform.localPosition = new Vector3(0f, 130f, 0f);
 
 			m.darkQuad = Overlay("DarkQuad", gui, new Vector3(0f, 0f, 5f), new Vector3(1000f, 800f, 1f));
