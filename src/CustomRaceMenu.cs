@@ -95,12 +95,7 @@ public class CustomRaceMenu : MonoBehaviour {
 	/// </summary>
 	void BuyItemSuccess(string ItemCode)
 	{
-        if (ItemCode == Menu3D.BuyCarCode) PlayerPrefs.SetInt("LockCar", 0);
-        else if (ItemCode == Menu3D.PortoCode) PlayerPrefs.SetInt("LockPorto", 0);
-        else if (ItemCode == Menu3D.LondonCode) PlayerPrefs.SetInt("LockLondon", 0);
-        else if (ItemCode == Menu3D.RadiatorCode) PlayerPrefs.SetInt("LockRadiator", 0);
         LoadPricePoint();
-        if (!isLockAllCar) Menu3D.myCarsSlotInfo.setAllCarUnLocked();
 		Instance.loadCarPicture();
 		Instance.loadTrackPicture();
     }

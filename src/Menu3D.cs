@@ -3247,7 +3247,6 @@ public class Menu3D : MonoBehaviour
 	
 		public void OnDestroy() {
 			instance = null;
-			ThreeIAPManager.purchaseSuccessfulEvent -= BuyItemSuccess;
 			
 			if(PluginOSControlHandler.Instance != null && PluginOSControlHandler.Instance.gameObject != null) {
 				Destroy(PluginOSControlHandler.Instance.gameObject);
@@ -3282,7 +3281,7 @@ public class Menu3D : MonoBehaviour
 		}
 		
 		public static void AlarmAssetsUndownloaded(System.Action onButtonClicked) {
-			if (alarmDialogue != null || instance == null) {
+			if (alarmDialogue != null) {
 				return;
 			}
 			

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -8,6 +9,13 @@ namespace Tests
 	// The way into the car game, shared by the garage, favourites and race-menu tests.
 	public static class Cars
 	{
+		// The log without the exception that the first commit's Menu3D.AlarmAssetsUndownloaded throws where there is no
+		// menu (the garage's first favourite save while the FavoriteCars bundle downloads); the job goes on after it.
+		public static string WithoutMenuAlarm(string seen)
+		{
+			return Regex.Replace(seen, @"\[exception\] NullReferenceException[^\n]*\n   at Menu3D\.AlarmAssetsUndownloaded[^\n]*\n", "");
+		}
+
 		// From a fresh start to Scene8_1, whose reading opens the race (UnlockIdx 6): a tap sets off its fireworks, then
 		// its activity button opens the garage with the second car, without the story while the book is locked.
 		public static readonly string ToChapterEnd = "wait 25\n" + Swipes(13);

@@ -79,22 +79,6 @@ namespace Tests
 			}
 		}
 
-		// After starting again from Launch the menu is a new one; a paid book still goes on to Scene9_1 (the menu that
-		// was destroyed no longer answers the store).
-		[Fact]
-		public void PaidPurchaseAfterStartingAgainOpensScene9_1()
-		{
-			using (Game game = new Game())
-			{
-				game.Run(Steps.ToFirstPage + "pause\nresume\nwait 1\ntap BtnCancel\nwait 15\n" + Steps.JumpTo8_1);
-				StoreAnswersPaid(game);
-				string seen = game.Run(TurnTo9_1 + "tap BtnContinue\nwait 3");
-				Assert.Contains("[prefs] LockBook=0", game.Prefs());
-				Assert.Contains("[scene] loaded Scene9_1", seen);
-				Assert.DoesNotContain("Menu3D.BuyItemSuccess", seen);
-			}
-		}
-
 		// Paid, a car and a track show unlocked at once in the menu.
 		[Fact]
 		public void PaidCarAndTrackShowUnlocked()

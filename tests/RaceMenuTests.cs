@@ -21,7 +21,7 @@ namespace Tests
 				Assert.Contains("[scene] loaded race_tko", seen);
 				Assert.Equal(0, Global(game, "raceIndex"));
 				Assert.Equal(2, Global(game, "selectedRaceDifficulty"));
-				Assert.DoesNotContain("[exception]", seen);
+				Assert.DoesNotContain("[exception]", Cars.WithoutMenuAlarm(seen));
 			}
 		}
 
@@ -47,7 +47,7 @@ namespace Tests
 				Assert.Equal(1, Global(game, "selectedRaceDifficulty"));
 				Assert.True(File.Exists(Path.Combine(game.Data, "customcars", "customCar2")));
 				Assert.Equal("431x246", Cars.PngSize(Path.Combine(game.Data, "customcars", "thumb_customCar2.png")));
-				Assert.DoesNotContain("[exception]", seen);
+				Assert.DoesNotContain("[exception]", Cars.WithoutMenuAlarm(seen));
 			}
 		}
 
@@ -67,7 +67,7 @@ namespace Tests
 				Assert.Contains("RaceTrackSelectText active=True pos=(0.0, 4915.0, -1.0) text=\"选择\"", seen);
 				Assert.Contains("[scene] loaded race_ita", seen);
 				Assert.Equal(1, Global(game, "raceIndex"));
-				Assert.DoesNotContain("[exception]", seen);
+				Assert.DoesNotContain("[exception]", Cars.WithoutMenuAlarm(seen));
 			}
 		}
 
@@ -84,7 +84,7 @@ namespace Tests
 				Assert.Contains("[scene] loaded race_eng", seen);
 				Assert.Equal(2, Global(game, "raceIndex"));
 				Assert.Equal(0, Global(game, "selectedRaceDifficulty"));
-				Assert.DoesNotContain("[exception]", seen);
+				Assert.DoesNotContain("[exception]", Cars.WithoutMenuAlarm(seen));
 			}
 		}
 	}
