@@ -1,5 +1,6 @@
 // The cars: the player's car prefabs and their parts, and the car body that the race's AI cars share.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Host
@@ -91,6 +92,9 @@ namespace Host
 				box.isTrigger = true;
 				box.size = sensor == "Front" ? new Vector3(1.8f, 1f, 3f) : new Vector3(1.2f, 1f, 4f);
 				s.AddComponent<CarSensor>().isFrontSensor = sensor == "Front";
+				// The front sensor looks for cars only: on the Default layer, which the race scenes keep from walls, roads and
+				// the start line.
+				if (sensor == "Front") s.layer = 0;
 			}
 			for (int i = 0; i < Wheels.Length; i++)
 			{
@@ -98,7 +102,13 @@ namespace Host
 				Build.Obj("WheelCollider", wheel).AddComponent<WheelCollider>();
 				if (wheelModels) Build.Shown("wheel", wheel).GetComponent<MeshFilter>().mesh.bounds = new Bounds(Vector3.zero, new Vector3(0.3f, 0.6f, 0.6f));
 			}
-			car.AddComponent(controller);
+			// The engine and brakes, per kilogram of the car (the player's controller makes its car 4000 kg), that give the
+			// plain car model a race pace.
+			GenericCarController c = (GenericCarController)car.AddComponent(controller);
+			float mass = controller == typeof(PlayerCarController) ? 4000f : car.rigidbody.mass;
+			c.engineTorque = 6f * mass;
+			c.brakeForce = 3f * mass;
+			((AICarController)c).waypointPaths = new List<PathContainer>();
 			return car;
 		}
 	}

@@ -1,4 +1,5 @@
-// The race's prefabs: the race menus (CustomRaceMenu, FavoritesRaceMenu and the garage's favourites picker).
+// The race's prefabs: the race menus (CustomRaceMenu, FavoritesRaceMenu and the garage's favourites picker), the race's
+// GUI (start lights, tutorial, messages, the end-race and pause menus), the ghost trigger, the cars' shadows and the AI cars.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,6 +16,113 @@ namespace Host
 			Engine.Assets["Menu/Prefabs/CustomRaceMenu"] = delegate { return RaceMenu("CustomRaceMenu", true); };
 			Engine.Assets["Menu/Prefabs/FavoritesRaceMenu"] = delegate { return RaceMenu("FavoritesRaceMenu", false); };
 			Engine.Assets["Menu/Prefabs/RaceFavoritesSubwindow"] = RaceFavoritesSubwindow;
+			const string gui = "Race/Prefabs/Gui/";
+			Engine.Assets[gui + "GuiTutorial"] = delegate { return Build.Shown("GuiTutorial", HudRoot("GuiTutorial", new Vector3(0f, 0f, 5f))); };
+			Engine.Assets[gui + "GuiTutorialIpad"] = delegate { return Build.Shown("GuiTutorialIpad", HudRoot("GuiTutorialIpad", new Vector3(0f, 0f, 5f))); };
+			Engine.Assets[gui + "StartLights"] = StartLights;
+			Engine.Assets[gui + "WrongWayMsg"] = delegate { return Message("WrongWayMsg", 60f, "WRONG WAY"); };
+			Engine.Assets[gui + "FinishMessage"] = delegate { return Message("FinishMessage", 40f, "FINISH"); };
+			Engine.Assets[gui + "TapToContinue"] = delegate { return Message("TapToContinue", -100f, "TAP TO CONTINUE"); };
+			Engine.Assets[gui + "GuiEndRaceMenu"] = EndRaceMenu;
+			Engine.Assets[gui + "GuiPauseMenu"] = PauseMenu;
+			Engine.Assets["Race/Prefabs/GhostTrigger"] = delegate
+			{
+				GameObject go = Build.Obj("GhostTrigger");
+				go.layer = Build.Layer("Car");
+				BoxCollider box = go.AddComponent<BoxCollider>();
+				box.isTrigger = true;
+				box.size = new Vector3(1.8f, 1f, 4f);
+				go.AddComponent<GhostTrigger>();
+				return go;
+			};
+			foreach (string shadow in new string[] { "mcqueen", "francesco", "nigel", "corvette", "shu", "max", "raoul", "carla",
+				"playerCar1", "playerCar2", "playerCar3", "playerCar4", "playerCar5" })
+			{
+				string name = "CarShadow_" + shadow;
+				Engine.Assets["Race/Prefabs/Effects/" + name] = delegate { return Build.Shown(name, null); };
+			}
+			// The opponents that the race scenes' AISpawner picks from: four shared, then the unique ones.
+			for (int i = 1; i <= 8; i++)
+			{
+				string name = "ai_car_" + i;
+				Engine.Assets["Race/Prefabs/AICars/" + name] = delegate { return CarBody(name, typeof(AICarController), true); };
+			}
+		}
+
+		// Where the race's GUI stands, seen by the race scenes' "Gui Camera", away from the track.
+		public static readonly Vector3 HudPlace = new Vector3(0f, 3000f, 0f);
+
+		static GameObject HudRoot(string name, Vector3 offset)
+		{
+			GameObject root = Build.Obj(name, null, HudPlace + offset);
+			root.layer = Build.Layer("Gui");
+			return root;
+		}
+
+		// The start lights, in front of the camera that holds them: three reds, greens and yellows that the controller
+		// scales up from nothing, and the closing animation.
+		static UnityEngine.Object StartLights()
+		{
+			GameObject root = Build.Obj("StartLights", null, new Vector3(0f, 0.6f, 4f));
+			root.AddComponent<Animation>().clips.Add(Build.Clip("close", 0.5f));
+			foreach (string light in new string[] { "red", "green", "yellow" })
+				for (int i = 1; i <= 3; i++)
+					Build.Shown(light + i, root).transform.localPosition = new Vector3(-0.6f + 0.4f * i, 0f, 0f);
+			foreach (Transform t in root.transform) t.localScale = Vector3.zero;
+			root.AddComponent<StartLightsController>();
+			return root;
+		}
+
+		// A line of text over the race, with a backing quad.
+		static GameObject Message(string name, float y, string text)
+		{
+			GameObject root = HudRoot(name, new Vector3(0f, y, -2f));
+			Build.Shown("back", root).transform.localScale = new Vector3(200f, 40f, 1f);
+			Build.Text("text", root, new Vector3(0f, 0f, -1f)).text = text;
+			return root;
+		}
+
+		// The end of the race: the three cups (bronze named defeat), the lose and win icons, the place, the text, and the
+		// Restart and Exit buttons in that order.
+		static UnityEngine.Object EndRaceMenu()
+		{
+			GameObject root = HudRoot("GuiEndRaceMenu", new Vector3(0f, 0f, -4f));
+			GuiManager manager = root.AddComponent<GuiManager>();
+			foreach (string name in new string[] { "gui_end_defeat_cup", "gui_end_silver_cup", "gui_end_victory_cup" })
+				Build.Shown(name, root).transform.localPosition = new Vector3(-60f, 40f, 0f);
+			foreach (string name in new string[] { "gui_end_defeat_mater", "gui_end_victory_mater" })
+				Build.Shown(name, root).transform.localPosition = new Vector3(80f, 40f, 0f);
+			Build.Text("gui_racePos", root, new Vector3(20f, 40f, -1f));
+			Build.Text("text_endrace", root, new Vector3(0f, -20f, -1f)).gameObject.AddComponent<LocalizableText>();
+			List<GuiButton> buttons = new List<GuiButton>();
+			Build.Text("label", Button("btn_restart", root, -70f, -90f, 110f, 40f, null, buttons), new Vector3(0f, 0f, -1f)).text = "RESTART";
+			Build.Text("label", Button("btn_exit", root, 70f, -90f, 110f, 40f, null, buttons), new Vector3(0f, 0f, -1f)).gameObject.AddComponent<LocalizableText>().keyText = "INGAME_PAUSE_EXIT";
+			manager.guiButtons = buttons.ToArray();
+			root.AddComponent<EndRaceMenuController>();
+			return root;
+		}
+
+		// The pause window and its background, which the controller detaches; the buttons Exit, Restart and Resume in
+		// that order.
+		static UnityEngine.Object PauseMenu()
+		{
+			GameObject root = HudRoot("GuiPauseMenu", new Vector3(0f, 0f, -6f));
+			GuiManager manager = root.AddComponent<GuiManager>();
+			GameObject bg = Build.Shown("gui_bg", root);
+			bg.transform.localPosition = new Vector3(0f, 0f, 1f);
+			bg.transform.localScale = new Vector3(500f, 400f, 1f);
+			List<GuiButton> buttons = new List<GuiButton>();
+			string[] names = { "btn_exit", "btn_restart", "btn_resume" };
+			string[] labels = { "", "RESTART", "RESUME" };
+			for (int i = 0; i < names.Length; i++)
+			{
+				TextMesh label = Build.Text("label", Button(names[i], root, 0f, 60f - 60f * i, 140f, 40f, null, buttons), new Vector3(0f, 0f, -1f));
+				label.text = labels[i];
+				if (i == 0) label.gameObject.AddComponent<LocalizableText>().keyText = "INGAME_PAUSE_EXIT";
+			}
+			manager.guiButtons = buttons.ToArray();
+			root.AddComponent<PauseMenuController>();
+			return root;
 		}
 
 		// A race menu on layer Menu, seen by its own "Menu Camera" (which holds the menu script and its click sound); the

@@ -249,10 +249,12 @@ namespace UnityEngine
 		// One physics step: the wheels' car model when the body holds wheel colliders, else plain integration.
 		internal void Step(float dt)
 		{
-			if (isKinematic || sleeping) { force = Vector3.zero; return; }
 			List<WheelCollider> wheels = new List<WheelCollider>();
 			foreach (WheelCollider w in GetComponentsInChildren<WheelCollider>())
 				if (w.enabled && w.attachedRigidbody == this) wheels.Add(w);
+			// A wheel's motor wakes its body, as Unity's wheels do.
+			foreach (WheelCollider w in wheels) if (w.motorTorque != 0f) sleeping = false;
+			if (isKinematic || sleeping) { force = Vector3.zero; return; }
 			if (wheels.Count > 0) WheelCollider.Drive(this, wheels, dt);
 			else
 			{
@@ -311,9 +313,14 @@ namespace UnityEngine
 			Ray ray = new Ray(origin, -transform.up);
 			RaycastHit best = new RaycastHit();
 			bool found = false;
-			foreach (Collider c in Physics.AllColliders())
+			// The colliders as the last physics step left them; only those whose box the ray meets are tested.
+			Physics.Snapshot();
+			for (int i = 0; i < Physics.stepColliders.Count; i++)
 			{
-				if (c.isTrigger || c is WheelCollider || (own != null && c.attachedRigidbody == own)) continue;
+				Collider c = Physics.stepColliders[i];
+				float d;
+				if (!c || !c.enabled || c.isTrigger || (own != null && Physics.stepBodies[i] == own) || !c.gameObject.activeInHierarchy) continue;
+				if (!Physics.stepBounds[i].IntersectRay(ray, out d) || d > reach) continue;
 				if (Physics.IgnoredLayers(c.gameObject.layer, gameObject.layer)) continue;
 				RaycastHit h;
 				if (c.RayHit(ray, reach, out h) && (!found || h.distance < best.distance)) { best = h; found = true; }
@@ -399,10 +406,11 @@ namespace UnityEngine
 		// The axis-aligned world box around a local box under a transform.
 		public static Bounds WorldBounds(Transform t, Vector3 center, Vector3 size)
 		{
-			Vector3 e = size * 0.5f;
-			Bounds b = new Bounds(t.TransformPoint(center - e), Vector3.zero);
+			Vector3 e = size * 0.5f, position = t.position, scale = t.lossyScale;
+			Quaternion rotation = t.rotation;
+			Bounds b = new Bounds(position + rotation * Vector3.Scale(scale, center - e), Vector3.zero);
 			for (int i = 1; i < 8; i++)
-				b.Encapsulate(t.TransformPoint(center + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
+				b.Encapsulate(position + rotation * Vector3.Scale(scale, center + new Vector3((i & 1) != 0 ? e.x : -e.x, (i & 2) != 0 ? e.y : -e.y, (i & 4) != 0 ? e.z : -e.z)));
 			return b;
 		}
 		internal static List<Collider> AllColliders()
@@ -466,15 +474,29 @@ namespace UnityEngine
 			return false;
 		}
 
+		// The colliders (but wheels), their bodies and bounds as the last physics step left them, for the wheels' ground.
+		internal static List<Collider> stepColliders;
+		internal static Rigidbody[] stepBodies;
+		internal static Bounds[] stepBounds;
+		internal static void Snapshot()
+		{
+			if (stepColliders != null) return;
+			stepColliders = AllColliders();
+			stepColliders.RemoveAll(c => c is WheelCollider);
+			stepBodies = new Rigidbody[stepColliders.Count];
+			stepBounds = new Bounds[stepColliders.Count];
+			for (int i = 0; i < stepColliders.Count; i++) { stepBodies[i] = stepColliders[i].attachedRigidbody; stepBounds[i] = stepColliders[i].bounds; }
+		}
+
 		// One physics step: bodies move, then overlaps give the trigger and collision messages.
 		internal static void Simulate(float dt)
 		{
 			foreach (Object o in Engine.FindObjectsOfType(typeof(Rigidbody))) ((Rigidbody)o).Step(dt);
-			List<Collider> all = AllColliders();
-			all.RemoveAll(c => c is WheelCollider);
-			Rigidbody[] bodies = new Rigidbody[all.Count];
-			Bounds[] boxes = new Bounds[all.Count];
-			for (int i = 0; i < all.Count; i++) { bodies[i] = all[i].attachedRigidbody; boxes[i] = all[i].bounds; }
+			stepColliders = null;
+			Snapshot();
+			List<Collider> all = stepColliders;
+			Rigidbody[] bodies = stepBodies;
+			Bounds[] boxes = stepBounds;
 			Dictionary<long, bool> now = new Dictionary<long, bool>();
 			for (int i = 0; i < all.Count; i++)
 			{
