@@ -24,7 +24,7 @@ namespace Host
 			TextMesh tm = go.GetComponent<TextMesh>();
 			if (tm != null) line += " text=\"" + tm.text.Replace("\n", "\\n") + "\"";
 			GUIText gt = go.GetComponent<GUIText>();
-			if (gt != null) line += " text=\"" + gt.text.Replace("\n", "\\n") + "\"";
+			if (gt != null) line += " text=\"" + gt.text.Replace("\n", "\\n") + "\" color=" + gt.material.color;
 			Renderer r = go.GetComponent<Renderer>();
 			if (r != null && (object)r.sharedMaterial != null)
 			{

@@ -84,7 +84,8 @@ namespace Host
 		}
 
 		// The info window: help, credits and subscribe panes that show their areas' render textures. HD shows the three
-		// side by side; SD shows one at a time, chosen by tabs, with a fourth of banners that link out.
+		// side by side; SD shows one at a time, chosen by tabs, with a fourth of banners that link out (their pictures from
+		// the Banners bundle) and an ad.
 		static UnityEngine.Object InfoWindow(string name, bool sd)
 		{
 			GameObject root = MenuRoot(name, new Vector3(0f, -7f, 0f));
@@ -95,7 +96,12 @@ namespace Host
 				Vector3 at = sd ? new Vector3(0f, -3f, -0.5f) : new Vector3(-25f + 25f * i, 0f, -0.5f);
 				GameObject p = Build.Quad(panes[i], window, at, sd ? new Vector3(50f, 26f, 1f) : new Vector3(24f, 30f, 1f));
 				p.AddComponent<GuiButton>();
-				if (i < 2) Build.Shown("ScrollBar" + panes[i], p).AddComponent<ScrollBar>();
+				if (i < 2)
+				{
+					ScrollBar bar = Build.Shown("ScrollBar" + panes[i], p).AddComponent<ScrollBar>();
+					bar.minY = -12f;
+					bar.maxY = 12f;
+				}
 			}
 			if (!sd) return root;
 			string[] tabs = { "ButtonHelp", "ButtonCredits", "ButtonOtherApps", "ButtonSubscribe" };
@@ -103,7 +109,16 @@ namespace Host
 				Build.Quad(tabs[i], window, new Vector3(-27f + 18f * i, 13f, -0.5f), new Vector3(16f, 5f, 1f));
 			GameObject banners = Build.Obj("Banners", window, new Vector3(0f, -3f, -0.5f));
 			for (int i = 1; i <= 3; i++)
-				Build.Quad("Banner" + i, banners, new Vector3(-40f + 20f * i, 0f, 0f), new Vector3(16f, 20f, 1f)).AddComponent<LinkHolder>().link = "https://www.example.com/app" + i;
+			{
+				GameObject banner = Build.Quad("Banner" + i, banners, new Vector3(-40f + 20f * i, 0f, 0f), new Vector3(16f, 20f, 1f));
+				banner.AddComponent<LinkHolder>().link = "https://www.example.com/app" + i;
+				SupportHD picture = banner.AddComponent<SupportHD>();
+				picture.pathResourceSD = picture.pathResourceHD = "Menu/Textures/Banners/Banner" + i;
+			}
+			// Under them, the ad service's banner, which turns and changes every second.
+			GameObject ad = Build.Shown("AdsBanner", banners);
+			ad.transform.localPosition = new Vector3(0f, -12f, 0f);
+			ad.AddComponent<AdsTimer>();
 			return root;
 		}
 	}

@@ -103,6 +103,7 @@ namespace Host
 				Button("DifficultyHard", m.raceDifficultySubwindow, 20f, 0f, 14f, 10f) };
 			m.raceLockedSubwindow = Window("Submenu_RaceLocked", root);
 
+			Video(root);
 			m.recordingSubwindow = RecordingBar(m);
 			m.InfoDlgCN = InfoDialog(root);
 			// The info windows come from the prefab for the store in Awake; the SD one has four tabs.
@@ -203,6 +204,17 @@ namespace Host
 			r.renderHeight = 512;
 			r.maxScrollLimit = GuiAreaScroll[area];
 			return r;
+		}
+
+		// The full-screen video player, kept with the menu, with the in-scene screen that it hides on this platform
+		// (nothing in the scripts starts a video).
+		static void Video(GameObject root)
+		{
+			GameObject video = Build.Obj("VideoPlayer", root);
+			Build.Shown("Background", video);
+			Build.Shown("Screen", video);
+			video.AddComponent<VideoPlayer>().videoName = "Video/intro.mp4";
+			video.AddComponent<PlayVideo>().videoPath = "Video/intro.mp4";
 		}
 
 		// The touch pointers, and the object that receives the store's answers, which TouchHighlight keeps across scenes.

@@ -29,14 +29,15 @@ namespace Host
 		// field ("fx") the Resources path of each prefab. Flags: tap (a tap target on StoryTouchable, in the row where the
 		// camera sees the page, and a tap hint), bg (a tap target over the whole page, behind the others), btn (the
 		// activity button, bottom right, hidden until the page shows it), snd[:length] (an AudioSource with its clip),
-		// off (inactive at start), anim:length (an Animation with one clip), timed (TimedAnimations over it), path (an
+		// off (inactive at start), anim:length (an Animation with one clip), timed (TimedAnimations over it), replay
+		// (TimedPlayAnim plays it again every 2 to 5 s), shiny (a ReflectionController on its material), path (an
 		// iTweenPath of that name). Fields left out are filled with plain objects.
 		static readonly Dictionary<string, string> PageObjects = new Dictionary<string, string>
 		{
 			{ "Scene1_1", "locutionNames=; logoReadAndRace snd" },
-			{ "Scene1_2", "Background_Higlights bg; highlights off; CommentatorA snd; CommentatorB snd" },
+			{ "Scene1_2", "Background_Higlights bg; highlights off; CommentatorA snd; CommentatorB snd; Crowd anim:1 replay" },
 			{ "Scene2_1", "camino=Car_Camino tap snd; clutchgoneski=Car_Clutchgoneski tap snd; schnell=Car_Schnell tap snd" },
-			{ "Scene2_2", "lightning=Car_Lighting tap snd; francesco=Car_Francesco tap snd" },
+			{ "Scene2_2", "lightning=Car_Lighting tap snd shiny; francesco=Car_Francesco tap snd" },
 			{ "Scene3_1", "touchTrack snd; Japan_Curve tap; Japan_Dirty tap; Japan_Straight tap; Italy_Curve tap; Italy_Dirty tap; "
 				+ "Italy_Straight tap; London_Curve tap; London_Dirty tap; London_Straight tap" },
 			{ "Scene4_1", "gasFilling=Gas_Filling tap snd:3; gasBell snd; accelerate snd; highlights off" },
@@ -95,14 +96,21 @@ namespace Host
 		static void Page(string scene, string prev, string next)
 		{
 			string key = "SCENE_" + scene.Substring(5);
-			// The page camera rests back from the page, where the pages' zooms return it.
+			// The page camera rests back from the page, where the pages' zooms return it; FitCamera gives it the field of
+			// view for the screen's shape.
 			Camera main = MainCamera(12.5f);
 			main.cullingMask &= ~(1 << Build.Layer("Gui"));
 			main.orthographic = false;
-			main.fieldOfView = 18.8f;
+			FitCamera fit = main.gameObject.AddComponent<FitCamera>();
+			fit.FitScreen = true;
+			fit.Perspective = true;
 			main.transform.position = new Vector3(0f, 1.378802f, -75.49476f);
 			Build.Camera("Text Camera", null, true, 12.5f, 1 << Build.Layer("StoryText"), 1f);
 			Build.Camera("TextHighlightCamera", null, true, 12.5f, 1 << Build.Layer("StoryTextHighlight"), 2f);
+			// The frame-rate counter, top left.
+			GameObject fps = Build.Obj("HUDFPS");
+			fps.transform.position = new Vector3(0.02f, 0.98f, 0f);
+			fps.AddComponent<HUDFPS>();
 
 			GameObject container = Build.Obj("SceneContainer");
 			GameObject sheet = Build.Obj("Sheet Margin - Current -", container);
@@ -264,6 +272,19 @@ namespace Host
 					anim.clip = Build.Clip(name, length);
 				}
 				else if (kv[0] == "timed") go.AddComponent<TimedAnimations>().animations = new Animation[] { go.animation };
+				else if (kv[0] == "replay")
+				{
+					TimedPlayAnim replay = go.AddComponent<TimedPlayAnim>();
+					replay.minRandomTime = 2f;
+					replay.maxRandomTime = 5f;
+				}
+				else if (kv[0] == "shiny")
+				{
+					ReflectionController shine = go.AddComponent<ReflectionController>();
+					shine.srcRenderer = go.renderer;
+					// It reflects the page's pictures (layer Default).
+					shine.cameraCullMask = 1;
+				}
 			}
 			return go;
 		}

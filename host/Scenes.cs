@@ -12,6 +12,7 @@ namespace Host
 			Engine.Scenes["Installer"] = Installer;
 			Engine.Scenes["Launch"] = Launch;
 			Engine.Scenes["Cover"] = Cover;
+			Engine.Scenes["Loading"] = Loading;
 			RegisterPages();
 			Engine.Scenes["app_menu"] = AppMenu;
 			RegisterGarage();
@@ -54,6 +55,13 @@ namespace Host
 			Build.Text("ProgressVal", skin, new Vector3(0f, -0.5f, 0f));
 			Installer installer = Build.Add<Installer>(Build.Obj("Installer"));
 			installer.installFontBasePath = "Installer/install_font_";
+			installer.videoName = "install.ogv";
+			// The movie shown on a screen while the bundles download.
+			GameObject screen = Build.Shown("Movie", null);
+			screen.AddComponent<TestMobileTexture>();
+			MobileMovieTexture movie = screen.GetComponent<MobileMovieTexture>();
+			movie.Path = installer.videoName;
+			movie.length = 1f;
 		}
 
 		// The logo, the camera zoom, the engine roar and the music that stays on for the book.
@@ -92,6 +100,18 @@ namespace Host
 			locutor.playOnAwake = false;
 			Cover cover = Build.Add<Cover>(Build.Obj("Cover"));
 			cover.locutor = locutor;
+		}
+
+		// The loading screen: a black background, seen by a camera of its own over everything, that stays over the next
+		// scene until the asset loader is idle.
+		static void Loading()
+		{
+			GameObject screen = Build.Obj("LoadingScreen");
+			screen.layer = Build.Layer("Gui");
+			Build.Camera("LoadingCamera", screen, true, 5f, 1 << screen.layer, 50f).clearFlags = CameraClearFlags.Depth;
+			DynamicAsset bg = Build.Shown("Background", screen).AddComponent<DynamicAsset>();
+			bg.pathResourceHD = bg.pathResourceSD = "MyCar/Textures/texture_fade_to_black";
+			screen.AddComponent<LoadingScreen>().resBg = bg;
 		}
 
 		static AudioClip Clip(string path, float length)

@@ -42,6 +42,7 @@ namespace UnityEngine
 		internal static string loadedLevelName = "";
 		internal static int loadedLevel = -1;
 		internal static bool inFixedStep;
+		internal static bool moviePending;
 		static readonly object logLock = new object();
 
 		class InvokeEntry { public MonoBehaviour owner; public string method; public float time; public float repeat; }
@@ -815,6 +816,12 @@ namespace UnityEngine
 			ParticleAnimator.DestroySpent();
 			RunDestroys();
 			RunLevelLoads();
+			if (moviePending)
+			{
+				moviePending = false;
+				SendApplicationPause(true);
+				SendApplicationPause(false);
+			}
 			Input.EndFrame();
 		}
 		public static void Run(float seconds)

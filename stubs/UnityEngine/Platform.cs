@@ -41,15 +41,14 @@ namespace UnityEngine
 
 	public static class Handheld
 	{
-		// The app is paused while the movie plays and resumed after it, as on a phone.
+		// The app is paused while the movie plays and resumed after it, as on a phone: after the frame that asked for it.
 		public static bool PlayFullScreenMovie(string path) { return PlayFullScreenMovie(path, Color.black, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFit); }
 		public static bool PlayFullScreenMovie(string path, Color bgColor) { return PlayFullScreenMovie(path, bgColor, FullScreenMovieControlMode.Full, FullScreenMovieScalingMode.AspectFit); }
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) { return PlayFullScreenMovie(path, bgColor, controlMode, FullScreenMovieScalingMode.AspectFit); }
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode)
 		{
 			Engine.Log("[movie] " + path);
-			Engine.SendApplicationPause(true);
-			Engine.SendApplicationPause(false);
+			Engine.moviePending = true;
 			return true;
 		}
 		public static void Vibrate() { Engine.Log("[vibrate]"); }
