@@ -12,7 +12,6 @@ namespace Host
 			Engine.Scenes["Installer"] = Installer;
 			Engine.Scenes["Launch"] = Launch;
 			Engine.Scenes["Cover"] = Cover;
-			Engine.Scenes["Loading"] = Loading;
 			RegisterPages();
 			Engine.Scenes["app_menu"] = AppMenu;
 			RegisterGarage();
@@ -100,18 +99,6 @@ namespace Host
 			locutor.playOnAwake = false;
 			Cover cover = Build.Add<Cover>(Build.Obj("Cover"));
 			cover.locutor = locutor;
-		}
-
-		// The loading screen: a black background, seen by a camera of its own over everything, that stays over the next
-		// scene until the asset loader is idle.
-		static void Loading()
-		{
-			GameObject screen = Build.Obj("LoadingScreen");
-			screen.layer = Build.Layer("Gui");
-			Build.Camera("LoadingCamera", screen, true, 5f, 1 << screen.layer, 50f).clearFlags = CameraClearFlags.Depth;
-			DynamicAsset bg = Build.Shown("Background", screen).AddComponent<DynamicAsset>();
-			bg.pathResourceHD = bg.pathResourceSD = "MyCar/Textures/texture_fade_to_black";
-			screen.AddComponent<LoadingScreen>().resBg = bg;
 		}
 
 		static AudioClip Clip(string path, float length)
