@@ -54,6 +54,13 @@ namespace Host
 			Build.Text("ProgressVal", skin, new Vector3(0f, -0.5f, 0f));
 			Installer installer = Build.Add<Installer>(Build.Obj("Installer"));
 			installer.installFontBasePath = "Installer/install_font_";
+			installer.videoName = "install.ogv";
+			// The movie shown on a screen while the bundles download.
+			GameObject screen = Build.Shown("Movie", null);
+			screen.AddComponent<TestMobileTexture>();
+			MobileMovieTexture movie = screen.GetComponent<MobileMovieTexture>();
+			movie.Path = installer.videoName;
+			movie.length = 1f;
 		}
 
 		// The logo, the camera zoom, the engine roar and the music that stays on for the book.
