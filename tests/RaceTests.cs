@@ -7,10 +7,14 @@ namespace Tests
 {
 	public class RaceTests
 	{
-		// The garage's race button, Tokyo and a difficulty: race_tko loads with its grid, and its start lights come down.
-		static string ToRace(string difficulty)
+		// The garage's race button, Tokyo and a difficulty: race_tko loads with its grid, and its start lights come down;
+		// then the commands. The random numbers are seeded (the test's own call) just before, so the grid and the detour's
+		// roll are the same whatever the book drew.
+		static string Race(Game game, string difficulty, int seed, string commands)
 		{
-			return Cars.ToGarageWithRace + "tap RaceButton\nwait 1\ntap RaceTrackSelect\nwait 1\ntap " + difficulty + "\nwait 3\n";
+			string seen = game.Run(Cars.ToGarageWithRace + "tap RaceButton\nwait 1\ntap RaceTrackSelect\nwait 1");
+			game.Type("UnityEngine", "UnityEngine.Random").GetMethod("InitState").Invoke(null, new object[] { seed });
+			return seen + game.Run("tap " + difficulty + "\nwait 3\n" + commands);
 		}
 		// Tokyo is a round track: tilted this far right, the car keeps to it lap after lap.
 		const string Steer = "tilt 0.284 0 -1\n";
@@ -60,7 +64,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				string seen = game.Run(ToRace("DifficultyNormal") + Steer + "wait 47\nfind FinishMessage(Clone)\nwait 8\ntap 500 400\nwait 2\n" + EndMenu);
+				string seen = Race(game, "DifficultyNormal", 1, Steer + "wait 47\nfind FinishMessage(Clone)\nwait 8\ntap 500 400\nwait 2\n" + EndMenu);
 				Assert.Contains("[scene] loaded race_tko", seen);
 				Assert.Contains("[audio] play countdown_beep on StartLights(Clone)", seen);
 				Assert.Contains("[audio] play countdown_finalbeep on StartLights(Clone)", seen);
@@ -82,7 +86,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				string seen = game.Run(ToRace("DifficultyHard") + Steer + "wait 80\ntap 500 400\nwait 2\n" + EndMenu);
+				string seen = Race(game, "DifficultyHard", 3, Steer + "wait 80\ntap 500 400\nwait 2\n" + EndMenu);
 				int place = CheckPlace(game, seen);
 				Assert.True(place > 1);
 
@@ -101,7 +105,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				string seen = game.Run(ToRace("DifficultyNormal") + Steer + "wait 8\ntap gui_pause\nwait 1\nfind btn_resume\nfind PlayerCar\nwait 2\nfind PlayerCar");
+				string seen = Race(game, "DifficultyNormal", 1, Steer + "wait 8\ntap gui_pause\nwait 1\nfind btn_resume\nfind PlayerCar\nwait 2\nfind PlayerCar");
 				Assert.Contains("[find] GuiPauseMenu(Clone)/btn_resume active=True", seen);
 				string[] lines = seen.Split('\n');
 				Assert.Equal(Array.Find(lines, l => l.StartsWith("[find] PlayerCar")), Array.FindLast(lines, l => l.StartsWith("[find] PlayerCar")));
@@ -133,7 +137,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				string seen = game.Run(ToRace("DifficultyNormal") + "wait 6\ntap gui_pause\nwait 1\ntap btn_restart\nwait 1\ntap RaceTrackSelect\nwait 1\n"
+				string seen = Race(game, "DifficultyNormal", 1, "wait 6\ntap gui_pause\nwait 1\ntap btn_restart\nwait 1\ntap RaceTrackSelect\nwait 1\n"
 					+ "tap RaceLeft\ntap RaceCarSelect\nwait 1\ntap DifficultyEasy\nwait 3");
 				Assert.Equal(2, seen.Split(new string[] { "[scene] loaded race_tko" }, StringSplitOptions.None).Length - 1);
 				Assert.Equal(0, game.Type("Game", "Globals").GetField("selectedRaceDifficulty").GetValue(null));
@@ -154,7 +158,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				string seen = game.Run(ToRace("DifficultyNormal") + "tilt -1 0 -1\nwait 4.5\ntilt 0 0 -1\nwait 0.5\nfind WrongWayMsg(Clone)\nwait 2\nfind WrongWayMsg(Clone)");
+				string seen = Race(game, "DifficultyNormal", 1, "tilt -1 0 -1\nwait 4.5\ntilt 0 0 -1\nwait 0.5\nfind WrongWayMsg(Clone)\nwait 2\nfind WrongWayMsg(Clone)");
 				Assert.Contains("[find] WrongWayMsg(Clone) active=True", seen);
 				Assert.Contains("[find] WrongWayMsg(Clone) not found", seen);
 				object player = Get(Script(game, "GameManager"), "playerCar");
@@ -171,7 +175,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				string seen = game.Run(ToRace("DifficultyNormal") + Steer + "wait 3\ntap gui_nitro\nwait 1");
+				string seen = Race(game, "DifficultyNormal", 1, Steer + "wait 3\ntap gui_nitro\nwait 1");
 				Assert.DoesNotContain("nos_start", seen);
 				seen = game.Run("wait 6\ntap gui_nitro\nwait 0.5\nfind PlayerCar/Nitro\nwait 3\nfind PlayerCar/Nitro");
 				Assert.Contains("[audio] play nitro_reloaded on PlayerCar", seen);
@@ -184,20 +188,25 @@ namespace Tests
 			}
 		}
 
-		// The detour's roll: taken, its waypoints are in the paths, its dust road shows and the posts across it go; not
-		// taken, the detour is gone and its posts stay.
+		// The detour's roll: taken (seed 2), its waypoints are in the paths, its dust road shows and the posts across it go;
+		// not taken (seed 1), the detour is gone and its posts stay.
 		[Fact]
 		public void DetourIsSplicedIntoThePathsOrClosed()
 		{
-			foreach (string seed in new string[] { "3", "1" })
+			for (int seed = 1; seed <= 2; seed++)
 			{
-				using (Game game = new Game("--seed", seed))
+				using (Game game = new Game())
 				{
-					string seen = game.Run(ToRace("DifficultyNormal") + "find DetourRoad\nfind DetourGate\nfind Detour0/wp10");
-					bool taken = seed == "3";
+					string seen = Race(game, "DifficultyNormal", seed, "find DetourRoad\nfind DetourGate\nfind Detour0/wp10");
+					bool taken = seed == 2;
 					Assert.Contains(taken ? "[find] track_tko/DetourRoad active=True" : "[find] DetourRoad not found", seen);
 					Assert.Contains(taken ? "[find] DetourGate not found" : "[find] track_tko/DetourGate active=True", seen);
 					Assert.Contains(taken ? "[find] track_tko/Detour0/wp10 active=True" : "[find] Detour0/wp10 not found", seen);
+					int detoured = 0;
+					foreach (object path in (IList)Get(Get(Script(game, "GameManager"), "playerCar"), "waypointPaths"))
+						foreach (object waypoint in (IList)Get(path, "waypoints"))
+							if (((string)Get(Get(waypoint, "parent"), "name")).StartsWith("Detour")) detoured++;
+					Assert.Equal(taken ? 6 : 0, detoured);
 				}
 			}
 		}
