@@ -108,6 +108,7 @@ namespace Host
 			float mass = controller == typeof(PlayerCarController) ? 4000f : car.rigidbody.mass;
 			c.engineTorque = 6f * mass;
 			c.brakeForce = 3f * mass;
+			// The path list the inspector keeps, empty until the race gives the car its paths.
 			((AICarController)c).waypointPaths = new List<PathContainer>();
 			return car;
 		}

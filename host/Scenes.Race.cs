@@ -16,7 +16,7 @@ namespace Host
 			new float[] { 24f, 40f, 120f, 40f, 120f, 40f, 120f },
 		};
 		// The road's width, the waypoints' spacing, the lanes (one path each) and how far out the detour goes.
-		const float RoadWidth = 30f, Spacing = 12f, DetourOut = 7f;
+		const float RoadWidth = 30f, Spacing = 12f, DetourOut = 14f;
 		static readonly float[] Lanes = { -3f, 3f };
 
 		static void RegisterRace()
