@@ -17,8 +17,11 @@ namespace Host
 			Engine.Assets["Menu/Prefabs/FavoritesRaceMenu"] = delegate { return RaceMenu("FavoritesRaceMenu", false); };
 			Engine.Assets["Menu/Prefabs/RaceFavoritesSubwindow"] = RaceFavoritesSubwindow;
 			const string gui = "Race/Prefabs/Gui/";
-			Engine.Assets[gui + "GuiTutorial"] = delegate { return Build.Shown("GuiTutorial", HudRoot("GuiTutorial", new Vector3(0f, 0f, 5f))); };
-			Engine.Assets[gui + "GuiTutorialIpad"] = delegate { return Build.Shown("GuiTutorialIpad", HudRoot("GuiTutorialIpad", new Vector3(0f, 0f, 5f))); };
+			foreach (string tutorial in new string[] { "GuiTutorial", "GuiTutorialIpad" })
+			{
+				string name = tutorial;
+				Engine.Assets[gui + name] = delegate { GameObject t = HudRoot(name, new Vector3(0f, 0f, 5f)); Build.Shown("picture", t); return t; };
+			}
 			Engine.Assets[gui + "StartLights"] = StartLights;
 			Engine.Assets[gui + "WrongWayMsg"] = delegate { return Message("WrongWayMsg", 60f, "WRONG WAY"); };
 			Engine.Assets[gui + "FinishMessage"] = delegate { return Message("FinishMessage", 40f, "FINISH"); };

@@ -130,16 +130,19 @@ namespace Tests
 			}
 		}
 
-		// From the pause menu, Restart goes through the race menu (track, car, difficulty) to a new race; Exit leaves for
-		// the page the race was opened from with the menu, at full speed.
+		// From the pause menu, Restart goes through the race menu (track, car, difficulty) to a new race, without the
+		// tutorial that the first race showed; Exit leaves for the page the race was opened from with the menu, at full
+		// speed.
 		[Fact]
 		public void PauseMenuRestartsTheRaceOrExits()
 		{
 			using (Game game = new Game())
 			{
-				string seen = Race(game, "DifficultyNormal", 1, "wait 6\ntap gui_pause\nwait 1\ntap btn_restart\nwait 1\ntap RaceTrackSelect\nwait 1\n"
-					+ "tap RaceLeft\ntap RaceCarSelect\nwait 1\ntap DifficultyEasy\nwait 3");
+				string seen = Race(game, "DifficultyNormal", 1, "find GuiTutorialIpad(Clone)\nwait 6\ntap gui_pause\nwait 1\ntap btn_restart\nwait 1\n"
+					+ "tap RaceTrackSelect\nwait 1\ntap RaceLeft\ntap RaceCarSelect\nwait 1\ntap DifficultyEasy\nwait 3\nfind GuiTutorialIpad(Clone)");
 				Assert.Equal(2, seen.Split(new string[] { "[scene] loaded race_tko" }, StringSplitOptions.None).Length - 1);
+				Assert.Contains("[find] GuiTutorialIpad(Clone) active=True", seen);
+				Assert.Contains("[find] GuiTutorialIpad(Clone) not found", seen);
 				Assert.Equal(0, game.Type("Game", "Globals").GetField("selectedRaceDifficulty").GetValue(null));
 				Assert.Equal(1f, TimeScale(game));
 
