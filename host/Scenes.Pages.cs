@@ -107,11 +107,6 @@ namespace Host
 			main.transform.position = new Vector3(0f, 1.378802f, -75.49476f);
 			Build.Camera("Text Camera", null, true, 12.5f, 1 << Build.Layer("StoryText"), 1f);
 			Build.Camera("TextHighlightCamera", null, true, 12.5f, 1 << Build.Layer("StoryTextHighlight"), 2f);
-			// The frame-rate counter, top left.
-			GameObject fps = Build.Obj("HUDFPS");
-			fps.transform.position = new Vector3(0.02f, 0.98f, 0f);
-			fps.AddComponent<HUDFPS>();
-
 			GameObject container = Build.Obj("SceneContainer");
 			GameObject sheet = Build.Obj("Sheet Margin - Current -", container);
 			GameObject inner = Build.Obj("Scene", sheet);

@@ -26,15 +26,6 @@ namespace Host
 				int n = i;
 				Engine.Scenes[RaceTracks[n]] = delegate { Race(RaceTracks[n], TrackLegs[n]); };
 			}
-			// The race's layer matrix: the cars' front sensors (Default) meet only cars; cars, ghosts and sensors never meet
-			// the GUI or the menus.
-			foreach (string layer in new string[] { "Wall", "NormalRoad", "DustRoad", "StartSensor" })
-				Physics.IgnoreLayerCollision(0, Build.Layer(layer), true);
-			foreach (int layer in new int[] { 0, 2, Build.Layer("Car") })
-			{
-				Physics.IgnoreLayerCollision(layer, Build.Layer("Menu"), true);
-				Physics.IgnoreLayerCollision(layer, Build.Layer("Gui"), true);
-			}
 		}
 
 		static float TrackLength(float[] legs)
@@ -159,6 +150,10 @@ namespace Host
 			cam.transform.position = line + new Vector3(0f, 3f, 0f);
 			cam.gameObject.AddComponent<CameraFollow>();
 			Camera guiCam = Build.Camera("Gui Camera", null, true, 160f, 1 << gui, 5f);
+			// The frame-rate counter, top left.
+			GameObject fps = Build.Obj("HUDFPS");
+			fps.transform.position = new Vector3(0.02f, 0.98f, 0f);
+			fps.AddComponent<HUDFPS>();
 			guiCam.transform.position = Prefabs.HudPlace + new Vector3(0f, 0f, -10f);
 			guiCam.clearFlags = CameraClearFlags.Depth;
 

@@ -40,6 +40,14 @@ namespace Host
 						Engine.SceneBundles[line.Substring(6).Trim()] = Path.GetFileNameWithoutExtension(manifest);
 			// Cars ghosting through each other: the Ignore Raycast layer passes through cars.
 			Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), LayerMask.NameToLayer("Car"), true);
+			// The cars' front sensors (Default) meet only cars; cars, ghosts and sensors never meet the GUI or the menus.
+			foreach (string layer in new string[] { "Wall", "NormalRoad", "DustRoad", "StartSensor" })
+				Physics.IgnoreLayerCollision(0, LayerMask.NameToLayer(layer), true);
+			foreach (int layer in new int[] { 0, 2, LayerMask.NameToLayer("Car") })
+			{
+				Physics.IgnoreLayerCollision(layer, LayerMask.NameToLayer("Menu"), true);
+				Physics.IgnoreLayerCollision(layer, LayerMask.NameToLayer("Gui"), true);
+			}
 		}
 	}
 }
