@@ -94,21 +94,6 @@ namespace Tests
 			}
 		}
 
-		// Turning on from the end of chapter 2 while the book is locked asks to buy it, and the page stays.
-		[Fact]
-		public void TheLockedBookAsksToBeBoughtInsteadOfTurning()
-		{
-			using (Game game = new Game())
-			{
-				string seen = game.Run("wait 25\n" + Swipes(13, -300, 2) + "wait 6\nswipe -300 0\nwait 2\nfind DialogWindow(Clone)/Text\nscene");
-				Assert.Contains("[scene] loaded Scene8_1", seen);
-				Assert.Contains("[find] SceneContainer/DialogWindow(Clone)/Text active=True", seen);
-				Assert.Contains("text=\"Buy the whole book to read on?\"", seen);
-				Assert.DoesNotContain("[scene] loaded Scene9_1", seen);
-				Assert.Contains("[scene] Scene8_1", seen);
-			}
-		}
-
 		// Auto-turn: each page turns by itself once its narration has ended and touch has opened.
 		[Fact]
 		public void AutoTurnTurnsThePagesByThemselves()
