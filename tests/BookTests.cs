@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
@@ -11,29 +10,12 @@ namespace Tests
 		// A game whose player set these reading options in an earlier session (as the menu's toggles store them).
 		internal static Game WithPrefs(params string[] intPrefs)
 		{
-			string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			string data = Game.NewData();
 			Directory.CreateDirectory(data);
 			StringBuilder prefs = new StringBuilder();
 			for (int i = 0; i < intPrefs.Length; i += 2) prefs.Append("i\t" + intPrefs[i] + "\t" + intPrefs[i + 1] + "\n");
 			File.WriteAllText(Path.Combine(data, "PlayerPrefs.txt"), prefs.ToString());
 			return new Game(new string[0], data);
-		}
-
-		internal static string Swipes(int count, float dx, float wait)
-		{
-			StringBuilder s = new StringBuilder();
-			for (int i = 0; i < count; i++) s.Append("swipe " + dx + " 0\nwait " + wait + "\n");
-			return s.ToString();
-		}
-
-		static object LastSceneName(Game game)
-		{
-			return game.Type("Game", "Globals").GetField("lastSceneName").GetValue(null);
-		}
-
-		static int Count(string seen, string what)
-		{
-			return Regex.Matches(seen, Regex.Escape(what)).Count;
 		}
 
 		// Swipes turn the pages forward with their narration, a swipe back returns; the page reached writes its unlock
@@ -43,19 +25,19 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				string seen = game.Run("wait 25\n" + Swipes(6, -300, 2) + "prefs");
+				string seen = game.Run(Steps.ToFirstPage + Steps.Swipes(6, 2) + "prefs");
 				Assert.Contains("[scene] loaded Scene1_2", seen);
 				Assert.Contains("[audio] play Scene1_2 on Locution", seen);
 				Assert.Contains("[scene] loaded Scene4_2", seen);
 				Assert.Contains("[audio] play Scene4_2 on Locution", seen);
 				Assert.Contains("[prefs] UnlockIdx=1", seen);
-				Assert.Equal("Scene4_2", LastSceneName(game));
+				Assert.Equal("Scene4_2", game.Static("Globals", "lastSceneName"));
 
 				seen = game.Run("swipe 300 0\nswipe 300 0\nwait 3\nscene\nprefs");
-				Assert.Equal(1, Count(seen, "[scene] loaded"));
+				Assert.Equal(1, Steps.Count(seen, "[scene] loaded"));
 				Assert.Contains("[scene] loaded Scene4_1", seen);
 				Assert.Contains("[prefs] UnlockIdx=1", seen);
-				Assert.Equal("Scene4_1", LastSceneName(game));
+				Assert.Equal("Scene4_1", game.Static("Globals", "lastSceneName"));
 				Assert.DoesNotContain("[exception]", seen);
 			}
 		}
@@ -67,8 +49,8 @@ namespace Tests
 		{
 			using (Game game = WithPrefs("YoungReader", "1"))
 			{
-				string seen = game.Run("wait 25\nswipe -300 0\nwait 2\ntap RightArrow\nframes 5\ntap 973 384\nwait 10\nfind HandSwipe\ntap LeftArrow\nwait 3");
-				Assert.Equal(1, Count(seen, "[scene] loaded Scene1_2"));
+				string seen = game.Run(Steps.ToFirstPage + "swipe -300 0\nwait 2\ntap RightArrow\nframes 5\ntap 973 384\nwait 10\nfind HandSwipe\ntap LeftArrow\nwait 3");
+				Assert.Equal(1, Steps.Count(seen, "[scene] loaded Scene1_2"));
 				Assert.DoesNotContain("[scene] loaded Scene2_1", seen);
 				Assert.Contains("[find] HandSwipe not found", seen);
 				Assert.Matches("loaded Scene1_2(.|\\n)*loaded Scene1_1", seen);
@@ -82,13 +64,13 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				string seen = game.Run("wait 25\nswipe -300 0\nwait 3.8\nfind HandSwipe\nwait 1.5\nfind HandSwipe");
+				string seen = game.Run(Steps.ToFirstPage + "swipe -300 0\nwait 3.8\nfind HandSwipe\nwait 1.5\nfind HandSwipe");
 				Assert.Contains("[audio] play Scene1_2 on Locution", seen);
 				Assert.Matches("HandSwipe not found(.|\\n)*HandSwipe active=True", seen);
 			}
 			using (Game game = WithPrefs("ReadToMe", "0"))
 			{
-				string seen = game.Run("wait 25\nswipe -300 0\nwait 3.8\nfind HandSwipe");
+				string seen = game.Run(Steps.ToFirstPage + "swipe -300 0\nwait 3.8\nfind HandSwipe");
 				Assert.DoesNotContain("on Locution", seen);
 				Assert.Contains("HandSwipe active=True", seen);
 			}
@@ -100,38 +82,29 @@ namespace Tests
 		{
 			using (Game game = WithPrefs("AutoTurnPages", "1"))
 			{
-				string seen = game.Run("wait 25\nwait 30\nprefs");
+				string seen = game.Run(Steps.ToFirstPage + "wait 30\nprefs");
 				Assert.Matches("loaded Scene1_2(.|\\n)*play Scene1_2 on Locution(.|\\n)*loaded Scene2_1(.|\\n)*loaded Scene2_2", seen);
 				Assert.Contains("[prefs] AutoTurnPages=1", seen);
 				Assert.DoesNotContain("[exception]", seen);
 			}
 		}
 
-		// The pages after chapter 1 load through the StoryScene bundle: with it downloaded the bought book goes on from
-		// Scene9_1 to Scene10_1; when its download failed, the turn shows the "not downloaded" dialog and the page stays.
+		// The pages after chapter 1 load through the StoryScene bundle (its download is in the last page's test): when its
+		// download failed, the turn shows the "not downloaded" dialog and the page stays.
 		[Fact]
 		public void PagesAfterChapterOneNeedTheStorySceneBundle()
 		{
 			using (Game game = new Game())
 			{
-				string seen = game.Run(Steps.ToFirstPage) + Steps.BuyTheBook(game) + game.Run(Swipes(1, -300, 3) + "prefs");
-				Assert.Contains("StoryScene.assetbundle -> 200", seen);
-				Assert.Contains("[scene] loaded Scene9_1", seen);
-				Assert.Contains("[scene] loaded Scene10_1", seen);
-				Assert.Contains("[prefs] UnlockIdx=6", seen);
-			}
-			using (Game game = new Game())
-			{
 				string seen = game.Run("wait 3");
-				object content = game.Field("Content");
-				content.GetType().GetField("Refusing").SetValue(content, true);
-				seen = game.Run("wait 22\n") + Steps.BuyTheBook(game) + game.Run(Swipes(1, -300, 2) + "scene\nfind DialogWindow(Clone)/Text");
+				game.ContentRefusing(true);
+				seen = game.Run("wait 22\n") + Steps.BuyTheBook(game) + game.Run(Steps.Swipes(1, 2) + "scene\nfind DialogWindow(Clone)/Text");
 				Assert.Contains("StoryScene.assetbundle -> 503", seen);
 				Assert.Contains("[scene] loaded Scene8_1", seen);
 				Assert.DoesNotContain("[scene] loaded Scene9_1", seen);
 				Assert.Contains("[scene] Scene8_1", seen);
 				Assert.Contains("text=\"This part has not been downloaded yet.", seen);
-				Assert.Equal("Scene9_1", LastSceneName(game));
+				Assert.Equal("Scene9_1", game.Static("Globals", "lastSceneName"));
 			}
 		}
 	}

@@ -30,7 +30,7 @@ namespace Tests
 		// A restart keeps the data folder of an earlier run.
 		public Game(string[] args, string data)
 		{
-			Data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			Data = data ?? NewData();
 			string[] all = new string[args.Length + 2];
 			all[0] = "--data"; all[1] = Data;
 			args.CopyTo(all, 2);
@@ -44,11 +44,17 @@ namespace Tests
 
 		public Type Type(string assembly, string name) { return context.LoadFromAssemblyName(new AssemblyName(assembly)).GetType(name); }
 		public object Field(string member) { return session.GetType().GetField(member).GetValue(session); }
+		// A static field of one of the game's classes.
+		public object Static(string type, string field) { return Type("Game", type).GetField(field).GetValue(null); }
 
-		public string Prefs()
+		// The content server answers every request with an error while this is set.
+		public void ContentRefusing(bool refusing)
 		{
-			return Run("prefs");
+			object content = Field("Content");
+			content.GetType().GetField("Refusing").SetValue(content, refusing);
 		}
+
+		public static string NewData() { return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")); }
 
 		public void Dispose()
 		{

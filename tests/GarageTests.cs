@@ -18,21 +18,15 @@ namespace Tests
 
 		// From a fresh start to Scene8_1, whose reading opens the race (UnlockIdx 6): a tap sets off its fireworks, then
 		// its activity button opens the garage with the second car, without the story while the book is locked.
-		public static readonly string ToChapterEnd = "wait 25\n" + Swipes(13);
+		public static readonly string ToChapterEnd = Steps.ToFirstPage + Steps.Swipes(13, 2);
 		public static readonly string ToGarageWithRace = ToChapterEnd + "wait 9\ntap 700 500\nwait 4\ntap activityButton\nwait 8\n";
-
-		static string Swipes(int count)
-		{
-			string s = "";
-			for (int i = 0; i < count; i++) s += "swipe -300 0\nwait 2\n";
-			return s;
-		}
 
 		// From a fresh start to Scene4_2, whose activity button opens the garage with the first car and its story text; a
 		// tap takes the text away, and the car makes its intro turn.
-		public static readonly string ToStory = "wait 25\n" + Swipes(6) + "wait 5\ntap activityButton\nwait 4\n";
-		public static readonly string ToGarage = ToStory + "tap 500 400\nwait 4\n";
-		public const string Activity = "wait 5\ntap activityButton\nwait 4\ntap 500 400\nwait 4\n";
+		const string OpenGarage = "wait 5\ntap activityButton\nwait 4\n";
+		public const string Activity = OpenGarage + "tap 500 400\nwait 4\n";
+		public static readonly string ToStory = Steps.ToFirstPage + Steps.Swipes(6, 2) + OpenGarage;
+		public static readonly string ToGarage = Steps.ToFirstPage + Steps.Swipes(6, 2) + Activity;
 
 		// A tap on the garage's parts strip: the item at x in the strip (HD: 110 pixels an item, items begin at 30) after
 		// the strip has scrolled by `scrolled` pixels.

@@ -38,11 +38,17 @@ namespace Tests
 			return (string[])server.GetType().GetProperty("Emails").GetValue(server);
 		}
 
-		// Opens the info window through the age gate.
-		static string OpenInfo(Game game)
+		// From a fresh start: the info button's age gate, with its request.
+		static string AskAge(Game game)
 		{
 			game.Run(Steps.ToFirstPage);
-			string seen = game.Run(Steps.OpenMenu + "tap button_info\nwait 0.5\nfind TxtInputRequest");
+			return game.Run(Steps.OpenMenu + "tap button_info\nwait 0.5\nfind TxtInputRequest");
+		}
+
+		// Opens the info window through the age gate.
+		internal static string OpenInfo(Game game)
+		{
+			string seen = AskAge(game);
 			return seen + game.Run(Press(Asked(seen)) + "find Subscribe");
 		}
 
@@ -77,8 +83,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.Run(Steps.ToFirstPage);
-				string seen = game.Run(Steps.OpenMenu + "tap button_info\nwait 0.5\nfind TxtInputRequest");
+				string seen = AskAge(game);
 				string asked = Asked(seen);
 				string wrong = asked.Substring(2) + asked.Substring(0, 2);
 				seen = game.Run(Press(wrong) + "find TxtInputRequest\nfind TxtInput");
@@ -116,7 +121,7 @@ namespace Tests
 				seen = game.Run("tap " + MailBox + "\ntype kid@example.com\nwait 0.5\ntap " + Submit + "\nwait 2\n" + DialogText + "tap BtnOk\nwait 0.5\ntap " + Submit + "\nwait 2\n" + DialogText);
 				Assert.Contains("[www] POST https://newsletter.example/WebService/DD/MobileApp/MobileApp.asmx -> failed", seen);
 				Assert.DoesNotContain("already signed up", seen);
-				Assert.Equal(2, seen.Split("text=\"The sign-up failed.\\nPlease try again later.\"").Length - 1);
+				Assert.Equal(2, Steps.Count(seen, "text=\"The sign-up failed.\\nPlease try again later.\""));
 				Assert.DoesNotContain("[exception]", seen);
 			}
 		}
@@ -136,7 +141,7 @@ namespace Tests
 				seen = game.Run("tap " + CreditsLink + "\nwait 1\nfind BtnContinueText\ntap BtnContinue\nwait 1\ntap " + CreditsLink + "\nwait 1\nfind BtnCancelText\ntap BtnCancel\nwait 1");
 				Assert.Contains("text=\"Cancel\"", seen);
 				Assert.Contains("text=\"Continue\"", seen);
-				Assert.Equal(1, seen.Split("[url]").Length - 1);
+				Assert.Equal(1, Steps.Count(seen, "[url]"));
 				Assert.Contains("[url] https://www.example.com/", seen);
 
 				seen = game.Run("tap " + Privacy + "\nwait 1\ntap BtnCancel\nwait 1\ntap " + MailBox + "\ntype kid@example.com\nwait 0.5\nfind gui_help_subscribe_submit\ntap " + Checkbox + "\nwait 0.5\nfind gui_help_subscribe_submit\nfind gui_help_subscribe_disabled");

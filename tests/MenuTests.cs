@@ -11,14 +11,35 @@ namespace Tests
 		public const string OpenMenu = "tap LogoCyteraGrey\nwait 1\n";
 		// The pages window: chapter 1's fifteenth page is Scene8_1.
 		public const string JumpTo8_1 = OpenMenu + "tap button_pages\nwait 1\ntap Thumbnail15\ntap PagesPicture\nwait 4\n";
+		// From Scene8_1 while the book is locked: the purchase dialog.
+		public const string TurnTo9_1 = "swipe -300 0\nwait 2\n";
+
+		// Pages turned forward, each swipe followed by a wait of so many seconds.
+		public static string Swipes(int count, float wait)
+		{
+			string s = "";
+			for (int i = 0; i < count; i++) s += "swipe -300 0\nwait " + wait + "\n";
+			return s;
+		}
+
+		public static int Count(string seen, string what)
+		{
+			return seen.Split(new string[] { what }, StringSplitOptions.None).Length - 1;
+		}
+
+		// The test's own call: from now on the store answers paid.
+		public static void StoreAnswersPaid(Game game)
+		{
+			game.Type("Plugins", "IAPInterface").GetMethod("AnswerPaidInTests").Invoke(null, new object[] { true });
+		}
 
 		// From the first page: to Scene8_1, where the test's own call makes the store answer paid and the player buys the
 		// rest of the book through the purchase dialog.
 		public static string BuyTheBook(Game game)
 		{
 			string seen = game.Run(JumpTo8_1);
-			game.Type("Plugins", "IAPInterface").GetMethod("AnswerPaidInTests").Invoke(null, new object[] { true });
-			return seen + game.Run("swipe -300 0\nwait 2\ntap BtnContinue\nwait 3\n");
+			StoreAnswersPaid(game);
+			return seen + game.Run(TurnTo9_1 + "tap BtnContinue\nwait 3\n");
 		}
 	}
 

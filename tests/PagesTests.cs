@@ -1,16 +1,10 @@
 using System;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests
 {
 	public class PagesTests
 	{
-		static object Static(Game game, string type, string field)
-		{
-			return game.Type("Game", type).GetField(field).GetValue(null);
-		}
-
 		// Scene2_1: a tap on a car before touch opens does nothing; once its sequence has run, the tap plays the car's
 		// sound and its line, and the car comes forward and goes back.
 		[Fact]
@@ -18,7 +12,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				string seen = game.Run("wait 25\n" + BookTests.Swipes(2, -300, 1) + "tap Car_Camino\nwait 2");
+				string seen = game.Run(Steps.ToFirstPage + Steps.Swipes(2, 1) + "tap Car_Camino\nwait 2");
 				Assert.Contains("[scene] loaded Scene2_1", seen);
 				Assert.DoesNotContain("on Car_Camino", seen);
 
@@ -38,7 +32,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				string seen = game.Run("wait 25\n" + BookTests.Swipes(13, -300, 2) + "wait 9\ntap 700 500\nframes 1\nfind FireworksRed(Clone)\nfind FireworksGold(Clone)");
+				string seen = game.Run(Cars.ToChapterEnd + "wait 9\ntap 700 500\nframes 1\nfind FireworksRed(Clone)\nfind FireworksGold(Clone)");
 				Assert.Contains("[scene] loaded Scene8_1", seen);
 				Assert.Matches("Fireworks(Red|Gold)\\(Clone\\) active=True pos=\\(6.2, 5.2, -0.5\\)", seen);
 
@@ -48,9 +42,9 @@ namespace Tests
 				Assert.Contains("[scene] loaded myCar", seen);
 				Assert.Contains("[root] CustomCarManager", seen);
 				Assert.DoesNotContain("[root] Menu Container", seen);
-				object slots = Static(game, "Menu3D", "myCarsSlotInfo");
-				Assert.Same(slots.GetType().GetProperty("Item").GetValue(slots, new object[] { 1 }), Static(game, "CustomCarManager", "selectedCar"));
-				Assert.Equal(false, Static(game, "CustomCarManager", "showStory"));
+				object slots = game.Static("Menu3D", "myCarsSlotInfo");
+				Assert.Same(slots.GetType().GetProperty("Item").GetValue(slots, new object[] { 1 }), game.Static("CustomCarManager", "selectedCar"));
+				Assert.Equal(false, game.Static("CustomCarManager", "showStory"));
 				Assert.DoesNotContain("[exception]", seen);
 			}
 		}
@@ -61,10 +55,10 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				string seen = game.Run("wait 25\n" + BookTests.Swipes(10, -300, 2) + "wait 12\ntap Blowout_1\nwait 1\ntap Blowout_1\nwait 4\ntap Blowout_1\nframes 1");
+				string seen = game.Run(Steps.ToFirstPage + Steps.Swipes(10, 2) + "wait 12\ntap Blowout_1\nwait 1\ntap Blowout_1\nwait 4\ntap Blowout_1\nframes 1");
 				Assert.Contains("[scene] loaded Scene6_1", seen);
 				string taps = seen.Substring(seen.IndexOf("play engine on engine"));
-				Assert.Equal(2, Regex.Matches(taps, "play Blowout_1 on Blowout_1").Count);
+				Assert.Equal(2, Steps.Count(taps, "play Blowout_1 on Blowout_1"));
 			}
 		}
 
@@ -76,7 +70,10 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				string seen = game.Run(Steps.ToFirstPage) + Steps.BuyTheBook(game)
-					+ game.Run(BookTests.Swipes(22, -300, 2) + "wait 12\ntap activityButton\nwait 2\nfind Text\nwait 10\nfind Submenu_RaceTrack\nprefs");
+					+ game.Run(Steps.Swipes(22, 2) + "wait 12\ntap activityButton\nwait 2\nfind Text\nwait 10\nfind Submenu_RaceTrack\nprefs");
+				Assert.Contains("StoryScene.assetbundle -> 200", seen);
+				Assert.Contains("[scene] loaded Scene9_1", seen);
+				Assert.Contains("[scene] loaded Scene10_1", seen);
 				Assert.Contains("[scene] loaded Scene24_1", seen);
 				Assert.Contains("text=\"Page 25_2, line 1.", seen);
 				Assert.Matches("play Race A on Locution(.|\\n)*play Race B on Locution", seen);

@@ -5,18 +5,6 @@ namespace Tests
 {
 	public class PartsTests
 	{
-		static readonly string[] Digits = { "Zero", "One", "Two", "Three", "Four", "Five", "Six", "Seven", "Eight", "Nine" };
-
-		// The age gate's answer: the digits its request (a `find TxtInputRequest` line) asks for in words, tapped.
-		static string Answer(string seen)
-		{
-			int at = seen.IndexOf("text=\"", seen.LastIndexOf("[find] AgeGateWindow(Clone)/TxtInputRequest")) + 6;
-			string taps = "";
-			foreach (string word in seen.Substring(at, seen.IndexOf('"', at) - at).Split(new string[] { ", " }, StringSplitOptions.None))
-				taps += "tap Number_" + Array.IndexOf(Digits, word) + "\n";
-			return taps + "wait 1.5\n";
-		}
-
 		// On a small screen the info window's fourth tab shows the banners, their pictures from the Banners bundle, and
 		// the ad, which changes every second; a tap pauses the ads, so the ad stays, and another tap goes on.
 		[Fact]
@@ -24,9 +12,8 @@ namespace Tests
 		{
 			using (Game game = new Game("--screen", "800x600"))
 			{
-				game.Run(Steps.ToFirstPage);
-				string seen = game.Run(Steps.OpenMenu + "tap button_info\nwait 0.5\nfind TxtInputRequest");
-				seen = game.Run(Answer(seen) + "tap ButtonOtherApps\nwait 0.6\nfind Banner1\nfind AdsBanner\nwait 1\nfind AdsBanner\nwait 1\nfind AdsBanner");
+				InfoTests.OpenInfo(game);
+				string seen = game.Run("tap ButtonOtherApps\nwait 0.6\nfind Banner1\nfind AdsBanner\nwait 1\nfind AdsBanner\nwait 1\nfind AdsBanner");
 				Assert.Contains("Banners/Banner1 active=True pos=(-20.0, -11.7, -0.5) enabled=True color=RGBA(1.000, 1.000, 1.000, 1.000) texture=Banner1", seen);
 				Assert.Matches("texture=banner0\\s.*\\s.*texture=banner1\\s.*\\s.*texture=banner2", seen);
 

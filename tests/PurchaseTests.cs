@@ -5,13 +5,6 @@ namespace Tests
 {
 	public class PurchaseTests
 	{
-		const string TurnTo9_1 = "swipe -300 0\nwait 2\n";
-
-		static void StoreAnswersPaid(Game game)
-		{
-			game.Type("Plugins", "IAPInterface").GetMethod("AnswerPaidInTests").Invoke(null, new object[] { true });
-		}
-
 		// Turning from Scene8_1 while the book is locked asks to buy it; the store refuses, so the book stays locked and
 		// the page stays. Cancel asks nothing of the store.
 		[Fact]
@@ -20,13 +13,14 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.Run(Steps.ToFirstPage);
-				string seen = game.Run(Steps.JumpTo8_1 + TurnTo9_1 + "find BtnCancelText\nfind BtnContinueText\ntap BtnCancel\nwait 2");
+				string seen = game.Run(Steps.JumpTo8_1 + Steps.TurnTo9_1 + "find DialogWindow(Clone)/Text\nfind BtnCancelText\nfind BtnContinueText\ntap BtnCancel\nwait 2");
 				Assert.Contains("[scene] loaded Scene8_1", seen);
+				Assert.Contains("text=\"Buy the whole book to read on?\"", seen);
 				Assert.Contains("BtnCancelText active=True pos=(-8.0, -4.0, -26.7) text=\"Cancel\"", seen);
 				Assert.Contains("BtnContinueText active=True pos=(8.0, -4.0, -26.7) text=\"OK\"", seen);
 				Assert.DoesNotContain("[store]", seen);
 
-				seen = game.Run(TurnTo9_1 + "tap BtnContinue\nwait 2\nscene\nprefs");
+				seen = game.Run(Steps.TurnTo9_1 + "tap BtnContinue\nwait 2\nscene\nprefs");
 				Assert.Contains("[store] onPurchaseItem 001", seen);
 				Assert.Contains("[store] purchaseFailed 001", seen);
 				Assert.Contains("[scene] Scene8_1", seen);
@@ -64,9 +58,8 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.Run(Steps.ToFirstPage + Steps.JumpTo8_1);
-				StoreAnswersPaid(game);
-				string seen = game.Run(TurnTo9_1 + "tap BtnContinue\nwait 3\nprefs\nscene");
+				game.Run(Steps.ToFirstPage);
+				string seen = Steps.BuyTheBook(game) + game.Run("prefs\nscene");
 				Assert.Contains("[store] purchaseSuccessful 001", seen);
 				Assert.Contains("[prefs] LockBook=0", seen);
 				Assert.Contains("[scene] loaded Scene9_1", seen);
@@ -86,7 +79,7 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				game.Run(Steps.ToFirstPage + Steps.JumpTo8_1);
-				StoreAnswersPaid(game);
+				Steps.StoreAnswersPaid(game);
 				string seen = game.Run(Steps.OpenMenu + "tap button_mycar\nwait 1\ntap MyCarRightButton\ntap MyCarSelectButton\nwait 1\nfind MySelectTitle\n"
 					+ "tap button_race\nwait 1\ntap TrackRightButton\ntap RaceTrackSelectButton\nwait 1\nfind TrackSelectText\nprefs");
 				Assert.Contains("[store] purchaseSuccessful 002", seen);

@@ -6,8 +6,6 @@ namespace Tests
 {
 	public class RaceMenuTests
 	{
-		static object Global(Game game, string name) { return game.Type("Game", "Globals").GetField(name).GetValue(null); }
-
 		// Once Scene8_1 is read, the menu's race button: the track (Tokyo), the car, then a difficulty load the track's race scene through the
 		// Race bundle with the track and difficulty set.
 		[Fact]
@@ -19,8 +17,8 @@ namespace Tests
 					+ "tap RaceCarSelectButton\nwait 1\ntap DifficultyHard\nwait 3");
 				Assert.Contains("[www] GET http://res.example/Car2_assetbundle/Race.assetbundle -> 200", seen);
 				Assert.Contains("[scene] loaded race_tko", seen);
-				Assert.Equal(0, Global(game, "raceIndex"));
-				Assert.Equal(2, Global(game, "selectedRaceDifficulty"));
+				Assert.Equal(0, game.Static("Globals", "raceIndex"));
+				Assert.Equal(2, game.Static("Globals", "selectedRaceDifficulty"));
 				Assert.DoesNotContain("[exception]", Cars.WithoutMenuAlarm(seen));
 			}
 		}
@@ -43,8 +41,8 @@ namespace Tests
 				Assert.Contains("text=\"选择\"", seen);
 				Assert.Contains("[scene] loaded race_tko", seen);
 				Assert.DoesNotContain("[prefs] LockPorto", seen);
-				Assert.Equal(0, Global(game, "raceIndex"));
-				Assert.Equal(1, Global(game, "selectedRaceDifficulty"));
+				Assert.Equal(0, game.Static("Globals", "raceIndex"));
+				Assert.Equal(1, game.Static("Globals", "selectedRaceDifficulty"));
 				Assert.True(File.Exists(Path.Combine(game.Data, "customcars", "customCar2")));
 				Assert.Equal("431x246", Cars.PngSize(Path.Combine(game.Data, "customcars", "thumb_customCar2.png")));
 				Assert.DoesNotContain("[exception]", Cars.WithoutMenuAlarm(seen));
@@ -59,14 +57,14 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				string seen = game.Run(Cars.ToGarageWithRace);
-				game.Type("Plugins", "IAPInterface").GetMethod("AnswerPaidInTests").Invoke(null, new object[] { true });
+				Steps.StoreAnswersPaid(game);
 				seen = game.Run("tap RaceButton\nwait 1\ntap TrackRight\ntap RaceTrackSelect\nwait 1\nfind RaceTrackSelectText\nprefs\n"
 					+ "tap RaceTrackSelect\nwait 1\ntap DifficultyHard\nwait 3");
 				Assert.Contains("[store] purchaseSuccessful 003", seen);
 				Assert.Contains("[prefs] LockPorto=0", seen);
 				Assert.Contains("RaceTrackSelectText active=True pos=(0.0, 4915.0, -1.0) text=\"选择\"", seen);
 				Assert.Contains("[scene] loaded race_ita", seen);
-				Assert.Equal(1, Global(game, "raceIndex"));
+				Assert.Equal(1, game.Static("Globals", "raceIndex"));
 				Assert.DoesNotContain("[exception]", Cars.WithoutMenuAlarm(seen));
 			}
 		}
@@ -82,8 +80,8 @@ namespace Tests
 				Assert.Contains("text=\"London\"", seen);
 				Assert.DoesNotContain("[store]", seen);
 				Assert.Contains("[scene] loaded race_eng", seen);
-				Assert.Equal(2, Global(game, "raceIndex"));
-				Assert.Equal(0, Global(game, "selectedRaceDifficulty"));
+				Assert.Equal(2, game.Static("Globals", "raceIndex"));
+				Assert.Equal(0, game.Static("Globals", "selectedRaceDifficulty"));
 				Assert.DoesNotContain("[exception]", Cars.WithoutMenuAlarm(seen));
 			}
 		}

@@ -140,10 +140,10 @@ namespace Tests
 			{
 				string seen = Race(game, "DifficultyNormal", 1, "find GuiTutorialIpad(Clone)\nwait 6\ntap gui_pause\nwait 1\ntap btn_restart\nwait 1\n"
 					+ "tap RaceTrackSelect\nwait 1\ntap RaceLeft\ntap RaceCarSelect\nwait 1\ntap DifficultyEasy\nwait 3\nfind GuiTutorialIpad(Clone)");
-				Assert.Equal(2, seen.Split(new string[] { "[scene] loaded race_tko" }, StringSplitOptions.None).Length - 1);
+				Assert.Equal(2, Steps.Count(seen, "[scene] loaded race_tko"));
 				Assert.Contains("[find] GuiTutorialIpad(Clone) active=True", seen);
 				Assert.Contains("[find] GuiTutorialIpad(Clone) not found", seen);
-				Assert.Equal(0, game.Type("Game", "Globals").GetField("selectedRaceDifficulty").GetValue(null));
+				Assert.Equal(0, game.Static("Globals", "selectedRaceDifficulty"));
 				Assert.Equal(1f, TimeScale(game));
 
 				seen = game.Run("wait 6\ntap gui_pause\nwait 1\ntap btn_exit\nwait 3");

@@ -13,7 +13,7 @@ namespace Tests
 		{
 			using (Game game = new Game("--language", "French"))
 			{
-				string seen = game.Run("wait 25\nscene\nprefs");
+				string seen = game.Run(Steps.ToFirstPage + "scene\nprefs");
 				Assert.Contains("StartupScene.assetbundle -> 200", seen);
 				Assert.Contains("[scene] loaded Launch", seen);
 				Assert.Contains("[audio] play engine_roar on EngineRoar", seen);
@@ -35,8 +35,7 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				object content = game.Field("Content");
-				content.GetType().GetField("Refusing").SetValue(content, true);
+				game.ContentRefusing(true);
 				string seen = game.Run("wait 1\nfind BtnTxt\nfind InstallMsg");
 				Assert.Contains("assetList.txt -> 503", seen);
 				Assert.Contains("[find] Skin/BtnOk/BtnTxt active=True", seen);
@@ -44,7 +43,7 @@ namespace Tests
 				Assert.Contains("[find] Skin/InstallMsg active=True pos=(0.0, 2.0, 0.0) text=\"503 Service Unavailable\"", seen);
 				Assert.False(File.Exists(Path.Combine(game.Data, "assetList.txt")));
 
-				content.GetType().GetField("Refusing").SetValue(content, false);
+				game.ContentRefusing(false);
 				seen = game.Run("tap BtnOk\nwait 1");
 				Assert.Contains("assetList.txt -> 200", seen);
 				Assert.Contains("[scene] loaded Launch", seen);
