@@ -5,7 +5,6 @@ using System;
 namespace UnityEngine
 {
 	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
-	public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21 }
 
 	public sealed class AudioClip : Object
 	{
@@ -98,11 +97,6 @@ namespace UnityEngine
 			if (!isPlaying) return;
 			pausedAt = time;
 			paused = true;
-		}
-		public static void PlayClipAtPoint(AudioClip c, Vector3 position) { PlayClipAtPoint(c, position, 1f); }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume)
-		{
-			if ((object)c != null) Engine.Log("[audio] play " + c.name + " at " + position);
 		}
 		internal override void OnEngineEnable()
 		{

@@ -31,7 +31,6 @@ namespace UnityEngine
 			}
 		}
 		public static Camera mainCamera { get { return main; } }
-		public static Camera current;
 		// Enabled cameras on active objects, lowest depth first.
 		public static Camera[] allCameras
 		{
@@ -48,8 +47,8 @@ namespace UnityEngine
 			}
 		}
 
-		public float pixelWidth { get { return ((object)targetTexture != null ? targetTexture.width : Screen.width) * rect.width; } }
-		public float pixelHeight { get { return ((object)targetTexture != null ? targetTexture.height : Screen.height) * rect.height; } }
+		public float pixelWidth { get { return pixelRect.width; } }
+		public float pixelHeight { get { return pixelRect.height; } }
 		public Rect pixelRect
 		{
 			get
@@ -136,12 +135,8 @@ namespace UnityEngine
 			RenderTexture target = targetTexture;
 			if ((object)target != null && (clearFlags == CameraClearFlags.SolidColor || clearFlags == CameraClearFlags.Skybox))
 				target.Fill(clearFlags == CameraClearFlags.SolidColor ? backgroundColor : Color.gray);
-			current = this;
 			Engine.SendMessageTo(gameObject, "OnPostRender", null, false);
-			current = null;
 		}
-		public bool RenderToCubemap(Cubemap cubemap) { return true; }
-		public bool RenderToCubemap(Cubemap cubemap, int faceMask) { return true; }
 		public bool RenderToCubemap(RenderTexture cubemap, int faceMask) { return true; }
 
 		// Once a frame: which renderers a camera sees (OnBecameVisible/OnBecameInvisible) and OnPostRender.
@@ -164,9 +159,7 @@ namespace UnityEngine
 					Engine.SendMessageTo(r.gameObject, visible ? "OnBecameVisible" : "OnBecameInvisible", null, false);
 				}
 			}
-			foreach (Camera c in cams)
-				if ((object)c.targetTexture == null) Engine.SendMessageTo(c.gameObject, "OnPostRender", null, false);
-				else c.Render();
+			foreach (Camera c in cams) c.Render();
 		}
 	}
 
@@ -176,7 +169,4 @@ namespace UnityEngine
 		public static bool pause;
 	}
 
-	public class GUILayer : Behaviour { }
-	public class Flare : Object { }
-	public class Skybox : Behaviour { public Material material; }
 }

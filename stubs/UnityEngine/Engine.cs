@@ -411,8 +411,6 @@ namespace UnityEngine
 		// ---------- destroy ----------
 		internal static void QueueDestroy(Object obj, float t)
 		{
-			if (obj.destroyQueued && t <= 0f) { }
-			obj.destroyQueued = true;
 			destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
 		}
 		static void RunDestroys()
@@ -468,7 +466,6 @@ namespace UnityEngine
 				return;
 			}
 			obj.destroyed = true;
-			obj.OnAssetDestroyed();
 		}
 		static void RemoveComponent(Component c)
 		{
@@ -614,7 +611,7 @@ namespace UnityEngine
 			bool anchored = path.StartsWith("/");
 			string[] parts = path.Trim('/').Split('/');
 			string last = parts[parts.Length - 1];
-			foreach (GameObject go in sceneObjects.ToArray())
+			foreach (GameObject go in sceneObjects)
 			{
 				if (go.destroyed || go.name != last || !go.activeInHierarchy) continue;
 				Transform t = go.transform;
@@ -632,7 +629,7 @@ namespace UnityEngine
 		internal static List<Object> FindObjectsOfType(Type type)
 		{
 			List<Object> list = new List<Object>();
-			foreach (GameObject go in sceneObjects.ToArray())
+			foreach (GameObject go in sceneObjects)
 			{
 				if (go.destroyed || !go.activeInHierarchy) continue;
 				if (type.IsInstanceOfType(go)) { list.Add(go); continue; }
@@ -729,8 +726,6 @@ namespace UnityEngine
 			{
 				foreach (GameObject go in RootObjects())
 					if (!go.dontDestroyOnLoad) DestroyNow(go);
-				foreach (KeyValuePair<Object, float> kv in destroyQueue.ToArray())
-					if (kv.Key.destroyed) destroyQueue.Remove(kv);
 				loadedLevelName = name;
 				loadedLevel = SceneOrder.IndexOf(name);
 				Time.timeSinceLevelLoad = 0f;
@@ -749,7 +744,7 @@ namespace UnityEngine
 				EndDefer();
 			}
 			Log("[scene] loaded " + name + (additive ? " (additive)" : ""));
-			if (!additive) Broadcast("OnLevelWasLoaded", new object[] { SceneOrder.IndexOf(name) });
+			if (!additive) Broadcast("OnLevelWasLoaded", new object[] { loadedLevel });
 		}
 
 		// ---------- frames ----------
@@ -770,21 +765,12 @@ namespace UnityEngine
 				if (!any) break;
 			}
 		}
-		static void RunPhase(string message)
+		internal static void RunPhase(string message)
 		{
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 			{
 				if (mb.destroyed || !mb.started || !mb.enabledActive) continue;
 				MethodInfo m = FindMethod(mb.GetType(), message, 0);
-				if (m != null) Invoke(mb, m, null);
-			}
-		}
-		internal static void RunGUI()
-		{
-			foreach (MonoBehaviour mb in behaviours.ToArray())
-			{
-				if (mb.destroyed || !mb.started || !mb.enabledActive) continue;
-				MethodInfo m = FindMethod(mb.GetType(), "OnGUI", 0);
 				if (m != null) Invoke(mb, m, null);
 			}
 		}
@@ -822,7 +808,6 @@ namespace UnityEngine
 				SendApplicationPause(true);
 				SendApplicationPause(false);
 			}
-			Input.EndFrame();
 		}
 		public static void Run(float seconds)
 		{

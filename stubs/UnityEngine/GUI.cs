@@ -103,7 +103,6 @@ namespace UnityEngine
 		public static Color contentColor = Color.white;
 		public static bool enabled = true;
 		public static int depth;
-		public static Matrix4x4 matrix = Matrix4x4.identity;
 		public static string tooltip = "";
 
 		public static GUISkin skin
@@ -167,8 +166,6 @@ namespace UnityEngine
 			if (offsets.Count > 0) offset = offsets.Pop();
 			if (clips.Count > 0) clip = clips.Pop();
 		}
-		public static void BeginGroup(Rect position) { offsets.Push(offset); offset = new Vector2(offset.x + position.x, offset.y + position.y); }
-		public static void EndGroup() { if (offsets.Count > 0) offset = offsets.Pop(); }
 
 		// The GUI events of a frame from touch 0: Layout and the touch's event, then Layout and Repaint.
 		internal static void RunFrame()
@@ -202,33 +199,10 @@ namespace UnityEngine
 				clip = new Rect(-1e6f, -1e6f, 2e6f, 2e6f);
 				color = Color.white;
 				enabled = true;
-				matrix = Matrix4x4.identity;
-				Engine.RunGUI();
+				Engine.RunPhase("OnGUI");
 			}
 			Event.current = null;
 		}
 	}
 
-	public struct Matrix4x4
-	{
-		public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
-		public static Matrix4x4 identity
-		{
-			get { Matrix4x4 m = new Matrix4x4(); m.m00 = m.m11 = m.m22 = m.m33 = 1f; return m; }
-		}
-		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
-		{
-			Vector3 x = q * new Vector3(s.x, 0f, 0f), y = q * new Vector3(0f, s.y, 0f), z = q * new Vector3(0f, 0f, s.z);
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = x.x; m.m10 = x.y; m.m20 = x.z;
-			m.m01 = y.x; m.m11 = y.y; m.m21 = y.z;
-			m.m02 = z.x; m.m12 = z.y; m.m22 = z.z;
-			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z; m.m33 = 1f;
-			return m;
-		}
-		public Vector3 MultiplyPoint3x4(Vector3 p)
-		{
-			return new Vector3(m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
-		}
-	}
 }

@@ -55,7 +55,6 @@ namespace UnityEngine
 			nextDown.Clear(); nextUp.Clear();
 			if (frameTouches.Length > 0) lastMouse = frameTouches[0].position;
 		}
-		internal static void EndFrame() { }
 
 		public static int touchCount { get { return frameTouches.Length; } }
 		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
@@ -88,7 +87,6 @@ namespace UnityEngine
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 		public static bool anyKey { get { return held.Count > 0 || frameTouches.Length > 0; } }
 		public static bool anyKeyDown { get { return down.Count > 0 || GetMouseButtonDown(0); } }
-		public static float GetAxis(string axisName) { return 0f; }
 	}
 
 	public enum iPhoneKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 		static int nextId = 1;
 		[NonSerialized] internal int instanceId = nextId++;
 		[NonSerialized] internal bool destroyed;
-		[NonSerialized] internal bool destroyQueued;
 		[NonSerialized] string m_Name = "";
 		[NonSerialized] public HideFlags hideFlags;
 
@@ -23,8 +22,6 @@ namespace UnityEngine
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 		public override int GetHashCode() { return instanceId; }
 		public override bool Equals(object o) { return CompareBaseObjects(this, o as Object); }
-
-		internal bool IsAlive { get { return !destroyed; } }
 
 		static bool CompareBaseObjects(Object a, Object b)
 		{
@@ -72,13 +69,7 @@ namespace UnityEngine
 			for (int i = 0; i < found.Count; i++) result[i] = found[i];
 			return result;
 		}
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			List<Object> found = Engine.FindObjectsOfType(typeof(T));
-			T[] result = new T[found.Count];
-			for (int i = 0; i < found.Count; i++) result[i] = (T)found[i];
-			return result;
-		}
+		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
 		public static Object FindObjectOfType(Type type)
 		{
 			List<Object> found = Engine.FindObjectsOfType(type);
@@ -86,15 +77,12 @@ namespace UnityEngine
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
-		internal virtual void OnAssetDestroyed() { }
-
 		// A copy made by Instantiate of an asset that is no GameObject (a material, a texture).
 		internal virtual Object CloneAsset()
 		{
 			Object copy = (Object)MemberwiseClone();
 			copy.instanceId = nextId++;
 			copy.destroyed = false;
-			copy.destroyQueued = false;
 			return copy;
 		}
 	}

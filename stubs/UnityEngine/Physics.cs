@@ -28,11 +28,6 @@ namespace UnityEngine
 			}
 			return -1;
 		}
-		public static string LayerToName(int layer)
-		{
-			foreach (KeyValuePair<string, int> kv in Engine.Layers) if (kv.Value == layer) return kv.Key;
-			return layer == 0 ? "Default" : layer == 2 ? "Ignore Raycast" : "";
-		}
 	}
 
 	public class PhysicMaterial : Object
@@ -124,23 +119,6 @@ namespace UnityEngine
 			hit.normal = (hit.point - c).normalized;
 			hit.m_Collider = this;
 			return true;
-		}
-	}
-
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-		public float height = 2f;
-		public int direction = 1;
-		public override Bounds bounds
-		{
-			get
-			{
-				Vector3 size = new Vector3(radius * 2f, radius * 2f, radius * 2f);
-				size[direction] = Mathf.Max(height, radius * 2f);
-				return Physics.WorldBounds(transform, center, size);
-			}
 		}
 	}
 
@@ -389,8 +367,9 @@ namespace UnityEngine
 		public const int AllLayers = -1;
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		static readonly HashSet<int> ignored = new HashSet<int>();
-		static readonly Dictionary<long, bool> contacts = new Dictionary<long, bool>();
-		static readonly Dictionary<long, KeyValuePair<Collider, Collider>> pairs = new Dictionary<long, KeyValuePair<Collider, Collider>>();
+		// The overlapping pairs of the last step, by their two colliders' ids.
+		sealed class Contact { public Collider a, b; public bool trigger; }
+		static Dictionary<long, Contact> contacts = new Dictionary<long, Contact>();
 
 		public static void IgnoreLayerCollision(int layer1, int layer2) { IgnoreLayerCollision(layer1, layer2, true); }
 		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
@@ -398,10 +377,7 @@ namespace UnityEngine
 			int key = Math.Min(layer1, layer2) * 32 + Math.Max(layer1, layer2);
 			if (ignore) ignored.Add(key); else ignored.Remove(key);
 		}
-		public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return IgnoredLayers(layer1, layer2); }
 		internal static bool IgnoredLayers(int a, int b) { return ignored.Contains(Math.Min(a, b) * 32 + Math.Max(a, b)); }
-		public static void IgnoreCollision(Collider a, Collider b) { IgnoreCollision(a, b, true); }
-		public static void IgnoreCollision(Collider a, Collider b, bool ignore) { }
 
 		// The axis-aligned world box around a local box under a transform.
 		public static Bounds WorldBounds(Transform t, Vector3 center, Vector3 size)
@@ -465,14 +441,6 @@ namespace UnityEngine
 			Vector3 d = end - start;
 			return Raycast(start, d, out hitInfo, d.magnitude, layerMask);
 		}
-		public static bool CheckSphere(Vector3 position, float radius) { return CheckSphere(position, radius, DefaultRaycastLayers); }
-		public static bool CheckSphere(Vector3 position, float radius, int layerMask)
-		{
-			Bounds s = new Bounds(position, new Vector3(radius, radius, radius) * 2f);
-			foreach (Collider c in AllColliders())
-				if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.bounds.Intersects(s)) return true;
-			return false;
-		}
 
 		// The colliders (but wheels), their bodies and bounds as the last physics step left them, for the wheels' ground.
 		internal static List<Collider> stepColliders;
@@ -497,7 +465,7 @@ namespace UnityEngine
 			List<Collider> all = stepColliders;
 			Rigidbody[] bodies = stepBodies;
 			Bounds[] boxes = stepBounds;
-			Dictionary<long, bool> now = new Dictionary<long, bool>();
+			Dictionary<long, Contact> now = new Dictionary<long, Contact>();
 			for (int i = 0; i < all.Count; i++)
 			{
 				Collider a = all[i];
@@ -513,22 +481,21 @@ namespace UnityEngine
 					if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
 					if (!boxes[i].Intersects(boxes[j])) continue;
 					long key = ((long)Math.Min(a.instanceId, b.instanceId) << 32) | (uint)Math.Max(a.instanceId, b.instanceId);
-					now[key] = trigger;
+					Contact contact = new Contact();
+					contact.a = a; contact.b = b; contact.trigger = trigger;
+					now[key] = contact;
 					bool stay = contacts.ContainsKey(key);
-					pairs[key] = new KeyValuePair<Collider, Collider>(a, b);
 					Send(a, b, trigger, stay ? "Stay" : "Enter");
 				}
 			}
-			foreach (KeyValuePair<long, bool> kv in contacts)
+			foreach (KeyValuePair<long, Contact> kv in contacts)
 			{
 				if (now.ContainsKey(kv.Key)) continue;
-				KeyValuePair<Collider, Collider> p = pairs[kv.Key];
-				pairs.Remove(kv.Key);
-				if (!p.Key || !p.Value) continue;
-				Send(p.Key, p.Value, kv.Value, "Exit");
+				Contact p = kv.Value;
+				if (!p.a || !p.b) continue;
+				Send(p.a, p.b, p.trigger, "Exit");
 			}
-			contacts.Clear();
-			foreach (KeyValuePair<long, bool> kv in now) contacts[kv.Key] = kv.Value;
+			contacts = now;
 		}
 		static void Send(Collider a, Collider b, bool trigger, string stage)
 		{
@@ -550,8 +517,9 @@ namespace UnityEngine
 			Vector3 vb = c.m_Rigidbody != null ? c.m_Rigidbody.velocity : Vector3.zero;
 			c.relativeVelocity = vb - va;
 			ContactPoint cp = new ContactPoint();
-			cp.point = other.ClosestPointOnBounds(self.bounds.center);
-			cp.normal = (self.bounds.center - cp.point).normalized;
+			Vector3 center = self.bounds.center;
+			cp.point = other.ClosestPointOnBounds(center);
+			cp.normal = (center - cp.point).normalized;
 			cp.m_This = self; cp.m_Other = other;
 			c.contacts = new ContactPoint[] { cp };
 			return c;

@@ -147,11 +147,6 @@ namespace UnityEngine
 			m_Materials[i] = copy;
 			m_Instanced[i] = true;
 		}
-		internal override void CopyFrom(Component src, Dictionary<Object, Object> map)
-		{
-			base.CopyFrom(src, map);
-			m_Instanced = new bool[m_Materials.Length];
-		}
 
 		// World bounds: the mesh's bounds (a unit box by default) through the transform.
 		public Bounds bounds
@@ -167,8 +162,6 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
-	public class LineRenderer : Renderer { }
 
 	public class Texture : Object
 	{
@@ -308,14 +301,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum CubemapFace { PositiveX = 0, NegativeX = 1, PositiveY = 2, NegativeY = 3, PositiveZ = 4, NegativeZ = 5 }
-
-	public class Cubemap : Texture
-	{
-		public TextureFormat format;
-		public Cubemap(int size, TextureFormat format, bool mipmap) { m_Width = size; m_Height = size; this.format = format; }
-		public void Apply() { }
-	}
 
 	public class Font : Object
 	{
@@ -398,7 +383,6 @@ namespace UnityEngine
 		public float minSize = 0.1f, maxSize = 0.1f, minEnergy = 3f, maxEnergy = 3f, minEmission = 50f, maxEmission = 50f;
 		public Vector3 worldVelocity, localVelocity;
 		[NonSerialized] int emitted;
-		[NonSerialized] float lastTime;
 		public int particleCount
 		{
 			get
@@ -598,9 +582,4 @@ namespace UnityEngine
 		public static int vSyncCount = 1;
 	}
 
-	public static class RenderSettings
-	{
-		public static bool fog;
-		public static Color ambientLight = Color.gray;
-	}
 }

@@ -114,9 +114,10 @@ namespace UnityEngine
 		public static int levelCount { get { return Engine.SceneOrder.Count; } }
 		public static bool isLoadingLevel { get { return Engine.IsLoadingLevel; } }
 		public static void LoadLevel(string name) { Engine.QueueLevel(name, false); }
-		public static void LoadLevel(int index) { Engine.QueueLevel(index >= 0 && index < Engine.SceneOrder.Count ? Engine.SceneOrder[index] : null, false); }
+		public static void LoadLevel(int index) { Engine.QueueLevel(LevelName(index), false); }
 		public static void LoadLevelAdditive(string name) { Engine.QueueLevel(name, true); }
-		public static void LoadLevelAdditive(int index) { Engine.QueueLevel(index >= 0 && index < Engine.SceneOrder.Count ? Engine.SceneOrder[index] : null, true); }
+		public static void LoadLevelAdditive(int index) { Engine.QueueLevel(LevelName(index), true); }
+		static string LevelName(int index) { return index >= 0 && index < Engine.SceneOrder.Count ? Engine.SceneOrder[index] : null; }
 		public static void OpenURL(string url) { Engine.Log("[url] " + url); }
 		public static void Quit()
 		{

@@ -264,16 +264,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public Object[] LoadAll()
-		{
-			List<Object> list = new List<Object>();
-			foreach (KeyValuePair<string, string> e in entries)
-			{
-				Object o = Load(e.Value);
-				if ((object)o != null) list.Add(o);
-			}
-			return list.ToArray();
-		}
 		public void Unload(bool unloadAllLoadedObjects)
 		{
 			AssetBundle b;
