@@ -53,16 +53,15 @@ namespace Host
 		// The narration: a blank clip per name in every offered language, as LocalizationManager builds its paths.
 		static void RegisterLocutions()
 		{
-			string[] languages = { "English", "Spanish", "French", "Italian", "Swedish", "German", "Japanese", "Chinese", "Korean" };
 			string[] story = { "Cover", "Race Select_Car", "Race Select_Track", "Race A", "Race B",
 				"Scene2_1 Schnell", "Scene2_1 Clutchgoneski", "Scene2_1 Camino", "Scene2_2 Lightning", "Scene2_2 Francesco",
 				"Scene3_1 Curves", "Scene3_1 Dirt", "Scene3_1 Straight", "Scene11_1 Lightning", "Scene11_1 Francesco" };
 			string[] myCar = { "Customize1 A", "Customize1 B", "Customize1 C", "Customize2 A", "Customize2 B", "Customize3 A",
 				"Customize4 A", "Customize4 B", "Customize5 A", "Customize5 B" };
-			foreach (string language in languages)
+			foreach (string language in Settings.Languages)
 			{
 				foreach (string name in story) Voice("Story/Locutions/" + language + "/" + name);
-				foreach (string page in Settings.StoryPages()) Voice("Story/Locutions/" + language + "/" + page);
+				foreach (string page in Settings.StoryPages) Voice("Story/Locutions/" + language + "/" + page);
 				foreach (string name in myCar) Voice("MyCar/Locutions/" + language + "/" + name);
 			}
 		}
@@ -70,12 +69,7 @@ namespace Host
 		// A silent clip of a few seconds, as narration lasts.
 		static void Voice(string path)
 		{
-			Engine.Assets[path] = delegate
-			{
-				AudioClip clip = (AudioClip)Engine.Placeholder(typeof(AudioClip), path);
-				clip.length = 3f;
-				return clip;
-			};
+			Engine.Assets[path] = delegate { return Scenes.Clip(path, 3f); };
 		}
 	}
 }

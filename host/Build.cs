@@ -20,14 +20,12 @@ namespace Host
 			go.transform.localPosition = localPosition;
 			return go;
 		}
-		public static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
 
 		// A quad that a camera sees and a tap can hit: renderer and box collider.
 		public static GameObject Quad(string name, GameObject parent, Vector3 localPosition, Vector3 size)
 		{
-			GameObject go = Obj(name, parent, localPosition);
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
+			GameObject go = Shown(name, parent);
+			go.transform.localPosition = localPosition;
 			BoxCollider box = go.AddComponent<BoxCollider>();
 			box.size = size;
 			return go;
@@ -38,6 +36,12 @@ namespace Host
 			GameObject go = Obj(name, parent, localPosition);
 			go.AddComponent<MeshRenderer>();
 			return go.AddComponent<TextMesh>();
+		}
+
+		// A text in the loaded language.
+		public static LocalizableText Localized(string name, GameObject parent, Vector3 localPosition)
+		{
+			return Text(name, parent, localPosition).gameObject.AddComponent<LocalizableText>();
 		}
 
 		public static Camera Camera(string name, GameObject parent, bool orthographic, float size, int cullingMask, float depth)
@@ -88,20 +92,6 @@ namespace Host
 			go.AddComponent<MeshFilter>();
 			go.AddComponent<MeshRenderer>();
 			return go;
-		}
-
-		// Sets a field or property by name, public or not (inspector data kept in private serialized fields).
-		public static void Set(object target, string member, object value)
-		{
-			Type t = target.GetType();
-			for (; t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(target, value); return; }
-				PropertyInfo p = t.GetProperty(member, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly);
-				if (p != null) { p.SetValue(target, value); return; }
-			}
-			throw new MissingMemberException(target.GetType().Name, member);
 		}
 	}
 }

@@ -45,7 +45,6 @@ namespace Host
 		// The active object of that name (or path end); with a collider or a GUI texture when asked for.
 		public static GameObject FindAny(string name, bool tappable)
 		{
-			GameObject fallback = null;
 			foreach (GameObject go in Engine.SceneObjects())
 			{
 				if (!go.activeInHierarchy) continue;
@@ -54,9 +53,8 @@ namespace Host
 				if (!tappable) return go;
 				Collider c = go.GetComponent<Collider>();
 				if ((c != null && c.enabled) || go.GetComponent<GUITexture>() != null) return go;
-				if (fallback == null) fallback = go;
 			}
-			return tappable ? null : fallback;
+			return null;
 		}
 
 		// The object's screen point through the highest camera that sees its layer.

@@ -51,8 +51,7 @@ namespace Host
 			{
 				float x = i == 1 ? -8f : i == 2 ? 8f : 0f;
 				Build.Quad(buttons[i], root, new Vector3(x, -4f, -0.1f), new Vector3(10f, 4f, 1f)).AddComponent<GuiButton>();
-				TextMesh label = Build.Text(buttons[i] + "Text", root, new Vector3(x, -4f, -0.2f));
-				label.gameObject.AddComponent<LocalizableText>().keyText = keys[i];
+				Build.Localized(buttons[i] + "Text", root, new Vector3(x, -4f, -0.2f)).keyText = keys[i];
 			}
 			return root;
 		}

@@ -37,12 +37,7 @@ namespace Host
 			go.AddComponent<ParticleRenderer>();
 			go.AddComponent<ParticleAnimator>().autodestruct = true;
 			go.AddComponent<TimedParticleUnemit>().timeOut = 1f;
-			if (sound != null)
-			{
-				AudioClip clip = (AudioClip)Engine.Placeholder(typeof(AudioClip), sound);
-				clip.length = 2f;
-				go.AddComponent<AudioSource>().clip = clip;
-			}
+			if (sound != null) go.AddComponent<AudioSource>().clip = Scenes.Clip(sound, 2f);
 			return go;
 		}
 	}

@@ -55,7 +55,7 @@ namespace Host
 		// Where the race's GUI stands, seen by the race scenes' "Gui Camera", away from the track.
 		public static readonly Vector3 HudPlace = new Vector3(0f, 3000f, 0f);
 
-		static GameObject HudRoot(string name, Vector3 offset)
+		internal static GameObject HudRoot(string name, Vector3 offset)
 		{
 			GameObject root = Build.Obj(name, null, HudPlace + offset);
 			root.layer = Build.Layer("Gui");
@@ -96,10 +96,10 @@ namespace Host
 			foreach (string name in new string[] { "gui_end_defeat_mater", "gui_end_victory_mater" })
 				Build.Shown(name, root).transform.localPosition = new Vector3(80f, 40f, 0f);
 			Build.Text("gui_racePos", root, new Vector3(20f, 40f, -1f));
-			Build.Text("text_endrace", root, new Vector3(0f, -20f, -1f)).gameObject.AddComponent<LocalizableText>();
+			Build.Localized("text_endrace", root, new Vector3(0f, -20f, -1f));
 			List<GuiButton> buttons = new List<GuiButton>();
 			Build.Text("label", Button("btn_restart", root, -70f, -90f, 110f, 40f, null, buttons), new Vector3(0f, 0f, -1f)).text = "RESTART";
-			Build.Text("label", Button("btn_exit", root, 70f, -90f, 110f, 40f, null, buttons), new Vector3(0f, 0f, -1f)).gameObject.AddComponent<LocalizableText>().keyText = "INGAME_PAUSE_EXIT";
+			Build.Localized("label", Button("btn_exit", root, 70f, -90f, 110f, 40f, null, buttons), new Vector3(0f, 0f, -1f)).keyText = "INGAME_PAUSE_EXIT";
 			manager.guiButtons = buttons.ToArray();
 			root.AddComponent<EndRaceMenuController>();
 			return root;
@@ -132,8 +132,7 @@ namespace Host
 		// root's GuiManager hands it the touches. Windows: RaceTrack, RaceCar (CustomRaceMenu only), RaceDifficulty.
 		static GameObject RaceMenu(string name, bool custom)
 		{
-			GameObject root = Build.Obj(name, null, MenuPlace);
-			root.layer = Build.Layer("Menu");
+			GameObject root = MenuRoot(name, MenuPlace);
 			GuiManager manager = root.AddComponent<GuiManager>();
 			Camera cam = Build.Camera("Menu Camera", root, true, 160f, 1 << root.layer, 20f);
 			cam.clearFlags = CameraClearFlags.Depth;
@@ -206,8 +205,7 @@ namespace Host
 		// window that takes the touches around them.
 		static UnityEngine.Object RaceFavoritesSubwindow()
 		{
-			GameObject root = Build.Obj("RaceFavoritesSubwindow", null, MenuPlace);
-			root.layer = Build.Layer("Menu");
+			GameObject root = MenuRoot("RaceFavoritesSubwindow", MenuPlace);
 			GameObject window = Build.Quad("Submenu_Window", root, new Vector3(0f, 0f, 1f), new Vector3(420f, 280f, 1f));
 			window.AddComponent<GuiButton>();
 			Title("FavoritesTitle", Build.Obj("FavoritesHeader", window), 110f);
@@ -232,9 +230,7 @@ namespace Host
 		// A localized title text.
 		static GameObject Title(string name, GameObject parent, float y)
 		{
-			TextMesh t = Build.Text(name, parent, new Vector3(0f, y, 0f));
-			t.gameObject.AddComponent<LocalizableText>();
-			return t.gameObject;
+			return Build.Localized(name, parent, new Vector3(0f, y, 0f)).gameObject;
 		}
 	}
 }

@@ -27,11 +27,9 @@ namespace Host
 		static void MyCar()
 		{
 			int gui = Build.Layer("Gui");
-			Camera main = Build.Camera("Main Camera", null, false, 5f, ~(1 << gui | 1 << Build.Layer("Menu")), 0f);
+			Camera main = MainCamera(false, 5f, ~(1 << gui | 1 << Build.Layer("Menu")));
 			main.transform.position = new Vector3(0f, 3f, -9f);
 			main.transform.rotation = Quaternion.Euler(12f, 0f, 0f);
-			main.gameObject.tag = "MainCamera";
-			main.gameObject.AddComponent<AudioListener>();
 			Build.Shown("garage_turntable", null).transform.localScale = new Vector3(6f, 0.2f, 6f);
 			Build.Obj("Dummy_CarPos").transform.rotation = Quaternion.Euler(0f, 35f, 0f);
 			Build.Obj("Dummy_FavCarPos").transform.rotation = Quaternion.Euler(0f, 20f, 0f);
@@ -48,28 +46,26 @@ namespace Host
 			foreach (GameObject go in new GameObject[] { m.spotlight1, m.spotlight2 }) go.AddComponent<Light>().type = LightType.Spot;
 			foreach (GameObject go in new GameObject[] { m.spotlight1, m.spotlight2, m.favoritesBackdrop }) go.SetActive(false);
 
-			Camera guiCam = Build.Camera("Gui Camera", null, true, 160f, 1 << gui, 5f);
-			guiCam.clearFlags = CameraClearFlags.Depth;
+			Camera guiCam = GuiCamera();
 			GameObject root = Build.Obj("Gui");
 			root.layer = gui;
 			m.guiParent = root.transform;
 			m.guiButtons = GuiButtons(root, guiCam, new string[] { "Exit", "Reset", "Race", "Favorites" },
 				new float[] { -190f, -83.09f, -190f, 120f, 190f, -60f, 90f, -60f });
-			m.carTitle = Title("CarTitle", root);
-			m.carTitle.transform.localPosition = new Vector3(0f, 130f, 0f);
+			m.carTitle = Build.Localized("CarTitle", root, new Vector3(0f, 130f, 0f)).gameObject;
 
 			m.darkQuad = Overlay("DarkQuad", gui, new Vector3(0f, 0f, 5f), new Vector3(1000f, 800f, 1f));
 			m.hintGO = Overlay("RotateHint", gui, new Vector3(0f, -40f, 0f), new Vector3(120f, 40f, 1f));
 			m.hintGO.SetActive(false);
 			m.msgWindow = Overlay("MsgWindow", gui, new Vector3(0f, 210f, -1f), new Vector3(400f, 60f, 1f));
-			Build.Text("MsgText", m.msgWindow, Vector3.zero).gameObject.AddComponent<LocalizableText>();
+			Build.Localized("MsgText", m.msgWindow, Vector3.zero);
 			m.msgWindow.SetActive(false);
 
 			GameObject story = Build.Obj("StoryText");
 			story.layer = gui;
 			GameObject paragraph = Build.Obj("Text Paragraph", story, new Vector3(0f, 100f, -2f));
 			paragraph.AddComponent<TextParagraph>().isOnMyCar = true;
-			Build.Text("Text", paragraph, Vector3.zero).gameObject.AddComponent<LocalizableText>();
+			Build.Localized("Text", paragraph, Vector3.zero);
 			m.storyTextContainer = story;
 			Build.Fill(m);
 		}
@@ -79,12 +75,9 @@ namespace Host
 		static void FavoriteCars()
 		{
 			int gui = Build.Layer("Gui");
-			Camera main = Build.Camera("Main Camera", null, true, 300f, ~(1 << gui | 1 << Build.Layer("Menu")), 0f);
+			Camera main = MainCamera(true, 300f, ~(1 << gui | 1 << Build.Layer("Menu")));
 			main.transform.position = Vector3.zero;
-			main.gameObject.tag = "MainCamera";
-			main.gameObject.AddComponent<AudioListener>();
-			Camera guiCam = Build.Camera("Gui Camera", null, true, 160f, 1 << gui, 5f);
-			guiCam.clearFlags = CameraClearFlags.Depth;
+			Camera guiCam = GuiCamera();
 			GameObject root = Build.Obj("Gui");
 			root.layer = gui;
 

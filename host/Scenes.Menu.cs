@@ -24,9 +24,7 @@ namespace Host
 
 			GameObject root = Build.Obj("Menu Container", null, new Vector3(0f, -52f, 0f));
 			root.layer = menu;
-			AudioSource click = root.AddComponent<AudioSource>();
-			click.playOnAwake = false;
-			click.clip = Clip("Menu/button", 0.3f);
+			Sound(root, "Menu/button", 0.3f);
 			Menu3D m = root.AddComponent<Menu3D>();
 			m.menuCamera = cam;
 			Build.Quad("OutsideMenu", root, new Vector3(0f, 0f, 5f), new Vector3(200f, 200f, 1f));
@@ -67,7 +65,7 @@ namespace Host
 			m.recordModeOn = Build.Shown("RecordModeOn", m.recordMode);
 
 			m.languageSubwindow = Window("Submenu_Language", root);
-			string[] languages = { "English", "French", "German", "Italian", "Spanish", "Swedish", "Chinese", "Japanese", "Korean" };
+			string[] languages = Settings.Languages;
 			for (int i = 0; i < languages.Length; i++) Button(languages[i], m.languageSubwindow, -20f + 20f * (i % 3), 9f - 8f * (i / 3), 16f, 6f);
 
 			// My car: the car's picture and name, the previous and next car, and the button that opens the garage (or buys).
@@ -132,9 +130,7 @@ namespace Host
 
 		static GameObject Title(string name, GameObject parent)
 		{
-			TextMesh t = Build.Text(name, parent, new Vector3(0f, 14f, -0.5f));
-			t.gameObject.AddComponent<LocalizableText>();
-			return t.gameObject;
+			return Build.Localized(name, parent, new Vector3(0f, 14f, -0.5f)).gameObject;
 		}
 
 		// The recording bar: record the page again, the previous and next pages, close; while recording, the countdown,

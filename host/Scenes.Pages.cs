@@ -13,7 +13,7 @@ namespace Host
 	{
 		static void RegisterPages()
 		{
-			List<string> pages = Settings.StoryPages();
+			List<string> pages = Settings.StoryPages;
 			for (int i = 0; i < pages.Count; i++)
 			{
 				string scene = pages[i];

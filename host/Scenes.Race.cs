@@ -110,10 +110,10 @@ namespace Host
 			PathAlternative[] alternatives = new PathAlternative[Lanes.Length];
 			for (int j = 0; j < Lanes.Length; j++)
 			{
-				paths[j] = Build.Add<PathContainer>(Build.Obj("Path" + j, root));
+				paths[j] = Build.Obj("Path" + j, root).AddComponent<PathContainer>();
 				for (int i = 0; i < count; i++)
 					paths[j].waypoints.Add(Build.Obj("wp" + i, paths[j].gameObject, TrackPoint(legs, i * step, Lanes[j])).transform);
-				PathAlternative alt = alternatives[j] = Build.Add<PathAlternative>(Build.Obj("Detour" + j, root));
+				PathAlternative alt = alternatives[j] = Build.Obj("Detour" + j, root).AddComponent<PathAlternative>();
 				alt.startIndex = detourStart;
 				alt.continueIndex = detourEnd;
 				for (int i = detourStart; i < detourEnd; i++)
@@ -144,22 +144,18 @@ namespace Host
 			}
 			Build.Obj("CarShadowDirection").transform.rotation = Quaternion.Euler(60f, 30f, 0f);
 
-			Camera cam = Build.Camera("Main Camera", null, false, 5f, ~(1 << Build.Layer("Menu") | 1 << gui), 0f);
-			cam.gameObject.tag = "MainCamera";
-			cam.gameObject.AddComponent<AudioListener>();
+			Camera cam = MainCamera(false, 5f, ~(1 << Build.Layer("Menu") | 1 << gui));
 			cam.transform.position = line + new Vector3(0f, 3f, 0f);
 			cam.gameObject.AddComponent<CameraFollow>();
-			Camera guiCam = Build.Camera("Gui Camera", null, true, 160f, 1 << gui, 5f);
+			Camera guiCam = GuiCamera();
 			// The frame-rate counter, top left.
 			GameObject fps = Build.Obj("HUDFPS");
 			fps.transform.position = new Vector3(0.02f, 0.98f, 0f);
 			fps.AddComponent<HUDFPS>();
 			guiCam.transform.position = Prefabs.HudPlace + new Vector3(0f, 0f, -10f);
-			guiCam.clearFlags = CameraClearFlags.Depth;
 
 			// The HUD: the speed and nitro bars, the nitro button (its holder plays the nitro-full warning), pause, the place.
-			GameObject hud = Build.Obj("Hud", null, Prefabs.HudPlace);
-			hud.layer = gui;
+			GameObject hud = Prefabs.HudRoot("Hud", Vector3.zero);
 			Build.Shown("gui_speed_bar", Build.Obj("gui_speed", hud, new Vector3(-150f, -120f, 0f)));
 			GameObject nitro = Build.Obj("gui_nitro", hud, new Vector3(150f, -120f, 0f));
 			Animation warn = nitro.AddComponent<Animation>();
@@ -167,14 +163,14 @@ namespace Host
 			warn.clips.Add(Build.Clip("gui_nitro_warn", 1f));
 			Build.Shown("gui_nitro_bar", nitro);
 			Build.Text("gui_racePos", hud, new Vector3(-180f, 130f, 0f));
-			GameManager manager = Build.Add<GameManager>(Build.Obj("GameManager"));
+			GameManager manager = Build.Obj("GameManager").AddComponent<GameManager>();
 			manager.btnNitro = Build.Quad("gui_nitro", nitro, Vector3.zero, new Vector3(70f, 70f, 1f)).AddComponent<GuiButton>();
 			manager.btnPause = Build.Quad("gui_pause", hud, new Vector3(180f, 130f, 0f), new Vector3(40f, 40f, 1f)).AddComponent<GuiButton>();
 			manager.btnNitro.guiCamera = manager.btnPause.guiCamera = manager.guiCamera = guiCam;
 			manager.guiParent = hud.transform;
 			manager.renderTextureOutput = Build.Shown("RenderTextureOutput", hud);
 
-			AISpawner spawner = Build.Add<AISpawner>(Build.Obj("AISpawner"));
+			AISpawner spawner = Build.Obj("AISpawner").AddComponent<AISpawner>();
 			spawner.spawnPointsSets = new Transform[] { grid.transform };
 			spawner.AIPrefabs = new GameObject[8];
 			for (int i = 0; i < spawner.AIPrefabs.Length; i++) spawner.AIPrefabs[i] = (GameObject)Resources.Load("Race/Prefabs/AICars/ai_car_" + (i + 1));
@@ -185,7 +181,7 @@ namespace Host
 			// Cones by the inner lane: easy takes all three away, medium two, hard one.
 			GameObject[] cones = new GameObject[3];
 			for (int k = 0; k < cones.Length; k++) cones[k] = TrackBox("cone", root, TrackPoint(legs, (k + 1) * count / 4 * step, 7f), post, wall);
-			ObstaclesRemover remover = Build.Add<ObstaclesRemover>(Build.Obj("ObstaclesRemover"));
+			ObstaclesRemover remover = Build.Obj("ObstaclesRemover").AddComponent<ObstaclesRemover>();
 			remover.easyObstacles = cones;
 			remover.mediumObstacles = new GameObject[] { cones[0], cones[1] };
 			remover.hardObstacles = new GameObject[] { cones[0] };

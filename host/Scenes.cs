@@ -21,9 +21,21 @@ namespace Host
 		// A main camera tagged MainCamera, orthographic, looking along +z at the scene.
 		static Camera MainCamera(float size)
 		{
-			Camera cam = Build.Camera("Main Camera", null, true, size, ~(1 << Build.Layer("Menu") | 1 << Build.Layer("StoryText") | 1 << Build.Layer("StoryTextHighlight")), 0f);
+			return MainCamera(true, size, ~(1 << Build.Layer("Menu") | 1 << Build.Layer("StoryText") | 1 << Build.Layer("StoryTextHighlight")));
+		}
+		static Camera MainCamera(bool orthographic, float size, int cullingMask)
+		{
+			Camera cam = Build.Camera("Main Camera", null, orthographic, size, cullingMask, 0f);
 			cam.gameObject.tag = "MainCamera";
 			cam.gameObject.AddComponent<AudioListener>();
+			return cam;
+		}
+
+		// The car game's GUI camera, over the main camera: layer Gui.
+		static Camera GuiCamera()
+		{
+			Camera cam = Build.Camera("Gui Camera", null, true, 160f, 1 << Build.Layer("Gui"), 5f);
+			cam.clearFlags = CameraClearFlags.Depth;
 			return cam;
 		}
 
@@ -31,7 +43,7 @@ namespace Host
 		static void Start()
 		{
 			Build.Obj("DetectLeaks");
-			Build.Add<InstallerLauncher>(Build.Obj("InstallerLauncher"));
+			Build.Obj("InstallerLauncher").AddComponent<InstallerLauncher>();
 		}
 
 		// The installer: a message, an OK button that comes back as RECONNECT, a progress bar and its value.
@@ -52,7 +64,7 @@ namespace Host
 			anim.playAutomatically = false;
 			anim.clips.Add(Build.Clip("idle", 1f));
 			Build.Text("ProgressVal", skin, new Vector3(0f, -0.5f, 0f));
-			Installer installer = Build.Add<Installer>(Build.Obj("Installer"));
+			Installer installer = Build.Obj("Installer").AddComponent<Installer>();
 			installer.installFontBasePath = "Installer/install_font_";
 			installer.videoName = "install.ogv";
 			// The movie shown on a screen while the bundles download.
@@ -70,10 +82,8 @@ namespace Host
 			cam.orthographic = false;
 			GameObject logo = Build.Quad("Logo", null, new Vector3(0f, 0f, 0f), Vector3.one);
 			GameObject roar = Build.Obj("EngineRoar");
-			AudioSource roarSound = roar.AddComponent<AudioSource>();
-			roarSound.playOnAwake = false;
-			roarSound.clip = Clip("Launch/engine_roar", 2.5f);
-			Launch launch = Build.Add<Launch>(Build.Obj("Launch"));
+			AudioSource roarSound = Sound(roar, "Launch/engine_roar", 2.5f);
+			Launch launch = Build.Obj("Launch").AddComponent<Launch>();
 			launch.cameraZoom = cam.gameObject;
 			launch.launchObject = logo;
 			launch.roar = roarSound;
@@ -97,14 +107,14 @@ namespace Host
 			GameObject voice = Build.Obj("Locutor");
 			AudioSource locutor = voice.AddComponent<AudioSource>();
 			locutor.playOnAwake = false;
-			Cover cover = Build.Add<Cover>(Build.Obj("Cover"));
+			Cover cover = Build.Obj("Cover").AddComponent<Cover>();
 			cover.locutor = locutor;
 		}
 
-		static AudioClip Clip(string path, float length)
+		// A silent clip of a length.
+		internal static AudioClip Clip(string path, float length)
 		{
-			AudioClip c = new AudioClip();
-			c.name = path.Substring(path.LastIndexOf('/') + 1);
+			AudioClip c = (AudioClip)Engine.Placeholder(typeof(AudioClip), path);
 			c.length = length;
 			return c;
 		}

@@ -12,12 +12,10 @@ namespace Host
 	{
 		public readonly Servers.ContentServer Content;
 		public readonly Servers.NewsletterServer Newsletter;
-		readonly TextWriter output;
 		bool quit;
 
 		public Session(string[] args, TextWriter output)
 		{
-			this.output = output;
 			string data = "playerdata", scene = null, language = null;
 			int seed = 1;
 			for (int i = 0; i + 1 < args.Length; i += 2)
@@ -44,14 +42,15 @@ namespace Host
 			if (language != null) Engine.Language = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), language, true);
 			UnityEngine.Random.InitState(seed);
 
-			Content = new Servers.ContentServer(Path.Combine(AppContext.BaseDirectory, "content"));
+			string content = Path.Combine(AppContext.BaseDirectory, "content");
+			Content = new Servers.ContentServer(content);
 			Content.Start();
 			Newsletter = new Servers.NewsletterServer(Engine.DataFolder);
 			Newsletter.Start();
 			Engine.HostMap["res.example"] = "127.0.0.1:" + Content.Port;
 			Engine.HostMap["newsletter.example"] = "127.0.0.1:" + Newsletter.Port;
 
-			Settings.Apply();
+			Settings.Apply(content);
 			Scenes.Register();
 			Prefabs.Register();
 			Assets.Register();
@@ -79,7 +78,7 @@ namespace Host
 				switch (p[0])
 				{
 					case "wait": Engine.Run(F(rest)); break;
-					case "frames": for (int i = 0, n = int.Parse(rest); i < n && !Engine.QuitRequested; i++) Engine.Step(); break;
+					case "frames": Engine.RunFrames(int.Parse(rest)); break;
 					case "tap": Gestures.Tap(rest); break;
 					case "swipe": { string[] a = rest.Split(' '); Gestures.Swipe(null, F(a[0]), F(a[1])); break; }
 					case "drag": { int s = rest.LastIndexOf(' '), s2 = rest.LastIndexOf(' ', s - 1); Gestures.Swipe(rest.Substring(0, s2), F(rest.Substring(s2 + 1, s - s2 - 1)), F(rest.Substring(s + 1))); break; }

@@ -1,6 +1,7 @@
 // Stand-in for the game's content server (the address at ResourcesEx.cs:43): it serves assetList.txt, built from its
 // bundle manifests, and each manifest as <BundleName>.assetbundle; anything else is not found.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -33,13 +34,11 @@ namespace Servers
 				Reply(response, 200, "text/plain", AssetList());
 				return;
 			}
-			foreach (string manifest in Directory.GetFiles(folder, "*.assetbundle"))
+			string manifest = Path.Combine(folder, file);
+			if (file.EndsWith(".assetbundle") && File.Exists(manifest))
 			{
-				if (Path.GetFileName(manifest) == file)
-				{
-					Reply(response, 200, "application/octet-stream", File.ReadAllText(manifest));
-					return;
-				}
+				Reply(response, 200, "application/octet-stream", File.ReadAllText(manifest));
+				return;
 			}
 			Reply(response, 404, "text/plain", "Not Found");
 		}
@@ -53,15 +52,24 @@ namespace Servers
 			foreach (string manifest in manifests)
 			{
 				string bundle = Path.GetFileNameWithoutExtension(manifest);
-				foreach (string raw in File.ReadAllLines(manifest))
-				{
-					string line = raw.Trim();
-					int sp = line.IndexOf(' ');
-					if (sp < 0 || line[0] == '#' || line.Substring(0, sp) == "Scene") continue;
-					list.Append(line.Substring(sp + 1).Trim()).Append(':').Append(bundle).Append('\n');
-				}
+				foreach (KeyValuePair<string, string> entry in Entries(manifest))
+					if (entry.Key != "Scene") list.Append(entry.Value).Append(':').Append(bundle).Append('\n');
 			}
 			return list.ToString();
+		}
+
+		// A manifest's lines "<Type> <path>" as (type, path); blank lines and # comments are left out.
+		public static List<KeyValuePair<string, string>> Entries(string manifest)
+		{
+			List<KeyValuePair<string, string>> entries = new List<KeyValuePair<string, string>>();
+			foreach (string raw in File.ReadAllLines(manifest))
+			{
+				string line = raw.Trim();
+				int sp = line.IndexOf(' ');
+				if (sp < 0 || line[0] == '#') continue;
+				entries.Add(new KeyValuePair<string, string>(line.Substring(0, sp), line.Substring(sp + 1).Trim()));
+			}
+			return entries;
 		}
 	}
 }

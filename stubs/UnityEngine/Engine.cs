@@ -809,9 +809,9 @@ namespace UnityEngine
 				SendApplicationPause(false);
 			}
 		}
-		public static void Run(float seconds)
+		public static void Run(float seconds) { RunFrames((int)Math.Round(seconds / FrameTime)); }
+		public static void RunFrames(int frames)
 		{
-			int frames = (int)Math.Round(seconds / FrameTime);
 			for (int i = 0; i < frames && !QuitRequested; i++) Step();
 		}
 		// Web requests finish before the frame that reads them, so runs repeat.
