@@ -12,7 +12,6 @@ namespace UnityEngine
 		public int frequency = 44100;
 		public int channels = 1;
 		public int samples { get { return (int)(length * frequency); } }
-		public bool isReadyToPlay { get { return true; } }
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
 		{
 			AudioClip c = new AudioClip();
@@ -30,14 +29,10 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public float minDistance = 1f;
 		public float maxDistance = 500f;
-		public float panLevel = 1f;
-		public float dopplerLevel = 1f;
 		public AudioRolloffMode rolloffMode;
-		public bool ignoreListenerVolume;
 		[NonSerialized] AudioClip playing;
 		[NonSerialized] float startReal;
 		[NonSerialized] float offset;

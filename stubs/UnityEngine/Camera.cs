@@ -63,7 +63,6 @@ namespace UnityEngine
 			get { return m_Aspect > 0f ? m_Aspect : pixelWidth / pixelHeight; }
 			set { m_Aspect = value; }
 		}
-		public void ResetAspect() { m_Aspect = -1f; }
 
 		// Half the view's height at a distance along the view direction.
 		float HalfHeight(float distance)

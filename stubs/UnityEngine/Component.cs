@@ -85,7 +85,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool startQueued;
 		[NonSerialized] internal bool enabledActive;
 
-		public bool useGUILayout = true;
 
 		public static void print(object message) { Debug.Log(message); }
 

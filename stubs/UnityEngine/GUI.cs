@@ -15,14 +15,12 @@ namespace UnityEngine
 		public Vector2 mousePosition;
 		public Vector2 delta;
 		public int button;
-		public int clickCount;
 		public void Use() { type = EventType.Used; }
 	}
 
 	public class GUIStyleState
 	{
 		public Texture2D background;
-		public Color textColor = Color.black;
 	}
 
 	public class RectOffset
@@ -38,7 +36,6 @@ namespace UnityEngine
 		public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
 		public RectOffset margin = new RectOffset(), padding = new RectOffset(), border = new RectOffset();
 		public float fixedWidth, fixedHeight;
-		public bool stretchWidth = true, stretchHeight;
 		public bool wordWrap;
 		public Font font;
 		public int fontSize;
@@ -69,10 +66,9 @@ namespace UnityEngine
 	public sealed class GUISkin : Object
 	{
 		public Font font;
-		public GUIStyle box = Styled("box"), label = Styled("label"), button = Styled("button"), textField = Styled("textfield");
+		public GUIStyle box = Styled("box"), label = Styled("label"), button = Styled("button");
 		public GUIStyle scrollView = Styled("scrollview");
-		public GUIStyle horizontalScrollbar = Styled("horizontalscrollbar"), verticalScrollbar = Styled("verticalscrollbar");
-		public GUIStyle horizontalSlider = Styled("horizontalslider"), verticalSlider = Styled("verticalslider");
+		public GUIStyle verticalScrollbar = Styled("verticalscrollbar");
 		public GUIStyle[] customStyles = new GUIStyle[0];
 		static GUIStyle Styled(string name)
 		{
@@ -80,11 +76,6 @@ namespace UnityEngine
 			s.name = name;
 			s.normal.background = new Texture2D(4, 4);
 			return s;
-		}
-		public GUIStyle GetStyle(string styleName)
-		{
-			foreach (GUIStyle s in customStyles) if (s.name == styleName) return s;
-			return new GUIStyle();
 		}
 	}
 
@@ -100,7 +91,6 @@ namespace UnityEngine
 		static Vector2 downPosition = new Vector2(-1e6f, -1e6f);
 		public static Color color = Color.white;
 		public static Color backgroundColor = Color.white;
-		public static Color contentColor = Color.white;
 		public static bool enabled = true;
 		public static int depth;
 		public static string tooltip = "";

@@ -38,7 +38,6 @@ namespace UnityEngine
 		static Vector3 lastMouse;
 
 		public static Vector3 acceleration = new Vector3(0f, 0f, -1f);
-		public static bool multiTouchEnabled = true;
 
 		// The host sets the touches of the next frame; keys pressed and released.
 		public static void SetTouches(params Touch[] touches) { nextTouches = touches; }
@@ -85,8 +84,6 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return held.Contains(key) || down.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool anyKey { get { return held.Count > 0 || frameTouches.Length > 0; } }
-		public static bool anyKeyDown { get { return down.Count > 0 || GetMouseButtonDown(0); } }
 	}
 
 	public enum iPhoneKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }
@@ -97,8 +94,6 @@ namespace UnityEngine
 		public string text;
 		public bool done;
 		public bool active;
-		public bool wasCanceled;
-		public static bool hideInput;
 		public static bool visible { get { return current != null && current.active; } }
 		public static Rect area { get { return visible ? new Rect(0f, 0f, Screen.width, Screen.height / 2f) : new Rect(); } }
 

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-	public enum RigidbodyInterpolation { None = 0, Interpolate = 1, Extrapolate = 2 }
-	public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
 
 	public struct LayerMask
 	{
@@ -30,17 +28,10 @@ namespace UnityEngine
 		}
 	}
 
-	public class PhysicMaterial : Object
-	{
-		public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
-	}
-
 	public class Collider : Component
 	{
 		public bool enabled = true;
 		public bool isTrigger;
-		public PhysicMaterial material;
-		public PhysicMaterial sharedMaterial;
 		public Rigidbody attachedRigidbody
 		{
 			get
@@ -125,8 +116,6 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		public Mesh sharedMesh;
-		public bool convex;
-		public bool smoothSphereCollisions;
 		public override Bounds bounds
 		{
 			get
@@ -159,7 +148,6 @@ namespace UnityEngine
 		public Vector3 point;
 		public Vector3 normal;
 		internal Collider m_This, m_Other;
-		public Collider thisCollider { get { return m_This; } }
 		public Collider otherCollider { get { return m_Other; } }
 	}
 
@@ -186,12 +174,6 @@ namespace UnityEngine
 		public bool isKinematic;
 		public bool useGravity = true;
 		public bool freezeRotation;
-		public bool detectCollisions = true;
-		public RigidbodyInterpolation interpolation;
-		public RigidbodyConstraints constraints;
-		public float maxAngularVelocity = 7f;
-		public int solverIterationCount = 6;
-		public float sleepVelocity = 0.14f;
 		[NonSerialized] Vector3 m_CenterOfMass;
 		[NonSerialized] bool sleeping;
 		[NonSerialized] internal Vector3 force;
@@ -215,14 +197,8 @@ namespace UnityEngine
 		}
 		public void AddRelativeForce(Vector3 f) { AddForce(transform.TransformDirection(f), ForceMode.Force); }
 		public void AddRelativeForce(Vector3 f, ForceMode mode) { AddForce(transform.TransformDirection(f), mode); }
-		public void AddTorque(Vector3 t) { angularVelocity += t / Mathf.Max(mass, 1e-4f) * Time.fixedDeltaTime; }
-		public void AddForceAtPosition(Vector3 f, Vector3 position) { AddForce(f, ForceMode.Force); }
-		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
 		public void Sleep() { sleeping = true; velocity = Vector3.zero; angularVelocity = Vector3.zero; }
 		public void WakeUp() { sleeping = false; }
-		public bool IsSleeping() { return sleeping; }
-		public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass); }
 
 		// One physics step: the wheels' car model when the body holds wheel colliders, else plain integration.
 		internal void Step(float dt)
@@ -256,8 +232,6 @@ namespace UnityEngine
 		public Vector3 forwardDir;
 		public Vector3 sidewaysDir;
 		public float force;
-		public float forwardSlip;
-		public float sidewaysSlip;
 	}
 
 	public struct JointSpring { public float spring, damper, targetPosition; }
@@ -364,7 +338,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = -1;
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		static readonly HashSet<int> ignored = new HashSet<int>();
 		// The overlapping pairs of the last step, by their two colliders' ids.

@@ -9,7 +9,6 @@ namespace UnityEngine
 	public enum iPhoneGeneration { Unknown = 0, iPhone = 1, iPhone3G = 2, iPhone3GS = 3, iPodTouch1Gen = 4, iPodTouch2Gen = 5, iPodTouch3Gen = 6, iPad1Gen = 7, iPhone4 = 8, iPodTouch4Gen = 9, iPad2Gen = 10, iPhone4S = 11, iPad3Gen = 12, iPhoneUnknown = 10001, iPadUnknown = 10002, iPodTouchUnknown = 10003 }
 	public enum FullScreenMovieControlMode { Full = 0, Minimal = 1, CancelOnInput = 2, Hidden = 3 }
 	public enum FullScreenMovieScalingMode { None = 0, AspectFit = 1, AspectFill = 2, Fill = 3 }
-	public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
 
 	public static class SystemInfo
 	{
@@ -24,19 +23,12 @@ namespace UnityEngine
 		public static string operatingSystem { get { return Setting("operatingSystem", "Android OS 4.0.4 / API-15"); } }
 		public static string graphicsDeviceVendor { get { return Setting("graphicsDeviceVendor", "ARM"); } }
 		public static string graphicsDeviceName { get { return Setting("graphicsDeviceName", "Mali-400 MP"); } }
-		public static string graphicsDeviceVersion { get { return Setting("graphicsDeviceVersion", "OpenGL ES 2.0"); } }
-		public static int graphicsMemorySize { get { return 256; } }
-		public static int systemMemorySize { get { return 1024; } }
-		public static int processorCount { get { return 2; } }
-		public static DeviceType deviceType { get { return DeviceType.Handheld; } }
-		public static bool supportsRenderTextures { get { return true; } }
 	}
 
 	public static class iPhoneSettings
 	{
 		public static bool screenCanDarken = true;
 		public static iPhoneGeneration generation { get { return iPhoneGeneration.Unknown; } }
-		public static string uniqueIdentifier { get { return SystemInfo.deviceUniqueIdentifier; } }
 	}
 
 	public static class Handheld
@@ -51,7 +43,6 @@ namespace UnityEngine
 			Engine.moviePending = true;
 			return true;
 		}
-		public static void Vibrate() { Engine.Log("[vibrate]"); }
 	}
 
 	// A Java object: calls go to the C# stand-in's method of the same name.

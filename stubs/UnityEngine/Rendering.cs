@@ -43,15 +43,12 @@ namespace UnityEngine
 		public Shader shader { get { return m_Shader; } set { m_Shader = value; } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-		public Vector2 mainTextureScale = Vector2.one;
-		public Vector2 mainTextureOffset = Vector2.zero;
 		public void SetColor(string propertyName, Color c) { colors[propertyName] = c; }
 		public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : new Color(0f, 0f, 0f, 0f); }
 		public void SetTexture(string propertyName, Texture t) { textures[propertyName] = t; }
 		public Texture GetTexture(string propertyName) { Texture t; return textures.TryGetValue(propertyName, out t) ? t : null; }
 		public void SetFloat(string propertyName, float v) { floats[propertyName] = v; }
 		public float GetFloat(string propertyName) { float v; return floats.TryGetValue(propertyName, out v) ? v : 0f; }
-		public bool HasProperty(string propertyName) { return textures.ContainsKey(propertyName) || colors.ContainsKey(propertyName) || floats.ContainsKey(propertyName); }
 		public void CopyPropertiesFromMaterial(Material m)
 		{
 			m_Shader = m.m_Shader;
@@ -74,14 +71,6 @@ namespace UnityEngine
 		public int[] triangles = new int[0];
 		public Color[] colors = new Color[0];
 		public Bounds bounds = new Bounds(Vector3.zero, Vector3.one);
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) return;
-			Bounds b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices) b.Encapsulate(v);
-			bounds = b;
-		}
-		public void RecalculateNormals() { }
 		public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
 	}
 
@@ -102,8 +91,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public bool castShadows = true;
-		public bool receiveShadows = true;
 		Material[] m_Materials = new Material[] { new Material() };
 		[NonSerialized] bool[] m_Instanced = new bool[1];
 		[NonSerialized] internal bool wasVisible;
@@ -170,7 +157,6 @@ namespace UnityEngine
 		public virtual int height { get { return m_Height; } set { m_Height = value; } }
 		public FilterMode filterMode = FilterMode.Bilinear;
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
-		public int anisoLevel = 1;
 	}
 
 	public class Texture2D : Texture
@@ -220,10 +206,6 @@ namespace UnityEngine
 			for (int i = 0; i < r.Length; i++) r[i] = pixels[i];
 			return r;
 		}
-		public void SetPixels32(Color32[] colors)
-		{
-			for (int i = 0; i < pixels.Length && i < colors.Length; i++) pixels[i] = colors[i];
-		}
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
@@ -268,8 +250,6 @@ namespace UnityEngine
 		public RenderTextureFormat format;
 		public bool isCubemap;
 		public bool isPowerOfTwo;
-		public bool useMipMap;
-		bool created;
 		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{
@@ -280,9 +260,8 @@ namespace UnityEngine
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default); }
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return new RenderTexture(width, height, depthBuffer, format); }
 		public static void ReleaseTemporary(RenderTexture temp) { if ((object)temp != null) temp.Release(); }
-		public bool Create() { created = true; Pixels(); return true; }
-		public void Release() { created = false; pixels = null; }
-		public bool IsCreated() { return created; }
+		public bool Create() { Pixels(); return true; }
+		public void Release() { pixels = null; }
 		Color[] Pixels()
 		{
 			if (pixels == null) pixels = new Color[m_Width * m_Height];
@@ -318,12 +297,9 @@ namespace UnityEngine
 		public Font font;
 		public int fontSize;
 		public float characterSize = 1f;
-		public float lineSpacing = 1f;
-		public float offsetZ;
 		public TextAnchor anchor = TextAnchor.UpperLeft;
 		public TextAlignment alignment = TextAlignment.Left;
 		public Color color = Color.white;
-		public float tabSize = 4f;
 	}
 
 	public class GUIElement : Behaviour
@@ -347,7 +323,6 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public TextAnchor anchor;
 		public TextAlignment alignment;
-		public Vector2 pixelOffset;
 	}
 
 	public class GUITexture : GUIElement
@@ -373,15 +348,13 @@ namespace UnityEngine
 		public Color color = Color.white;
 		public float intensity = 1f;
 		public float range = 10f;
-		public float spotAngle = 30f;
 	}
 
 	public class ParticleEmitter : Component
 	{
 		public bool emit = true;
 		public bool enabled = true;
-		public float minSize = 0.1f, maxSize = 0.1f, minEnergy = 3f, maxEnergy = 3f, minEmission = 50f, maxEmission = 50f;
-		public Vector3 worldVelocity, localVelocity;
+		public float maxEnergy = 3f, minEmission = 50f, maxEmission = 50f;
 		[NonSerialized] int emitted;
 		public int particleCount
 		{
@@ -393,7 +366,6 @@ namespace UnityEngine
 		}
 		public void Emit() { emitted += (int)Mathf.Max(1f, minEmission); }
 		public void Emit(int count) { emitted += count; }
-		public void ClearParticles() { emitted = 0; }
 	}
 
 	public class ParticleAnimator : Component
@@ -493,21 +465,12 @@ namespace UnityEngine
 			States[c.name] = s;
 			return s;
 		}
-		public void AddClip(AnimationClip c, string newName)
-		{
-			AnimationClip named = new AnimationClip();
-			named.name = newName; named.length = c.length; named.wrapMode = c.wrapMode;
-			clips.Add(named);
-			if (states != null) AddState(named);
-		}
 		public AnimationState this[string name]
 		{
 			get { AnimationState s; return States.TryGetValue(name, out s) ? s : null; }
 		}
 		public IEnumerator<AnimationState> GetEnumerator() { return States.Values.GetEnumerator(); }
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() { return GetEnumerator(); }
-		public int GetClipCount() { return States.Count; }
-		public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
 
 		public bool isPlaying
 		{
@@ -517,12 +480,6 @@ namespace UnityEngine
 				foreach (AnimationState s in States.Values) if (s.enabled) return true;
 				return false;
 			}
-		}
-		public bool IsPlaying(string name)
-		{
-			Advance();
-			AnimationState s = this[name];
-			return s != null && s.enabled;
 		}
 		public bool Play() { return (object)clip != null && Play(clip.name); }
 		public bool Play(PlayMode mode) { return Play(); }
@@ -554,8 +511,6 @@ namespace UnityEngine
 		public void CrossFade(string name, float fadeLength) { Play(name); }
 		public void Stop() { foreach (AnimationState s in States.Values) s.enabled = false; queue.Clear(); }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.enabled = false; }
-		public void Rewind() { foreach (AnimationState s in States.Values) s.time = 0f; }
-		public void Sample() { }
 		void Advance()
 		{
 			foreach (AnimationState s in States.Values)
@@ -577,9 +532,6 @@ namespace UnityEngine
 	{
 		public static QualityLevel currentLevel = QualityLevel.Good;
 		public static int masterTextureLimit;
-		public static int pixelLightCount = 1;
-		public static int antiAliasing;
-		public static int vSyncCount = 1;
 	}
 
 }

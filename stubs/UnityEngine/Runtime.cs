@@ -15,15 +15,11 @@ namespace UnityEngine
 		public static float time;
 		public static float fixedTime;
 		public static float fixedDeltaTime = 0.02f;
-		public static float maximumDeltaTime = 0.3333333f;
 		public static float timeScale = 1f;
 		public static float realtimeSinceStartup;
 		public static float timeSinceLevelLoad;
 		public static int frameCount;
-		public static int captureFramerate;
 		public static float deltaTime { get { return Engine.inFixedStep ? fixedDeltaTime : frameDelta; } }
-		public static float smoothDeltaTime { get { return frameDelta; } }
-		public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
 		internal static void BeginFrame(float real)
 		{
 			frameCount++;
@@ -42,29 +38,10 @@ namespace UnityEngine
 		public static float value { get { return (float)rng.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				Vector3 v;
-				do { v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); } while (v.sqrMagnitude > 1f);
-				return v;
-			}
-		}
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				Vector2 v;
-				do { v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); } while (v.sqrMagnitude > 1f);
-				return v;
-			}
-		}
 	}
 
 	public static class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
 		public static void Log(object message) { Engine.Log("[log] " + message); }
 		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Engine.Log("[warning] " + message); }
@@ -78,7 +55,6 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void Break() { }
 	}
 
 	public enum RuntimePlatform
@@ -101,8 +77,6 @@ namespace UnityEngine
 	{
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
-		public static bool runInBackground;
-		public static int targetFrameRate = -1;
 		public static RuntimePlatform platform { get { return Engine.Platform; } }
 		public static SystemLanguage systemLanguage { get { return Engine.Language; } }
 		public static string persistentDataPath { get { return Path.GetFullPath(Engine.DataFolder).TrimEnd('/'); } }
@@ -111,7 +85,6 @@ namespace UnityEngine
 		public static string streamingAssetsPath { get { return dataPath + "/StreamingAssets"; } }
 		public static string loadedLevelName { get { return Engine.loadedLevelName; } }
 		public static int loadedLevel { get { return Engine.loadedLevel; } }
-		public static int levelCount { get { return Engine.SceneOrder.Count; } }
 		public static bool isLoadingLevel { get { return Engine.IsLoadingLevel; } }
 		public static void LoadLevel(string name) { Engine.QueueLevel(name, false); }
 		public static void LoadLevel(int index) { Engine.QueueLevel(LevelName(index), false); }
@@ -135,11 +108,7 @@ namespace UnityEngine
 	{
 		public static int width { get { return Engine.ScreenWidth; } }
 		public static int height { get { return Engine.ScreenHeight; } }
-		public static float dpi { get { return 160f; } }
 		public static ScreenOrientation orientation = ScreenOrientation.LandscapeLeft;
-		public static bool autorotateToPortrait, autorotateToPortraitUpsideDown, autorotateToLandscapeLeft = true, autorotateToLandscapeRight = true;
-		public static int sleepTimeout;
-		public static bool showCursor = true;
 	}
 
 	public static class PlayerPrefs
@@ -189,7 +158,6 @@ namespace UnityEngine
 		}
 		public static void SetInt(string key, int value) { Set(key, value); }
 		public static void SetFloat(string key, float value) { Set(key, value); }
-		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue)
 		{
@@ -284,8 +252,6 @@ namespace UnityEngine
 		internal AsyncOperation(bool done) { m_Done = done; }
 		public bool isDone { get { return m_Done; } }
 		public float progress { get { return m_Done ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; }
 	}
 }
 

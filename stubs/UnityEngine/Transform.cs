@@ -80,11 +80,6 @@ namespace UnityEngine
 		{
 			foreach (Transform c in children.ToArray()) c.parent = null;
 		}
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; (object)t != null; t = t.parentTransform) if ((object)t == (object)p) return true;
-			return false;
-		}
 
 		public Transform Find(string name)
 		{
@@ -140,12 +135,6 @@ namespace UnityEngine
 		{
 			if (relativeTo == Space.Self) m_LocalRotation = m_LocalRotation * q;
 			else rotation = q * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 		public void LookAt(Transform target, Vector3 worldUp) { LookAt(target.position, worldUp); }

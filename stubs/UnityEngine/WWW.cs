@@ -155,7 +155,6 @@ namespace UnityEngine
 		public string url { get { return m_Url; } }
 		public bool isDone { get { return task.IsCompleted; } }
 		public float progress { get { return task.IsCompleted ? 1f : 0f; } }
-		public float uploadProgress { get { return task.IsCompleted ? 1f : 0f; } }
 		public string error { get { return task.IsCompleted ? m_Error : null; } }
 		public byte[] bytes { get { return task.IsCompleted ? m_Bytes : new byte[0]; } }
 		public int bytesDownloaded { get { return bytes.Length; } }
@@ -170,7 +169,6 @@ namespace UnityEngine
 				return t;
 			}
 		}
-		public void LoadImageIntoTexture(Texture2D tex) { tex.LoadImage(bytes); }
 		public AssetBundle assetBundle
 		{
 			get
@@ -188,8 +186,6 @@ namespace UnityEngine
 		}
 		public void Dispose() { }
 
-		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s); }
 	}
 
 	public class AssetBundle : Object
@@ -236,7 +232,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public Object mainAsset { get { return entries.Count > 0 ? Load(entries[0].Value) : null; } }
 		public bool Contains(string name)
 		{
 			foreach (KeyValuePair<string, string> e in entries) if (string.Equals(e.Value, name, StringComparison.OrdinalIgnoreCase)) return true;
