@@ -1962,23 +1962,23 @@ public class Menu3D : MonoBehaviour
 			if (language == SystemLanguage.Spanish) {
 				postfix = "es_";
 
-				selectedInfoDlg = null;
+				selectedInfoDlg = InfoDlgCN;
 			} else if (language == SystemLanguage.Italian) {
 				postfix = "it_";
 
-				selectedInfoDlg = null;
+				selectedInfoDlg = InfoDlgCN;
 			} else if (language == SystemLanguage.French) {
 				postfix = "fr_";
 
-				selectedInfoDlg = null;
+				selectedInfoDlg = InfoDlgCN;
 			}else if (language == SystemLanguage.German) {
 				postfix = "de_";
 
-				selectedInfoDlg = null;
+				selectedInfoDlg = InfoDlgCN;
 			}else if (language == SystemLanguage.Swedish) {
 				postfix = "se_";
 
-				selectedInfoDlg = null;
+				selectedInfoDlg = InfoDlgCN;
 			}else if (language == SystemLanguage.Chinese) {
 				postfix = "cn_";
 
@@ -1986,11 +1986,11 @@ public class Menu3D : MonoBehaviour
 			}else if (language == SystemLanguage.Korean) {
 				postfix = "kr_";
 
-				selectedInfoDlg = null;
+				selectedInfoDlg = InfoDlgCN;
 			}else if (language == SystemLanguage.Japanese) {
 				postfix = "jp_";
 
-				selectedInfoDlg = null;
+				selectedInfoDlg = InfoDlgCN;
 			}
 			
 			if (selectedInfoDlg != null) {

@@ -45,11 +45,9 @@ public class SupportHD : MonoBehaviour {
 					}
 				} else {
 					if(useSharedMaterial){
-						// Non-localizable SD still appends the language extension, while
-						// non-localizable HD below does not.
-						renderer.sharedMaterial.mainTexture = (Texture2D)ResourcesEx.Load(pathResourceSD+LocalizationManager.resourceExtension,SharedMaterialCallback);
+						renderer.sharedMaterial.mainTexture = (Texture2D)ResourcesEx.Load(pathResourceSD,SharedMaterialCallback);
 					} else {	
-						renderer.material.mainTexture = (Texture2D)ResourcesEx.Load(pathResourceSD+LocalizationManager.resourceExtension,MaterialCallback);
+						renderer.material.mainTexture = (Texture2D)ResourcesEx.Load(pathResourceSD,MaterialCallback);
 					}	
 				}	
 			} else {

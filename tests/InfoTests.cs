@@ -154,11 +154,11 @@ namespace Tests
 		}
 
 		// On a screen under 1024 pixels wide the info window shows one pane at a time, chosen by its tabs, and a fourth
-		// tab of banners whose links ask first too.
+		// tab of banners whose links ask first too; in a language other than English too, with the banners' pictures.
 		[Fact]
 		public void SmallScreenInfoHasTabsAndBanners()
 		{
-			using (Game game = new Game("--screen", "800x600"))
+			using (Game game = new Game("--screen", "480x320", "--language", "Spanish"))
 			{
 				OpenInfo(game);
 				string window = "[find] Menu Container/Submenu_Info_Android_SD(Clone)/Submenu_Window/";
@@ -166,8 +166,9 @@ namespace Tests
 				Assert.Contains(window + "Help active=True", seen);
 				Assert.Contains("[find] Credits not found", seen);
 
-				seen = game.Run("tap ButtonCredits\nfind Credits\nfind Help\ntap ButtonOtherApps\nwait 0.5\ntap Banner2\nwait 1\ntap BtnCancel\nwait 1");
+				seen = game.Run("tap ButtonCredits\nfind Credits\nfind Help\ntap ButtonOtherApps\nwait 2\nfind Banner1\ntap Banner2\nwait 1\ntap BtnCancel\nwait 1");
 				Assert.Contains(window + "Credits active=True", seen);
+				Assert.Contains("Banners/Banner1 active=True pos=(-20.0, -11.7, -0.5) enabled=True color=RGBA(1.000, 1.000, 1.000, 1.000) texture=Banner1", seen);
 				Assert.Contains("[find] Help not found", seen);
 				Assert.Contains("[url] https://www.example.com/app2", seen);
 				Assert.DoesNotContain("[exception]", seen);
