@@ -3105,6 +3105,11 @@ public class Menu3D : MonoBehaviour
 		dlgLinkWarningWindow.UpdateButtonsBounds();
 	}
 	
+	public void AlarmDialogueAnimFinished()
+	{
+		alarmDialogue.UpdateButtonsBounds();
+	}
+	
 	public void OnPauseDialogStartAgain(GuiButton sender)
 	{
 		gameObject.audio.Play();

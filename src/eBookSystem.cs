@@ -266,8 +266,11 @@ public class eBookSystem : MonoBehaviour {
 					Application.LoadLevel(sceneName);
 				});
 				// When the asset bundle is not there, a download notice is shown instead of
-				// loading the scene.
-				if( obj == null ) Menu3D.AlarmAssetsUndownloaded(null);
+				// loading the scene, and the page stays as if there were none in that direction.
+				if( obj == null ) {
+					Menu3D.AlarmAssetsUndownloaded(null);
+					yield return StartCoroutine(navigateToScene(string.Empty));
+				}
 			}
 			else{
 				Application.LoadLevel(sceneName);

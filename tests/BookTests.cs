@@ -90,7 +90,8 @@ namespace Tests
 		}
 
 		// The pages after chapter 1 load through the StoryScene bundle (its download is in the last page's test): when its
-		// download failed, the turn shows the "not downloaded" dialog and the page stays.
+		// download failed, the turn shows the "not downloaded" dialog and the page stays; Close closes it, and the book
+		// turns again.
 		[Fact]
 		public void PagesAfterChapterOneNeedTheStorySceneBundle()
 		{
@@ -105,6 +106,10 @@ namespace Tests
 				Assert.Contains("[scene] Scene8_1", seen);
 				Assert.Contains("text=\"This part has not been downloaded yet.", seen);
 				Assert.Equal("Scene9_1", game.Static("Globals", "lastSceneName"));
+
+				seen = game.Run("tap BtnOk\nwait 1\nfind DialogWindow(Clone)\nswipe 300 0\nwait 3");
+				Assert.Contains("[find] DialogWindow(Clone) not found", seen);
+				Assert.Contains("[scene] loaded Scene7_2", seen);
 			}
 		}
 	}
