@@ -195,6 +195,7 @@ public class StoryScene : MonoBehaviour {
 					{
 						ebooksystem.goToNext(); 
 					}
+					autoTurnTimer = -5000.0f;
 				}
 			}
 		}

@@ -76,7 +76,8 @@ namespace Tests
 			}
 		}
 
-		// Auto-turn: each page turns by itself once its narration has ended and touch has opened.
+		// Auto-turn: each page turns by itself once its narration has ended and touch has opened; on the locked Scene8_1
+		// the turn asks to buy the book once, and Cancel leaves the page without asking again.
 		[Fact]
 		public void AutoTurnTurnsThePagesByThemselves()
 		{
@@ -86,6 +87,10 @@ namespace Tests
 				Assert.Matches("loaded Scene1_2(.|\\n)*play Scene1_2 on Locution(.|\\n)*loaded Scene2_1(.|\\n)*loaded Scene2_2", seen);
 				Assert.Contains("[prefs] AutoTurnPages=1", seen);
 				Assert.DoesNotContain("[exception]", seen);
+
+				seen = game.Run(Steps.JumpTo8_1 + "wait 15\nfind DialogWindow(Clone)/Text\ntap BtnCancel\nwait 3\nfind DialogWindow(Clone)");
+				Assert.Contains("text=\"Buy the whole book to read on?\"", seen);
+				Assert.Contains("[find] DialogWindow(Clone) not found", seen);
 			}
 		}
 
