@@ -77,6 +77,7 @@ public class Scene13_1 : StoryScene {
 	}
 	
 	public void completeButtonTouch() {
+		buttonTouched = false;
 		activateVasilicaTouch();
 	}
 }

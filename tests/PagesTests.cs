@@ -62,6 +62,18 @@ namespace Tests
 			}
 		}
 
+		// Scene13_1: once its zoom has played, a tap on the cars plays it again, and again.
+		[Fact]
+		public void TheZoomReplaysOnEachTap()
+		{
+			using (Game game = BookTests.WithPrefs("LockBook", "0"))
+			{
+				string seen = game.Run(Steps.ToFirstPage + Steps.JumpTo8_1 + Steps.Swipes(6, 3) + "wait 20\ntap Zoom_Cars\nwait 8\ntap Zoom_Cars\nwait 1");
+				Assert.Contains("[scene] loaded Scene13_1", seen);
+				Assert.Equal(3, Steps.Count(seen, "play Zoom_Cars on Zoom_Cars"));
+			}
+		}
+
 		// The last page: its activity button swaps the text for the end text, plays "Race A" then "Race B", and opens
 		// the menu's race window.
 		[Fact]
