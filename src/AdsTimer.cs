@@ -9,7 +9,7 @@ public class AdsTimer : MonoBehaviour {
 	
 	private bool initialized = false;
 	
-	void Start () {
+	void OnEnable () {
 		StartCoroutine(bannerRepeater());
 	}
 	

@@ -6,7 +6,8 @@ namespace Tests
 	public class PartsTests
 	{
 		// On a small screen the info window's fourth tab shows the banners, their pictures from the Banners bundle, and
-		// the ad, which changes every second; a tap pauses the ads, so the ad stays, and another tap goes on.
+		// the ad, which changes every second; a tap pauses the ads, so the ad stays, and another tap goes on, also after
+		// another tab and back.
 		[Fact]
 		public void TheAdChangesEverySecondAndATapPausesIt()
 		{
@@ -20,6 +21,9 @@ namespace Tests
 				seen = game.Run("tap 100 100\nwait 2\nfind AdsBanner\ntap 100 100\nwait 1\nfind AdsBanner");
 				Assert.Matches("texture=banner2\\s.*\\s.*texture=banner0", seen);
 				Assert.DoesNotContain("[exception]", seen);
+
+				seen = game.Run("tap ButtonHelp\nwait 1\ntap ButtonOtherApps\nwait 1\ntap 100 100\nwait 1\nfind AdsBanner");
+				Assert.Contains("texture=banner1", seen);
 			}
 		}
 
