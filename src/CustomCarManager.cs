@@ -1068,7 +1068,8 @@ public class CustomCarManager : MonoBehaviour
 			ModalDialogWindow.CreateLoadDialog(LocalizationManager.GetText("DIALOG_LOADING")).dialogCamera.Render();
 			
 			// The story scene is loaded first, and the app menu is added on top of it.
-			Application.LoadLevel(storyGoToScenes[selectedCar.customCarIndex - 1]);
+			Globals.lastSceneName = storyGoToScenes[selectedCar.customCarIndex - 1];
+			Application.LoadLevel(Globals.lastSceneName);
 			Application.LoadLevelAdditive("app_menu");
 			Resources.UnloadUnusedAssets();
 		}

@@ -253,7 +253,8 @@ public class FavoriteCarsManager : MonoBehaviour
 			if(CustomCarManager.showStory)
             {
                 // customCarIndex is 1-based here, so 1 maps to scene entry 0.
-                Application.LoadLevel(CustomCarManager.storyGoToScenes[FavoriteCarsManager.lastSelectedCarFromCustomCarMgr.customCarIndex - 1]);
+                Globals.lastSceneName = CustomCarManager.storyGoToScenes[FavoriteCarsManager.lastSelectedCarFromCustomCarMgr.customCarIndex - 1];
+                Application.LoadLevel(Globals.lastSceneName);
                 Application.LoadLevelAdditive("app_menu");
 				Resources.UnloadUnusedAssets();
 			}

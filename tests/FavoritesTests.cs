@@ -22,6 +22,7 @@ namespace Tests
 				Assert.Contains("[find] FavoriteFrame(Clone)/photo active=True", seen);
 				Assert.Contains("texture=favorites_highres_customCar1.png", seen);
 				Assert.Contains("[scene] loaded Scene5_1", seen);
+				Assert.Equal("Scene5_1", game.Static("Globals", "lastSceneName"));
 				Assert.DoesNotContain("[exception]", Cars.WithoutMenuAlarm(seen));
 				string dir = Path.Combine(game.Data, "customcars");
 				Assert.Equal("431x246", Cars.PngSize(Path.Combine(dir, "favorites_customCar1.png")));

@@ -95,6 +95,7 @@ namespace Tests
 				Assert.Contains("[find] PlayerCar/engine_front_1/engine_front_1(Clone) active=True", seen);
 				Assert.Contains("[scene] loaded Scene5_1", seen);
 				Assert.Contains("[scene] loaded app_menu (additive)", seen);
+				Assert.Equal("Scene5_1", game.Static("Globals", "lastSceneName"));
 				Assert.DoesNotContain("[exception]", seen);
 				int version, carId;
 				List<int[]> parts = Cars.Config(Path.Combine(game.Data, "customcars", "customCar1"), out version, out carId);
