@@ -294,7 +294,7 @@ public class FavoriteCarsManager : MonoBehaviour
 	public void goToMyCar(){
 		CustomCarManager.showStory = false;
 		ModalDialogWindow.CreateLoadDialog(LocalizationManager.GetText("DIALOG_LOADING")).dialogCamera.Render();
-		Application.LoadLevel("myCar");
+		ResourcesEx.TryLoadAssetBundle("MyCar", delegate { Application.LoadLevel("myCar"); } );
 	}
 
 	// Handling swipes

@@ -8,7 +8,8 @@ namespace Tests
 	public class FavoritesTests
 	{
 		// FAVORITES in the garage saves the car to the first free slot: the low and high resolution photos, the slot's
-		// PlayerPrefs entry and config; the favourites scene shows the photo; back goes on to the story's next page.
+		// PlayerPrefs entry and config; the favourites scene shows the photo; back goes on to the story's next page. On a
+		// later start the menu's My Car window opens the favourite, and its My Car button the garage.
 		[Fact]
 		public void SavingAFavouriteFillsAFreeSlot()
 		{
@@ -31,6 +32,14 @@ namespace Tests
 				List<int[]> parts = Cars.Config(Path.Combine(dir, "favorite_customCar1"), out version, out slot);
 				Assert.Equal(1, slot);
 				Assert.Equal("2:0 5:1 18:4 23:5", Cars.Ids(parts));
+
+				game.Run("quit");
+				using (Game again = new Game(new string[0], game.Data))
+				{
+					seen = again.Run(Steps.ToFirstPage + Steps.OpenMenu + "tap button_mycar\nwait 1\ntap MyCarLeftButton\ntap MyCarSelectButton\nwait 5\ntap MyCarButton\nwait 5");
+					Assert.Contains("[scene] loaded favoriteCars", seen);
+					Assert.Contains("[scene] loaded myCar", seen);
+				}
 			}
 		}
 
