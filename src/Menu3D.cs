@@ -1961,36 +1961,22 @@ public class Menu3D : MonoBehaviour
 
 			if (language == SystemLanguage.Spanish) {
 				postfix = "es_";
-
-				selectedInfoDlg = InfoDlgCN;
 			} else if (language == SystemLanguage.Italian) {
 				postfix = "it_";
-
-				selectedInfoDlg = InfoDlgCN;
 			} else if (language == SystemLanguage.French) {
 				postfix = "fr_";
-
-				selectedInfoDlg = InfoDlgCN;
 			}else if (language == SystemLanguage.German) {
 				postfix = "de_";
-
-				selectedInfoDlg = InfoDlgCN;
 			}else if (language == SystemLanguage.Swedish) {
 				postfix = "se_";
-
-				selectedInfoDlg = InfoDlgCN;
 			}else if (language == SystemLanguage.Chinese) {
 				postfix = "cn_";
 
 				selectedInfoDlg = InfoDlgCN;
 			}else if (language == SystemLanguage.Korean) {
 				postfix = "kr_";
-
-				selectedInfoDlg = InfoDlgCN;
 			}else if (language == SystemLanguage.Japanese) {
 				postfix = "jp_";
-
-				selectedInfoDlg = InfoDlgCN;
 			}
 			
 			if (selectedInfoDlg != null) {
