@@ -90,11 +90,16 @@ public class CustomRaceMenu : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Purchase callback: re-reads lock flags, then refreshes both pictures so the Buy/Select
-	/// button state matches the new locks.
+	/// Purchase callback: records the bought item (no Menu3D is left in the garage to do it),
+	/// re-reads lock flags, then refreshes both pictures so the Buy/Select button state matches
+	/// the new locks.
 	/// </summary>
 	void BuyItemSuccess(string ItemCode)
 	{
+		if (ItemCode == Menu3D.BuyCarCode) PlayerPrefs.SetInt("LockCar", 0);
+		else if (ItemCode == Menu3D.PortoCode) PlayerPrefs.SetInt("LockPorto", 0);
+		else if (ItemCode == Menu3D.LondonCode) PlayerPrefs.SetInt("LockLondon", 0);
+		else if (ItemCode == Menu3D.RadiatorCode) PlayerPrefs.SetInt("LockRadiator", 0);
         LoadPricePoint();
 		Instance.loadCarPicture();
 		Instance.loadTrackPicture();

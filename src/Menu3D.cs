@@ -3238,6 +3238,7 @@ public class Menu3D : MonoBehaviour
 	
 		public void OnDestroy() {
 			instance = null;
+			ThreeIAPManager.purchaseSuccessfulEvent -= BuyItemSuccess;
 			
 			if(PluginOSControlHandler.Instance != null && PluginOSControlHandler.Instance.gameObject != null) {
 				Destroy(PluginOSControlHandler.Instance.gameObject);

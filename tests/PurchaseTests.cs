@@ -58,7 +58,8 @@ namespace Tests
 		{
 			using (Game game = new Game())
 			{
-				game.Run(Steps.ToFirstPage);
+				// Start again first: the menu is left and built again before the purchase.
+				game.Run(Steps.ToFirstPage + "pause\nresume\nwait 1\ntap BtnCancel\nwait 1\n" + Steps.ToFirstPage);
 				string seen = Steps.BuyTheBook(game) + game.Run("prefs\nscene");
 				Assert.Contains("[store] purchaseSuccessful 001", seen);
 				Assert.Contains("[prefs] LockBook=0", seen);
