@@ -96,10 +96,7 @@ public class CustomRaceMenu : MonoBehaviour {
 	/// </summary>
 	void BuyItemSuccess(string ItemCode)
 	{
-		if (ItemCode == Menu3D.BuyCarCode) PlayerPrefs.SetInt("LockCar", 0);
-		else if (ItemCode == Menu3D.PortoCode) PlayerPrefs.SetInt("LockPorto", 0);
-		else if (ItemCode == Menu3D.LondonCode) PlayerPrefs.SetInt("LockLondon", 0);
-		else if (ItemCode == Menu3D.RadiatorCode) PlayerPrefs.SetInt("LockRadiator", 0);
+		Menu3D.RecordPurchase(ItemCode);
         LoadPricePoint();
 		Instance.loadCarPicture();
 		Instance.loadTrackPicture();

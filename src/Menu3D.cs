@@ -480,27 +480,9 @@ public class Menu3D : MonoBehaviour
 			
 			Debug.Log("买到的道具编号是 :" + ItemCode);
 						
-			if(ItemCode == BuyCarCode)
+			RecordPurchase(ItemCode);
+			if (ItemCode == BookPurchaseCode)
 			{
-				PlayerPrefs.SetInt("LockCar", 0);
-			}
-			else if(ItemCode == LondonCode)
-			{
-				PlayerPrefs.SetInt("LockLondon", 0);
-			
-			}
-			else if(ItemCode == PortoCode)
-			{
-				PlayerPrefs.SetInt("LockPorto", 0);
-			} 
-			else if(ItemCode == RadiatorCode)
-			{
-				PlayerPrefs.SetInt("LockRadiator", 0);
-			} 
-			else if (ItemCode == BookPurchaseCode)
-			{
-
-				PlayerPrefs.SetInt("LockBook", 0);
 					
 					pagesPicture.renderer.material.shader = Shader.Find("Unlit/Transparent");
 				
@@ -537,6 +519,32 @@ public class Menu3D : MonoBehaviour
 				
 			}
 
+		}
+		
+		// Records a bought item's unlock in PlayerPrefs; the garage's race menu, where no Menu3D is left, calls it too.
+		public static void RecordPurchase(string ItemCode)
+		{
+			if(ItemCode == BuyCarCode)
+			{
+				PlayerPrefs.SetInt("LockCar", 0);
+			}
+			else if(ItemCode == LondonCode)
+			{
+				PlayerPrefs.SetInt("LockLondon", 0);
+			
+			}
+			else if(ItemCode == PortoCode)
+			{
+				PlayerPrefs.SetInt("LockPorto", 0);
+			} 
+			else if(ItemCode == RadiatorCode)
+			{
+				PlayerPrefs.SetInt("LockRadiator", 0);
+			} 
+			else if (ItemCode == BookPurchaseCode)
+			{
+				PlayerPrefs.SetInt("LockBook", 0);
+			}
 		}
 		
 		public void CancelItem(string ItemCode)
