@@ -93,8 +93,9 @@ public class CarSlotInfosContainer
 		// unchanged.
 		if(numberOfFavorites <=1) return currentInfo;
 		int newIndex = getIndexOfCurrentInfo(currentInfo)+1;
-		// Wraps within the favourite range only and skips the normal cars.
-		if(newIndex == Globals.normalCarsSlotCount+numberOfFavorites){
+		// Wraps within the favourite range only and skips the normal cars: from a normal car, or
+		// from a slot not found, it goes to the first favourite.
+		if(newIndex == Globals.normalCarsSlotCount+numberOfFavorites || newIndex < Globals.normalCarsSlotCount){
 			newIndex = Globals.normalCarsSlotCount;
 		}
 		return carSlotInfos[newIndex];
@@ -103,7 +104,7 @@ public class CarSlotInfosContainer
 	public CarSlotInfo getPreviousFavoriteCar(CarSlotInfo currentInfo){
 		if(numberOfFavorites <=1) return currentInfo;
 		int newIndex = getIndexOfCurrentInfo(currentInfo)-1;
-		if(newIndex == Globals.normalCarsSlotCount-1){
+		if(newIndex < Globals.normalCarsSlotCount){
 			newIndex = Globals.normalCarsSlotCount+numberOfFavorites-1;
 		}
 		return carSlotInfos[newIndex];
@@ -120,7 +121,7 @@ public class CarSlotInfosContainer
 	
 	public CarSlotInfo getPreviousCar(CarSlotInfo currentInfo){
 		int newIndex = getIndexOfCurrentInfo(currentInfo)-1;
-		if(newIndex == -1){
+		if(newIndex < 0){
 			newIndex = Globals.normalCarsSlotCount+numberOfFavorites-1;
 		}
 		return carSlotInfos[newIndex];

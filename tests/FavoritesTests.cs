@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 namespace Tests
@@ -60,6 +61,34 @@ namespace Tests
 				Assert.Equal(0xFF, jpg[0]);
 				Assert.Equal(0xD8, jpg[1]);
 				Assert.False(File.Exists(Path.Combine(game.Data, "customcars", "favorites_highres_customCar2.jpg")));
+			}
+		}
+
+		// Stepping from a slot that the list no longer holds (a copy whose lock flag has changed since, as car 2 after a
+		// bought unlock and a rebuild) stays on the list: back goes to the last slot, and the favourites' steps from it or
+		// from a normal car land on a favourite.
+		[Fact]
+		public void SteppingFromASlotNotOnTheListStaysOnIt()
+		{
+			using (Game game = new Game())
+			{
+				MethodInfo setInt = game.Type("UnityEngine", "UnityEngine.PlayerPrefs").GetMethod("SetInt");
+				setInt.Invoke(null, new object[] { "FavoriteIndex1", 1 });
+				setInt.Invoke(null, new object[] { "FavoriteIndex3", 3 });
+				Type container = game.Type("Game", "CarSlotInfosContainer"), info = game.Type("Game", "CarSlotInfo");
+				object slots = Activator.CreateInstance(container);
+				container.GetMethod("rebuildFromPlayerPrefs").Invoke(slots, null);
+				object unlockedCar2 = Activator.CreateInstance(info, 2, 2, false, false);
+				object firstCar = container.GetProperty("Item").GetValue(slots, new object[] { 0 });
+				Func<string, object, string> step = delegate(string method, object from)
+				{
+					object to = container.GetMethod(method).Invoke(slots, new object[] { from });
+					return info.GetProperty("carSlotIndex").GetValue(to) + (true.Equals(info.GetProperty("isFavorite").GetValue(to)) ? " favourite" : "");
+				};
+				Assert.Equal("3 favourite", step("getPreviousCar", unlockedCar2));
+				Assert.Equal("3 favourite", step("getPreviousFavoriteCar", unlockedCar2));
+				Assert.Equal("1 favourite", step("getNextFavoriteCar", unlockedCar2));
+				Assert.Equal("1 favourite", step("getNextFavoriteCar", firstCar));
 			}
 		}
 
