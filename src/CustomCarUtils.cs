@@ -400,8 +400,8 @@ public class CustomCarUtils {
                 break;
             case PartType.AIRLERON:
                 string lostPart = null;
-                // The dummy of the spoiler being replaced is found the same way it was chosen when
-                // built: default index if present, else prefab index.
+                // The dummy of the spoiler being replaced (or, with none stored, of the new one) is
+                // found the same way it was chosen when built: default index if present, else prefab index.
                 if(carConfig.parts[(int)newPart.type] != null) {
                     if(carConfig.parts[(int)newPart.type].defaultIdx >= 0) {
                         lostPart = "airleron_" + carConfig.parts[(int)newPart.type].defaultIdx;
@@ -411,7 +411,7 @@ public class CustomCarUtils {
                     }
                 }
                 else {
-                    lostPart = "airleron_" + newPart.defaultIdx;
+                    lostPart = "airleron_" + (newPart.defaultIdx >= 0 ? newPart.defaultIdx : newPart.prefabIdx);
                 }
                 Transform lostDummyPart = carConfig.customCar.Find(lostPart);
                 if(lostDummyPart.GetChildCount() > 0)

@@ -131,7 +131,8 @@ namespace Tests
 		}
 
 		// A save of the old format (no version; the part count first, the types one lower) is read with its types and ids
-		// moved up and the default headlights, and is written back in the current format.
+		// moved up and the default headlights, and is written back in the current format. It holds no spoiler: one chosen
+		// from the strip's end goes on the car.
 		[Fact]
 		public void OldFormatSaveIsReadAndWrittenBackInTheCurrentFormat()
 		{
@@ -149,14 +150,15 @@ namespace Tests
 						w.Write((int)p[0]); w.Write((int)p[1]); w.Write((int)p[2]); w.Write((int)p[3]); w.Write((string)p[4]); w.Write((int)p[5]);
 					}
 				}
-				string seen = game.Run(Cars.ToGarage + "find mesh\nfind engine_front_2(Clone)\ntap ExitButton\nwait 3");
+				string seen = game.Run(Cars.ToGarage + "find mesh\nfind engine_front_2(Clone)\n" + Cars.Scroll(60) + "tap 600 64\nwait 1\nfind airleron_2(Clone)\ntap ExitButton\nwait 3");
 				Assert.Contains("texture=car_1_diffuse_4", seen);
 				Assert.Contains("[find] PlayerCar/engine_front_2/engine_front_2(Clone) active=True", seen);
+				Assert.Contains("[find] PlayerCar/airleron_2/airleron_2(Clone) active=True", seen);
 				Assert.DoesNotContain("[exception]", seen);
 				int version, carId;
 				List<int[]> saved = Cars.Config(Path.Combine(dir, "customCar1"), out version, out carId);
 				Assert.Equal(1000, version);
-				Assert.Equal("3:0 5:1 11:2 6:5", Cars.Ids(saved));
+				Assert.Equal("3:0 5:1 11:2 20:4 6:5", Cars.Ids(saved));
 			}
 		}
 	}
