@@ -224,6 +224,7 @@ public class AICarController : GenericCarController
 			//assigned waypoint paths to the car
 
 			rBody.WakeUp();
+			return;
 		}
 		
 		// Path percent is the index within the current spline lap over the smoothed count; e.g.
@@ -235,7 +236,7 @@ public class AICarController : GenericCarController
 	
 	protected virtual void CalculateInitialTorque()
 	{
-		if(inputSteer > 0.5f)
+		if(Mathf.Abs(inputSteer) > 0.5f)
 		{
 			torqueSteerCorrection = Mathf.Abs(inputSteer);
 		} else {
@@ -437,7 +438,7 @@ public class AICarController : GenericCarController
 
 		if( sideSensorActive )
 		{
-			if(rightSensor.currentSideCollider != null)
+			if(rightSensor != null && rightSensor.currentSideCollider != null)
 			{
 				// Beside the player car and steering towards it, the car drives straight at
 				// reduced throttle; otherwise it nudges away from the side obstacle.
@@ -450,7 +451,7 @@ public class AICarController : GenericCarController
 				}
 			}
 			
-			if(leftSensor.currentSideCollider != null)
+			if(leftSensor != null && leftSensor.currentSideCollider != null)
 			{
 				if(leftSensor.currentCollidingCar != null && leftSensor.currentCollidingCar.isPlayerCar && inputSteer < 0f)
 				{
@@ -494,7 +495,7 @@ public class AICarController : GenericCarController
 				timeLeftToBrake = (curTargetPos - xForm.position).magnitude/carSpeed;
 			} else {
 				//try to use nitro - the car has to be driving straight-ish to use nitro
-				if(!nitroActive && rawInputSteer < 0.5f && !catchUpEnabled && Time.time - lastNitroTime - nitroCooldownTime >= timeUntilNextNitro)
+				if(!nitroActive && Mathf.Abs(rawInputSteer) < 0.5f && !catchUpEnabled && Time.time - lastNitroTime - nitroCooldownTime >= timeUntilNextNitro)
 				{
 					if(Random.value >= (1f - nitroUseChance))
 					{
