@@ -78,6 +78,7 @@ public class EngineSndEmitter : MonoBehaviour {
         if (parentCar.audioSrc.isPlaying == false) {
 			return;
 		}
+		bool heldSlot = engineEnabled;
 		engineEnabled = false;
 
 		if (!stopWithFade) {
@@ -85,9 +86,11 @@ public class EngineSndEmitter : MonoBehaviour {
 			parentCar.audioSrc.enabled = false;
 		}
 
-        // Frees the slot even when a fade-out keeps the audio playing; the count is kept at zero
-        // or above.
-        numActiveEngineSounds--;
+        // Frees the slot that this sound held, once, even when a fade-out keeps the audio
+        // playing; the count is kept at zero or above.
+        if (heldSlot) {
+            numActiveEngineSounds--;
+        }
 
 		if (numActiveEngineSounds < 0) {
 			numActiveEngineSounds = 0;
@@ -137,15 +140,21 @@ public class EngineSndEmitter : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Resets the shared count and list for every emitter when any one emitter is destroyed.
+    /// Frees this car's slot and takes it off the shared list; the last emitter destroyed resets
+    /// the shared count and list.
     /// </summary>
     void OnDestroy() {
-        numActiveEngineSounds = 0;
+        if (engineEnabled) {
+            numActiveEngineSounds--;
+        }
         if (registeredCars != null)
         {
-            registeredCars.Clear();
-            registeredCars.TrimExcess();
-            registeredCars = null;
+            registeredCars.Remove(parentCar);
+            if (registeredCars.Count == 0) {
+                numActiveEngineSounds = 0;
+                registeredCars.TrimExcess();
+                registeredCars = null;
+            }
         }
 	}
 
