@@ -194,9 +194,8 @@ public class FavoriteCarsManager : MonoBehaviour
 			loadingDialog = null;
 		}
 		
-		// The incoming name is replaced with a file URL to the JPG written by SaveToJpg for the
-		// selected slot.
-		imgName = "file://" + Application.persistentDataPath + "/" + "customcars/favorites_highres_" + CustomCarUtils.carConfigName + CustomCarManager.selectedCar.carSlotIndex + ".jpg";
+		// The incoming name is the JPG that SaveToJpg has just written; the mail takes it as a file URL.
+		imgName = "file://" + imgName;
 		
 		if(PluginOSControl.CanSendMail())
 		{
