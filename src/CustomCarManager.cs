@@ -819,7 +819,8 @@ public class CustomCarManager : MonoBehaviour
 			itemManualSelectEvent = true;
 			ModalDialogWindow loadWindow = null;
 			
-			lastLoadTime = Time.realtimeSinceStartup;
+			// Kept apart from lastLoadTime, which each selection in the loop sets again.
+			float resetStartTime = Time.realtimeSinceStartup;
 			
 			if (loadDeltaTime > MAX_LOAD_TIME_WITH_NO_DIALOG)
 			{
@@ -842,7 +843,7 @@ public class CustomCarManager : MonoBehaviour
 				}
 			}
 		
-			loadDeltaTime = Time.realtimeSinceStartup - lastLoadTime;
+			loadDeltaTime = Time.realtimeSinceStartup - resetStartTime;
 			
 			if( loadWindow && loadWindow.parentContainer )
 				Destroy(loadWindow.parentContainer.gameObject);
