@@ -378,12 +378,13 @@ public class ResourcesEx : MonoBehaviour
         if (loadMode == Mode.ASSET_BUNDLE)
         {
             string abname;
-            if (!assetNameBundleNameMap.TryGetValue(name, out abname))
+            AssetBundleContainer abc;
+            if (!assetNameBundleNameMap.TryGetValue(name, out abname) || !cachedBundles.TryGetValue(abname, out abc))
             {
                 return null;
             }
 
-            return cachedBundles[abname].bundle.Load(name);
+            return abc.bundle.Load(name);
         }
         else
         {
@@ -397,12 +398,13 @@ public class ResourcesEx : MonoBehaviour
         if (loadMode == Mode.ASSET_BUNDLE)
         {
             string abname;
-            if (!assetNameBundleNameMap.TryGetValue(name, out abname))
+            AssetBundleContainer abc;
+            if (!assetNameBundleNameMap.TryGetValue(name, out abname) || !cachedBundles.TryGetValue(abname, out abc))
             {
                 return null;
             }
 
-            return cachedBundles[abname].bundle.Load(name);
+            return abc.bundle.Load(name);
         }
         else
         {
@@ -413,7 +415,7 @@ public class ResourcesEx : MonoBehaviour
     }
 
     /// <summary>
-    /// callback will be called after the given asset is downloaded and loaded
+    /// callback will be called after the given asset is downloaded and loaded (with null if its download failed)
     /// so this function can be used to preload any assets and reduce blocking gamestart
     ///
     /// If callback provided and loadmode is ResourceFolder, means user has provided overrideobj. If loadmode is assetbundle, then we load asset and call back. 
@@ -493,6 +495,8 @@ public class ResourcesEx : MonoBehaviour
     {
         FileStream file = File.Open(assetBundleNameMapFilePath, FileMode.Open);
         StreamReader sr = new StreamReader(file);
+        assetNameBundleNameMap.Clear();
+        assetbundleAssetsMap.Clear();
         string str = null;
         while ((str = sr.ReadLine()) != null)
         {
@@ -560,7 +564,7 @@ public class ResourcesEx : MonoBehaviour
 
     private static void CallbackAssetDownloaded(string assetName)
     {
-        UnityEngine.Object obj = cachedBundles[assetNameBundleNameMap[assetName]].bundle.Load(assetName);
+        UnityEngine.Object obj = GetAsset(assetName);
 
         List<Action<UnityEngine.Object>> cbs = null;
         assetDownloadedCallback.TryGetValue(assetName, out cbs);
@@ -611,7 +615,7 @@ public class ResourcesEx : MonoBehaviour
                 (abName) =>
                 {
                     CallbackAssetDownloaded(lr.assetName);
-                }, null));
+                }, (abName) => CallbackAssetDownloaded(lr.assetName)));
 
             //NOW dequeue
             pendingRequests.Dequeue();
@@ -659,6 +663,8 @@ public class ResourcesEx : MonoBehaviour
         }
 
         JNIProxy.Print("WWW errer:" + loader.error);
+        isDownloading = false;
+        loader.Dispose();
         if (onFail != null)
         {
             onFail(assetbundleName);
@@ -694,7 +700,14 @@ public class ResourcesEx : MonoBehaviour
         {
             tryDownloadingBundleName.Remove(assetbundleName);
 
-            onLoaded();
+            if (Object != null)
+            {
+                onLoaded();
+            }
+            else if (onFault != null)
+            {
+                onFault();
+            }
         });
 
         if (assetbundle == null)

@@ -96,7 +96,7 @@ namespace Tests
 
 		// The pages after chapter 1 load through the StoryScene bundle (its download is in the last page's test): when its
 		// download failed, the turn shows the "not downloaded" dialog and the page stays; Close closes it, and the book
-		// turns again.
+		// turns again; once the server is back, the turn downloads the bundle and goes on.
 		[Fact]
 		public void PagesAfterChapterOneNeedTheStorySceneBundle()
 		{
@@ -115,6 +115,11 @@ namespace Tests
 				seen = game.Run("tap BtnOk\nwait 1\nfind DialogWindow(Clone)\nswipe 300 0\nwait 3");
 				Assert.Contains("[find] DialogWindow(Clone) not found", seen);
 				Assert.Contains("[scene] loaded Scene7_2", seen);
+
+				game.ContentRefusing(false);
+				seen = game.Run(Steps.Swipes(2, 3));
+				Assert.Contains("StoryScene.assetbundle -> 200", seen);
+				Assert.Contains("[scene] loaded Scene9_1", seen);
 			}
 		}
 	}
