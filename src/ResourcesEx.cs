@@ -762,25 +762,34 @@ public class ResourcesEx : MonoBehaviour
         try
         {
             JNIProxy.Print("open file");
-            file = System.IO.File.Open(destPath, System.IO.FileMode.OpenOrCreate);
+            file = System.IO.File.Open(destPath, System.IO.FileMode.Create);
         }
         catch (System.Exception e)
         {
             UnityEngine.Debug.Log(e.Message);
+            inb.Close();
+            response.Close();
+            onFail(e.Message);
+            return;
         }
 
         byte[] buffer = new byte[20 * 1024];
         //block to buffer, add to file
         int c = 0;
-        while ((c = inb.Read(buffer, 0, buffer.Length)) > 0)
+        try
         {
-            file.Write(buffer, 0, c);
+            while ((c = inb.Read(buffer, 0, buffer.Length)) > 0)
+            {
+                file.Write(buffer, 0, c);
+            }
         }
-
-        //disposed all
-        inb.Close();
-        response.Close();
-        file.Close();
+        finally
+        {
+            //disposed all
+            inb.Close();
+            response.Close();
+            file.Close();
+        }
         if (onSuccess != null)
         {
             onSuccess();
@@ -808,15 +817,23 @@ public class ResourcesEx : MonoBehaviour
             try
             {
                 JNIProxy.Print("open file");
-                fs = System.IO.File.Open(destPath, System.IO.FileMode.OpenOrCreate);
+                fs = System.IO.File.Open(destPath, System.IO.FileMode.Create);
             }
             catch (System.Exception e)
             {
                 UnityEngine.Debug.Log(e.Message);
+                onFail(e.Message);
+                yield break;
             }
 
-            fs.Write(www.bytes, 0, www.bytesDownloaded);
-            fs.Close();
+            try
+            {
+                fs.Write(www.bytes, 0, www.bytesDownloaded);
+            }
+            finally
+            {
+                fs.Close();
+            }
             if (onSuccess != null)
             {
                 onSuccess();

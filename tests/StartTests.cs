@@ -6,12 +6,18 @@ namespace Tests
 {
 	public class StartTests
 	{
-		// A first start: the installer downloads the content list and the first bundles, Launch sets the language and fades to
-		// the cover, whose narration plays before the first page opens with the menu on top.
+		// A first start: the installer downloads the content list (over a longer one that an earlier version left) and the
+		// first bundles, Launch sets the language and fades to the cover, whose narration plays before the first page opens
+		// with the menu on top.
 		[Fact]
 		public void FirstStartDownloadsTheContentAndOpensTheFirstPageWithTheMenu()
 		{
-			using (Game game = new Game("--language", "French"))
+			string data = Game.NewData();
+			Directory.CreateDirectory(data);
+			string old = "";
+			for (int i = 0; i < 800; i++) old += "Story/Old/Textures/page_" + i + "_hd:OldStoryScene\n";
+			File.WriteAllText(Path.Combine(data, "assetList.txt"), old);
+			using (Game game = new Game(new string[] { "--language", "French" }, data))
 			{
 				string seen = game.Run(Steps.ToFirstPage + "scene\nprefs");
 				Assert.Contains("StartupScene.assetbundle -> 200", seen);
@@ -24,7 +30,7 @@ namespace Tests
 				Assert.Contains("[root] Menu Container", seen);
 				Assert.Contains("[prefs] Language=14", seen);
 				Assert.DoesNotContain("[exception]", seen);
-				Assert.True(File.Exists(Path.Combine(game.Data, "assetList.txt")));
+				Assert.DoesNotContain("OldStoryScene", File.ReadAllText(Path.Combine(game.Data, "assetList.txt")));
 			}
 		}
 
