@@ -247,11 +247,12 @@ public class ResourcesEx : MonoBehaviour
                     }
                     else if (filter == UnloadFilter.ONLY_TAG)
                     {
+                        bCanUnloadNow = false;
                         for (int i = 0; i < tagNames.Length; ++i)
                         {
-                            if (kvp.Value.tag != tagNames[i])
+                            if (kvp.Value.tag == tagNames[i])
                             {
-                                bCanUnloadNow = false;
+                                bCanUnloadNow = true;
                                 break;
                             }
                         }
@@ -280,7 +281,6 @@ public class ResourcesEx : MonoBehaviour
             for (int i = 0; i < listToRemove.Count; i++)
             {
                 cachedBundles.Remove(listToRemove[i]);
-                DeleteDictionaryValue<string, string>(assetNameBundleNameMap, listToRemove[i]);
             }
             listToRemove.Clear();
 
@@ -294,10 +294,14 @@ public class ResourcesEx : MonoBehaviour
 
     static public bool UnloadAsset(string resPath, bool forceUnload)
     {
+        resPath = resPath.Trim().ToLower();
         if (loadMode == Mode.ASSET_BUNDLE)
         {
             string assetbundleName;
-            assetNameBundleNameMap.TryGetValue(resPath, out assetbundleName);
+            if (!assetNameBundleNameMap.TryGetValue(resPath, out assetbundleName))
+            {
+                return false;
+            }
             AssetBundleContainer abc = null;
             cachedBundles.TryGetValue(assetbundleName, out abc);
 
@@ -330,7 +334,6 @@ public class ResourcesEx : MonoBehaviour
                     abc.levelsUsage.Clear();
                     abc = null;
                     cachedBundles.Remove(assetbundleName);
-                    DeleteDictionaryValue<string, string>(assetNameBundleNameMap, assetbundleName);
                     return true;
                 }
             }
