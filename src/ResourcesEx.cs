@@ -355,7 +355,8 @@ public class ResourcesEx : MonoBehaviour
         name = name.Trim().ToLower();
         if (loadMode == Mode.ASSET_BUNDLE)
         {
-            return cachedBundles.ContainsKey(assetNameBundleNameMap[name]);
+            string abname;
+            return assetNameBundleNameMap.TryGetValue(name, out abname) && cachedBundles.ContainsKey(abname);
         }
         else
         {
@@ -438,7 +439,7 @@ public class ResourcesEx : MonoBehaviour
 
         callbacks.Add(callback);
 
-        if (loadMode != Mode.ASSET_BUNDLE || (loadMode == Mode.ASSET_BUNDLE && cachedBundles.ContainsKey(name)))
+        if (IsAssetLoaded(name))
         {	//all were loaded, callback now
             CallbackAssetDownloaded(name);
         }
