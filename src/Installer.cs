@@ -62,6 +62,9 @@ public class Installer:MonoBehaviour
 	private string downloadFile;
 	private string format;
 	
+	private Action<string> downloadBegin;
+	private Action<string,float> downloadProgressing;
+	
 	void Awake()
 	{
 	    ResourcesEx resourceSystem=ResourcesEx.Instance;
@@ -97,12 +100,12 @@ public class Installer:MonoBehaviour
 		SetupInstaller();
 		ConfirmButtonTouched(null);
 		
-		ResourcesEx.onDownloadBegin +=
+		downloadBegin =
 		    delegate(string s)
 		    {
 		        JNIProxy.Print("Begin download"+s);
 		    };
-	    ResourcesEx.onDownloadProgressing += 
+	    downloadProgressing = 
 		    delegate(string s,float p)
 		    {
 		        if(Application.loadedLevelName=="Installer")
@@ -112,9 +115,17 @@ public class Installer:MonoBehaviour
 		        }
 		        JNIProxy.Print("File:"+s+" Percentage:"+p);
 		    };
+		ResourcesEx.onDownloadBegin += downloadBegin;
+		ResourcesEx.onDownloadProgressing += downloadProgressing;
         Time.timeScale = 1;
 
     }
+	
+	void OnDestroy()
+	{
+		ResourcesEx.onDownloadBegin -= downloadBegin;
+		ResourcesEx.onDownloadProgressing -= downloadProgressing;
+	}
 	
 	public void SetupInstaller()
 	{
@@ -269,6 +280,8 @@ public class Installer:MonoBehaviour
 			}
 			catch(Exception)
 			{
+				strReader.Close();
+				response.Close();
 				EnableErrorState();
 				yield break;
 			}
@@ -277,7 +290,8 @@ public class Installer:MonoBehaviour
 				yield return null;
 			
 		}
-		
+		strReader.Close();
+		response.Close();
 		
 		yield return null;
 		
@@ -336,6 +350,12 @@ public class Installer:MonoBehaviour
 			}
 			catch(Exception)
 			{
+				if(streamBuff != null)
+					streamBuff.Close();
+				if(response != null)
+					response.Close();
+				if(fs != null)
+					fs.Close();
 				EnableErrorState();
 				yield break;
 			}	

@@ -502,26 +502,31 @@ public class ResourcesEx : MonoBehaviour
         assetNameBundleNameMap.Clear();
         assetbundleAssetsMap.Clear();
         string str = null;
-        while ((str = sr.ReadLine()) != null)
+        try
         {
-            string[] nameMapArray = str.Split(new char[] { ':' });
-            assetNameBundleNameMap.Add(nameMapArray[0].ToLower(), nameMapArray[1]);
+            while ((str = sr.ReadLine()) != null)
+            {
+                string[] nameMapArray = str.Split(new char[] { ':' });
+                assetNameBundleNameMap.Add(nameMapArray[0].ToLower(), nameMapArray[1]);
 
-            List<string> assetNameAry = null;
-            if (assetbundleAssetsMap.TryGetValue(nameMapArray[1], out assetNameAry))
-            {
-                assetNameAry.Add(nameMapArray[0]);
-            }
-            else
-            {
-                assetNameAry = new List<string>();
-                assetNameAry.Add(nameMapArray[0]);
-                assetbundleAssetsMap.Add(nameMapArray[1], assetNameAry);
+                List<string> assetNameAry = null;
+                if (assetbundleAssetsMap.TryGetValue(nameMapArray[1], out assetNameAry))
+                {
+                    assetNameAry.Add(nameMapArray[0]);
+                }
+                else
+                {
+                    assetNameAry = new List<string>();
+                    assetNameAry.Add(nameMapArray[0]);
+                    assetbundleAssetsMap.Add(nameMapArray[1], assetNameAry);
+                }
             }
         }
-
-        sr.Close();
-        file.Close();
+        finally
+        {
+            sr.Close();
+            file.Close();
+        }
     }
 
     private static bool RequestIsPending(string assetBundle)
