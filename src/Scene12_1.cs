@@ -157,18 +157,23 @@ public class Scene12_1 : StoryScene {
 		CustomCarManager.selectedCar = Menu3D.myCarsSlotInfo[2];
 		CustomCarManager.showStory = true;
 		
-		GameObject menuContainer = GameObject.Find("Menu Container");
-		// The menu objects are removed before the level load so they do not carry over into the
-		// next scene.
-		if(menuContainer) Destroy(menuContainer);
-		
-		GameObject menuCamera = GameObject.Find("Menu Camera");
-		if(menuCamera) Destroy(menuCamera);
-		
-		// A null return is treated as the bundle being unavailable, and the user is told the
+		// A null return is treated as the bundle being unavailable: the loading dialog goes at once,
+		// before the alarm is stacked over it, the page takes taps again, and the user is told the
 		// assets are not downloaded.
-		if (ResourcesEx.TryLoadAssetBundle("MyCar", () => { Application.LoadLevel("myCar"); }, null) == null)
+		if (ResourcesEx.TryLoadAssetBundle("MyCar", () => {
+			GameObject menuContainer = GameObject.Find("Menu Container");
+			// The menu objects are removed just before the level load so they do not carry over
+			// into the next scene, and stay on a page that does not load it.
+			if(menuContainer) Destroy(menuContainer);
+			
+			GameObject menuCamera = GameObject.Find("Menu Camera");
+			if(menuCamera) Destroy(menuCamera);
+			
+			Application.LoadLevel("myCar");
+		}, null) == null)
 		{
+			DestroyImmediate(myLoadPop.parentContainer.gameObject, false);
+			buttonTouched = false;
 			Menu3D.AlarmAssetsUndownloaded(null);			
 		}
 	}

@@ -166,31 +166,37 @@ public class Scene16_1 : StoryScene
     {
         // The loading dialog camera is rendered straight away so the dialog shows before the level
         // load blocks.
-        ModalDialogWindow.CreateLoadDialog(LocalizationManager.GetText("DIALOG_LOADING")).dialogCamera.Render();
+        ModalDialogWindow loadDialog = ModalDialogWindow.CreateLoadDialog(LocalizationManager.GetText("DIALOG_LOADING"));
+        loadDialog.dialogCamera.Render();
         activityTouched = false;
         // Slot index 3 of myCarsSlotInfo is the car opened from this page.
         CustomCarManager.selectedCar = Menu3D.myCarsSlotInfo[3];
         CustomCarManager.showStory = true;        
-        // The menu objects are destroyed before the level switch; each is skipped if not found.
-        GameObject find = GameObject.Find("Menu Container");
-        if (find)
-        {
-            Destroy(find);
-        }
-        
-        find = GameObject.Find("Menu Camera");
-        if (find)
-        {
-            Destroy(find);
-        }
 
         // A null result means the MyCar bundle is unavailable; the user is alerted instead of
-        // loading the level.
+        // loading the level, and the page takes taps again. The loading dialog goes at once,
+        // before the alarm is stacked over it.
         if (ResourcesEx.TryLoadAssetBundle("MyCar", delegate()
         {
+            // The menu objects are destroyed just before the level switch, so a page that does not
+            // load it keeps them; each is skipped if not found.
+            GameObject find = GameObject.Find("Menu Container");
+            if (find)
+            {
+                Destroy(find);
+            }
+            
+            find = GameObject.Find("Menu Camera");
+            if (find)
+            {
+                Destroy(find);
+            }
+
             Application.LoadLevel("myCar");
         }, null) == null)
         {
+            DestroyImmediate(loadDialog.parentContainer.gameObject, false);
+            buttonTouched = false;
             Menu3D.AlarmAssetsUndownloaded(null);
         }
     }

@@ -159,33 +159,37 @@ public class Scene20_4 : StoryScene
 	public void completeActivityTouch(){
 		// The loading dialog is rendered straight away so it appears before the blocking level
 		// load.
-		ModalDialogWindow.CreateLoadDialog(LocalizationManager.GetText("DIALOG_LOADING")).dialogCamera.Render();
+		ModalDialogWindow loadDialog = ModalDialogWindow.CreateLoadDialog(LocalizationManager.GetText("DIALOG_LOADING"));
+		loadDialog.dialogCamera.Render();
 		activityTouched = false;
 		// Slot 4 of the menu's car list is the car the game opens with; showStory marks that the
 		// game was opened from the story.
 		CustomCarManager.selectedCar = Menu3D.myCarsSlotInfo[4];
 		CustomCarManager.showStory = true;
 
-        // Destroy the old Dontdestroyable menu objects
-        GameObject menuContainer = (GameObject)GameObject.Find("Menu Container");
-        if (menuContainer)
-        {
-            Destroy(menuContainer);
-        }
-        GameObject menuCamera = (GameObject)GameObject.Find("Menu Camera");
-        if (menuCamera)
-        {
-            Destroy(menuCamera);
-        }
-
         UnityEngine.Object bundle = ResourcesEx.TryLoadAssetBundle("MyCar",
 				()=>{
+						// Destroy the old Dontdestroyable menu objects, only when the level loads
+						GameObject menuContainer = (GameObject)GameObject.Find("Menu Container");
+						if (menuContainer)
+						{
+							Destroy(menuContainer);
+						}
+						GameObject menuCamera = (GameObject)GameObject.Find("Menu Camera");
+						if (menuCamera)
+						{
+							Destroy(menuCamera);
+						}
 						// The level loads only from the success callback; a null bundle means the
 						// assets are not on the device, so the player is alerted instead.
 						Application.LoadLevel("myCar");
 					});
 		
+		// The loading dialog goes at once, before the alarm is stacked over it, and the page
+		// takes taps again.
 		if(bundle == null){
+			DestroyImmediate(loadDialog.parentContainer.gameObject, false);
+			buttonTouched = false;
 			Menu3D.AlarmAssetsUndownloaded(null);
 		}
 	}

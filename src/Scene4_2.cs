@@ -205,7 +205,8 @@ public class Scene4_2 : StoryScene
 	public void completeActivityTouch()
 	{
 		// Rendered at once so the loading dialog appears before the scene load starts.
-		ModalDialogWindow.CreateLoadDialog(LocalizationManager.GetText("DIALOG_LOADING")).dialogCamera.Render();
+		ModalDialogWindow loadDialog = ModalDialogWindow.CreateLoadDialog(LocalizationManager.GetText("DIALOG_LOADING"));
+		loadDialog.dialogCamera.Render();
 		
 		activityTouched = false;
 
@@ -213,24 +214,30 @@ public class Scene4_2 : StoryScene
 		CustomCarManager.selectedCar = Menu3D.myCarsSlotInfo[0];
 		CustomCarManager.showStory = true;
 
-		GameObject menuContainer = GameObject.Find("Menu Container");
-        
-        if (menuContainer)
-        {
-            Destroy(menuContainer);
-        }
-		
-		GameObject menuCamera = GameObject.Find("Menu Camera");
-
-        if (menuCamera)
-        {
-            Destroy(menuCamera);
-        }
-
 		// A null result means the bundle could not be loaded, so the user is told the assets are
-		// not downloaded.
-		if (ResourcesEx.TryLoadAssetBundle("MyCar", delegate { Application.LoadLevel("myCar"); }, null) == null)
+		// not downloaded, and the page takes taps again; the menu objects go only with a level
+		// load, and the loading dialog at once, before the alarm is stacked over it.
+		if (ResourcesEx.TryLoadAssetBundle("MyCar", delegate
 		{
+			GameObject menuContainer = GameObject.Find("Menu Container");
+			
+			if (menuContainer)
+			{
+				Destroy(menuContainer);
+			}
+			
+			GameObject menuCamera = GameObject.Find("Menu Camera");
+
+			if (menuCamera)
+			{
+				Destroy(menuCamera);
+			}
+
+			Application.LoadLevel("myCar");
+		}, null) == null)
+		{
+			DestroyImmediate(loadDialog.parentContainer.gameObject, false);
+			buttonTouched = false;
 			Menu3D.AlarmAssetsUndownloaded(null);
 		}
 	}

@@ -141,7 +141,8 @@ public class Scene8_1 : StoryScene {
 	}
     
     public void completeActivityTouch() {
-		ModalDialogWindow.CreateLoadDialog(LocalizationManager.GetText("DIALOG_LOADING")).dialogCamera.Render();
+		ModalDialogWindow loadDialog = ModalDialogWindow.CreateLoadDialog(LocalizationManager.GetText("DIALOG_LOADING"));
+		loadDialog.dialogCamera.Render();
 		activityTouched = false;
 		CustomCarManager.selectedCar = Menu3D.myCarsSlotInfo[1];
 		// LockBook defaults to 1 when it has never been stored, which sets showStory to false.
@@ -150,19 +151,22 @@ public class Scene8_1 : StoryScene {
         else
             CustomCarManager.showStory = true;
 		
-		// The menu objects are destroyed before the level load so they do not carry over into the
-		// car scene.
-		GameObject toDestroy = GameObject.Find("Menu Container");
-		if(toDestroy) {
-			Destroy(toDestroy);
-		}
-		toDestroy = GameObject.Find("Menu Camera");
-		if(toDestroy) {
-			Destroy(toDestroy);
-		}
 		// A null result means the bundle is not available, and the user is told the assets are not
-		// downloaded.
-		if (ResourcesEx.TryLoadAssetBundle("MyCar", delegate { Application.LoadLevel("myCar"); }, null) == null) {
+		// downloaded; the loading dialog goes at once, before the alarm is stacked over it.
+		if (ResourcesEx.TryLoadAssetBundle("MyCar", delegate {
+			// The menu objects are destroyed just before the level load so they do not carry over
+			// into the car scene, and stay on a page that does not load it.
+			GameObject toDestroy = GameObject.Find("Menu Container");
+			if(toDestroy) {
+				Destroy(toDestroy);
+			}
+			toDestroy = GameObject.Find("Menu Camera");
+			if(toDestroy) {
+				Destroy(toDestroy);
+			}
+			Application.LoadLevel("myCar");
+		}, null) == null) {
+			DestroyImmediate(loadDialog.parentContainer.gameObject, false);
 			Menu3D.AlarmAssetsUndownloaded(null);
 		}
     }

@@ -26,7 +26,9 @@ namespace Tests
 
 		// Scene8_1: a tap sets off a firework where it hit; once the fireworks are gone the activity button shows, and its
 		// tap opens the garage with the second car, the story off while the book is locked: loading dialog, the menu gone,
-		// the MyCar bundle, the level "myCar".
+		// the MyCar bundle, the level "myCar". Scene12_1's, when the MyCar bundle can't be downloaded, shows the "not
+		// downloaded" dialog instead over the page and its menu, with no loading dialog; Close closes it, and the page's
+		// zoom replays on a tap.
 		[Fact]
 		public void TheChapterEndFireworksAndActivityButton()
 		{
@@ -45,6 +47,20 @@ namespace Tests
 				object slots = game.Static("Menu3D", "myCarsSlotInfo");
 				Assert.Same(slots.GetType().GetProperty("Item").GetValue(slots, new object[] { 1 }), game.Static("CustomCarManager", "selectedCar"));
 				Assert.Equal(false, game.Static("CustomCarManager", "showStory"));
+				Assert.DoesNotContain("[exception]", seen);
+			}
+			using (Game game = BookTests.WithPrefs("LockBook", "0"))
+			{
+				game.Run(Steps.ToFirstPage + Steps.JumpTo8_1 + Steps.Swipes(5, 3) + "wait 12\n");
+				game.ContentRefusing(true);
+				string seen = game.Run("tap activityButton\nwait 3\nfind DialogWindow(Clone)/Text\nfind DlgWindowContainer\nscene\n"
+					+ "tap BtnOk\nwait 1\nfind DialogWindow(Clone)\ntap Car_Zoom_Francesco\nwait 2");
+				Assert.Contains("MyCar.assetbundle -> 503", seen);
+				Assert.Contains("text=\"This part has not been downloaded yet.", seen);
+				Assert.Contains("[find] DlgWindowContainer not found", seen);
+				Assert.Contains("[root] Menu Container", seen);
+				Assert.Contains("[find] DialogWindow(Clone) not found", seen);
+				Assert.Contains("play Car_Zoom_Francesco on Car_Zoom_Francesco", seen);
 				Assert.DoesNotContain("[exception]", seen);
 			}
 		}
