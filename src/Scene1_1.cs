@@ -69,7 +69,7 @@ public class Scene1_1 : StoryScene
             locutor.Play();
         }
         // se não está gravando e ta usando audio do reader, toca...
-        else if (eBookSystem.readToMe)
+        else if (!eBookSystem.record && eBookSystem.readToMe)
         {
             playRecording();
         }

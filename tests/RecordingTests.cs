@@ -64,7 +64,8 @@ namespace Tests
 		}
 
 		// A tap on the countdown before the recording has started is ignored; the first page has no previous page to record;
-		// the next-page button turns the page with the bar still there, where the record button records that page.
+		// the next-page button turns the page with the bar still there, where the record button records that page; the
+		// previous-page button turns back to the first page, whose recording does not play into the next take.
 		[Fact]
 		public void NextButtonRecordsTheNextPage()
 		{
@@ -80,6 +81,10 @@ namespace Tests
 				Assert.Contains("[find] Submenu_Recording/RecordPrevScene active=True", seen);
 				Assert.Contains("[prefs] HasRecord0_2=1", seen);
 				Assert.True(File.Exists(Path.Combine(game.Data, "Scene1_2_rec.wav")));
+
+				seen = game.Run("tap RecordPrevScene\nwait 4");
+				Assert.Contains("[scene] loaded Scene1_1", seen);
+				Assert.DoesNotContain("play Scene1_1_rec", seen);
 			}
 		}
 	}
