@@ -71,7 +71,7 @@ namespace Host
 			{ "Scene20_2", "zoomCar=Car_KneelDown tap snd; suspensionCar snd" },
 			{ "Scene20_3", "zoomCar=Car_Zoom tap snd; JewelsShine[3] off anim:0.5 timed; minRandomTimeShine=1; maxRandomTimeShine=3" },
 			{ "Scene20_4", "zoomLightning=Car_Zoom_Lightning tap snd; zoomMate=Car_Zoom_Mate tap snd; activityButton btn" },
-			{ "Scene21_1", "zoomCars=Zoom_Cars tap; lights off; tumbleWeedSmall off anim:3; tumbleWeedBig off; "
+			{ "Scene21_1", "zoomCars=Zoom_Cars tap; lights off; tumbleWeedSmall off anim:3; tumbleWeedBig off anim:3; "
 				+ "desertParticles=Story/Prefabs/DesertDust fx" },
 			{ "Scene22_1", "zoomCars=Zoom_Cars tap snd" },
 			{ "Scene23_1", "zoomLightning=Car_Zoom_Lightning tap snd; zoomFrancesco=Car_Zoom_Francesco tap snd" },

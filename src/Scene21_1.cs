@@ -139,9 +139,12 @@ public class Scene21_1 : StoryScene
 		
 		float waitTimeBig = 0;
 		waitTimeBig = Random.Range(1.5f , 2.5f);
-		// The total lock time is 8 minus waitTimeBig, because waitTimeSmall has already passed.
-		// For example, with small=0.5 and big=2 this wait is 5.5 s and the total is 6 s; the range
-		// is 5.5 to 6.5 s.
+		yield return new WaitForSeconds(waitTimeBig);
+		tumbleWeedBig.SetActiveRecursively(true);
+		tumbleWeedBig.animation.Play();
+		
+		// The total lock time is 8 s, because waitTimeSmall and waitTimeBig have already passed.
+		// For example, with small=0.5 and big=2 this wait is 5.5 s.
 		yield return new WaitForSeconds(8 - waitTimeBig - waitTimeSmall);
 		
 		completeButtonTouch();

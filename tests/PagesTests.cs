@@ -91,17 +91,18 @@ namespace Tests
 		}
 
 		// The last page: its activity button swaps the text for the end text, plays "Race A" then "Race B", and opens
-		// the menu's race window.
+		// the menu's race window. On the way, Scene21_1's dust run rolls its big tumbleweed after the small one.
 		[Fact]
 		public void TheLastPageLeadsToTheRace()
 		{
 			using (Game game = new Game())
 			{
 				string seen = game.Run(Steps.ToFirstPage) + Steps.BuyTheBook(game)
-					+ game.Run(Steps.Swipes(22, 2) + "wait 12\ntap activityButton\nwait 2\nfind Text\nwait 10\nfind Submenu_RaceTrack\nprefs");
+					+ game.Run(Steps.Swipes(19, 2) + "wait 5\nfind tumbleWeedBig\n" + Steps.Swipes(3, 2) + "wait 12\ntap activityButton\nwait 2\nfind Text\nwait 10\nfind Submenu_RaceTrack\nprefs");
 				Assert.Contains("StoryScene.assetbundle -> 200", seen);
 				Assert.Contains("[scene] loaded Scene9_1", seen);
 				Assert.Contains("[scene] loaded Scene10_1", seen);
+				Assert.Contains("[find] SceneContainer/tumbleWeedBig active=True", seen);
 				Assert.Contains("[scene] loaded Scene24_1", seen);
 				Assert.Contains("text=\"Page 25_2, line 1.", seen);
 				Assert.Matches("play Race A on Locution(.|\\n)*play Race B on Locution", seen);
