@@ -109,7 +109,7 @@ public class Scene24_1 : StoryScene
 		iTween.MoveTo (cameraZoomed, iTween.Hash ("x", -2f, "y", 0f, "z", -60f, "time", 4f, "easetype", iTween.EaseType.easeInOutSine));
 		iTween.MoveTo (cameraZoomed, iTween.Hash ("x", 0, "y", 1.378802f, "z", -75.49476f, "time", 1.7f, "delay", 4.3f, 
 #if UNITY_WINRT_8_1
-			"onCompleteName", "completeButtonTouch"));
+			"onCompleteName", "completeButtonTouch", "onCompleteTarget", this.gameObject));
 #else
 			"oncomplete", "completeButtonTouch", "oncompletetarget", this.gameObject));
 #endif

@@ -141,7 +141,7 @@ public class Scene2_1 : StoryScene
 		iTween.MoveTo (schnell, iTween.Hash ("z", -9f, "time", 0.5f));
 		iTween.MoveTo (schnell, iTween.Hash ("z", -0.25f, "delay", 1.5f, "time", 0.5f, 
 #if UNITY_WINRT_8_1
-			"onCompleteName", "completeButtonTouch"));
+			"onCompleteName", "completeButtonTouch", "onCompleteTarget", this.gameObject));
 #else
 			"oncomplete", "completeButtonTouch", "oncompletetarget", this.gameObject));
 #endif
@@ -171,7 +171,7 @@ public class Scene2_1 : StoryScene
 		iTween.MoveTo (clutchgoneski, iTween.Hash ("z", -9f, "time", 0.5f));
 		iTween.MoveTo (clutchgoneski, iTween.Hash ("z", -0.25f, "delay", 1.5f, "time", 0.5f, 
 #if UNITY_WINRT_8_1
-			"onCompleteName", "completeButtonTouch"));
+			"onCompleteName", "completeButtonTouch", "onCompleteTarget", this.gameObject));
 #else
 			"oncomplete", "completeButtonTouch", "oncompletetarget", this.gameObject));
 #endif
@@ -200,7 +200,7 @@ public class Scene2_1 : StoryScene
 		iTween.MoveTo (camino, iTween.Hash ("z", -9f, "time", 0.5f));
 		iTween.MoveTo (camino, iTween.Hash ("z", -0.25f, "delay", 1.5f, "time", 0.5f, 
 #if UNITY_WINRT_8_1
-			"onCompleteName", "completeButtonTouch"));
+			"onCompleteName", "completeButtonTouch", "onCompleteTarget", this.gameObject));
 #else
 			"oncomplete", "completeButtonTouch", "oncompletetarget", this.gameObject));
 #endif

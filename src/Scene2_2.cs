@@ -103,7 +103,7 @@ public class Scene2_2 : StoryScene
 		iTween.MoveTo (lightning, iTween.Hash ("z", -9f, "time", 0.5f));
 		iTween.MoveTo (lightning, iTween.Hash ("z", -0.25f, "delay", 1.5f, "time", 0.5f, 
 #if UNITY_WINRT_8_1
-			"onCompleteName", "completeButtonTouch"));
+			"onCompleteName", "completeButtonTouch", "onCompleteTarget", this.gameObject));
 #else
 			"oncomplete", "completeButtonTouch", "oncompletetarget", this.gameObject));
 #endif
@@ -132,7 +132,7 @@ public class Scene2_2 : StoryScene
 		iTween.MoveTo (francesco, iTween.Hash ("z", -9f, "time", 0.5f));
 		iTween.MoveTo (francesco, iTween.Hash ("z", -0.25f, "delay", 1.5f, "time", 0.5f, 
 #if UNITY_WINRT_8_1
-			"onCompleteName", "completeButtonTouch"));
+			"onCompleteName", "completeButtonTouch", "onCompleteTarget", this.gameObject));
 #else
 			"oncomplete", "completeButtonTouch", "oncompletetarget", this.gameObject));
 #endif

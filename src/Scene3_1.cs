@@ -78,7 +78,7 @@ public class Scene3_1 : StoryScene
 		iTween.MoveFrom(london, iTween.Hash ("x", -52, "delay", 3f-timeTweenFix, "time", 1f));
 		iTween.FadeFrom(london, iTween.Hash ("alpha", 0, "delay", 3f-timeTweenFix, "time", 1f, 
 #if UNITY_WINRT_8_1
-			"onCompleteName", "completeFadeIn"));
+			"onCompleteName", "completeFadeIn", "onCompleteTarget", this.gameObject));
 #else
 			"oncomplete", "completeFadeIn", "oncompletetarget", this.gameObject));
 #endif
