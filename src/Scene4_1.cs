@@ -65,18 +65,18 @@ public class Scene4_1 : StoryScene
 	
 	public IEnumerator StartMovingCars()
 	{
-		iTween.MoveTo(this.movingCar, iTween.Hash("x", 33.01406f, "y", -6.88903f, "time", 8, "easyType", iTween.EaseType.linear, "isLocal", true));
-		iTween.ScaleTo(this.movingCar, iTween.Hash("x", 1.375687f, "z", 0.9260766f, "time", 8, "easyType", iTween.EaseType.linear, "isLocal", true));
+		iTween.MoveTo(this.movingCar, iTween.Hash("x", 33.01406f, "y", -6.88903f, "time", 8, "easetype", iTween.EaseType.linear, "isLocal", true));
+		iTween.ScaleTo(this.movingCar, iTween.Hash("x", 1.375687f, "z", 0.9260766f, "time", 8, "easetype", iTween.EaseType.linear, "isLocal", true));
 		
 		yield return new WaitForSeconds(1);
 		
-		iTween.MoveTo(this.maxCar, iTween.Hash("x", 33.12536f, "y", -2.349171f, "time", 8, "easyType", iTween.EaseType.linear, "isLocal", true));
-		iTween.ScaleTo(this.maxCar, iTween.Hash("x", 0.9008821f, "z", 0.7784344f, "time", 8, "easyType", iTween.EaseType.linear, "isLocal", true));
+		iTween.MoveTo(this.maxCar, iTween.Hash("x", 33.12536f, "y", -2.349171f, "time", 8, "easetype", iTween.EaseType.linear, "isLocal", true));
+		iTween.ScaleTo(this.maxCar, iTween.Hash("x", 0.9008821f, "z", 0.7784344f, "time", 8, "easetype", iTween.EaseType.linear, "isLocal", true));
 		
 		yield return new WaitForSeconds(0.5f);
 		
-		iTween.MoveTo(this.francescoCar, iTween.Hash("x", 33.32348f, "y", -0.7786443f, "time", 8, "easyType", iTween.EaseType.linear, "isLocal", true));
-		iTween.ScaleTo(this.francescoCar, iTween.Hash("x", 0.7643169f, "z", 0.486392f, "time", 8, "easyType", iTween.EaseType.linear, "isLocal", true));
+		iTween.MoveTo(this.francescoCar, iTween.Hash("x", 33.32348f, "y", -0.7786443f, "time", 8, "easetype", iTween.EaseType.linear, "isLocal", true));
+		iTween.ScaleTo(this.francescoCar, iTween.Hash("x", 0.7643169f, "z", 0.486392f, "time", 8, "easetype", iTween.EaseType.linear, "isLocal", true));
 	}
 	
 	public IEnumerator BlinkCarEyes()
