@@ -110,6 +110,8 @@ public class Scene12_1 : StoryScene {
 	
 	IEnumerator castActivityButton(float delayTime, bool active) {
 		yield return new WaitForSeconds(delayTime);
+		// A reveal started on an earlier idle frame has already shown the button.
+		if(active && activityButton.active) yield break;
 		activityButton.active = active;
 		activityButton.renderer.material.color = activityButtonColor; 
 		if(active){

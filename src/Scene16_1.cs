@@ -113,6 +113,8 @@ public class Scene16_1 : StoryScene
     IEnumerator castActivityButton(float delayTime, bool active)
     {
         yield return new WaitForSeconds(delayTime);
+        // A reveal started on an earlier idle frame has already shown the button.
+        if (active && activityButton.active) yield break;
 
         // The colour is reset even when hiding, so a half-finished fade never carries over to the
         // next reveal.

@@ -120,6 +120,8 @@ public class Scene20_4 : StoryScene
 	
 	IEnumerator castActivityButton(float delayTime, bool active){
 		yield return new WaitForSeconds(delayTime);
+		// A reveal started on an earlier idle frame has already shown the button.
+		if(active && activityButton.active) yield break;
 		// The colour is restored in both branches, so a FadeFrom stopped halfway cannot leave the
 		// button partly transparent.
 		activityButton.active = active;

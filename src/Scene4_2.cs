@@ -159,6 +159,8 @@ public class Scene4_2 : StoryScene
 	IEnumerator castActivityButton(float delayTime, bool active)
 	{
 		yield return new WaitForSeconds(delayTime);
+		// A reveal started on an earlier idle frame has already shown the button.
+		if (active && this.activityButton.active) yield break;
 
 		this.activityButton.active = active;
 		this.activityButton.renderer.material.color = activityButtonColor;

@@ -105,6 +105,8 @@ public class Scene8_1 : StoryScene {
 	
 	private IEnumerator castActivityButton(float delayTime, bool active)  {
 		yield return new WaitForSeconds(delayTime);
+		// A reveal started on an earlier idle frame has already shown the button.
+		if(active && activityButton.active) yield break;
 		activityButton.active = active;
         activityButton.renderer.material.color = activityButtonColor;
         if(active) {
