@@ -28,14 +28,14 @@ public class FitCamera : MonoBehaviour
 		{
 			if(!Perspective)
 			{
-				// Exact float equality: an aspect such as 1.5001 misses this case and falls
-				// through to the default size.
-				if(camera.aspect == 1.5f)
+				// Each size serves the aspects nearest its own: 3:2 from halfway to 4:3 (the default
+				// size) up to halfway to 16:10, and 16:10 up to 1.7.
+				if(camera.aspect >= 1.42f && camera.aspect < 1.55f)
 				{
 					setCurrentOrthoSize(13.35f);
 					camera.orthographicSize = currentOrthoSize;
 				}
-				else if(camera.aspect == 1.6f) 
+				else if(camera.aspect >= 1.55f && camera.aspect < 1.7f) 
 				{
 					setCurrentOrthoSize(12.5f);
 					camera.orthographicSize = currentOrthoSize;
@@ -64,11 +64,11 @@ public class FitCamera : MonoBehaviour
 			}
 			else
 			{
-				if(camera.aspect == 1.5f)
+				if(camera.aspect >= 1.42f && camera.aspect < 1.55f)
 				{
 					camera.fieldOfView = 16.8f;
 				}
-				else if(camera.aspect == 1.6f) 
+				else if(camera.aspect >= 1.55f && camera.aspect < 1.7f) 
 				{
 					camera.fieldOfView = 15.8f;
 				}

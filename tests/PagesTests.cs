@@ -5,15 +5,18 @@ namespace Tests
 {
 	public class PagesTests
 	{
-		// Scene2_1: a tap on a car before touch opens does nothing; once its sequence has run, the tap plays the car's
-		// sound and its line, and the car comes forward and goes back.
+		// Scene2_1 on a 5:3 screen: the page camera has the field of view of the nearest listed shape (16:10). A tap on a
+		// car before touch opens does nothing; once its sequence has run, the tap plays the car's sound and its line, and
+		// the car comes forward and goes back.
 		[Fact]
 		public void ATapOnAPageTargetPlaysItOnceTouchHasOpened()
 		{
-			using (Game game = new Game())
+			using (Game game = new Game("--screen", "1280x768"))
 			{
 				string seen = game.Run(Steps.ToFirstPage + Steps.Swipes(2, 1) + "tap Car_Camino\nwait 2");
 				Assert.Contains("[scene] loaded Scene2_1", seen);
+				Type camera = game.Type("UnityEngine", "UnityEngine.Camera");
+				Assert.Equal(15.8f, camera.GetField("fieldOfView").GetValue(camera.GetProperty("main").GetValue(null)));
 				Assert.DoesNotContain("on Car_Camino", seen);
 
 				seen = game.Run("wait 13\ntap Car_Camino\nframes 20\nfind Car_Camino\nwait 2\nfind Car_Camino");
