@@ -3247,6 +3247,11 @@ public class Menu3D : MonoBehaviour
 		public void OnDestroy() {
 			instance = null;
 			ThreeIAPManager.purchaseSuccessfulEvent -= BuyItemSuccess;
+			ThreeIAPManager.purchaseCancelEvent -= CancelItem;
+			ThreeIAPManager.purchaseFailedEvent -= purchaseFailed;
+			AudioRecorderAndroidManager.stopRecordingFinishedEvent -= this.finishRecording;
+			AudioRecorderAndroidManager.startRecordingFailedEvent -= this.StartRecordFailed_Android;
+			AudioRecorderAndroidManager.stopRecordingFailedEvent -= this.HandleRecordingError;
 			
 			if(PluginOSControlHandler.Instance != null && PluginOSControlHandler.Instance.gameObject != null) {
 				Destroy(PluginOSControlHandler.Instance.gameObject);

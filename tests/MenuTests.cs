@@ -8,6 +8,9 @@ namespace Tests
 	{
 		// From a fresh start: the first page with the menu on top.
 		public const string ToFirstPage = "wait 25\n";
+		// From the first page: the app sent to the background and back, and Cancel on its dialog starts again from Launch,
+		// which leaves the menu and builds it again.
+		public const string Restart = "pause\nresume\nwait 1\ntap BtnCancel\nwait 1\n" + ToFirstPage;
 		public const string OpenMenu = "tap LogoCyteraGrey\nwait 1\n";
 		// The pages window: chapter 1's fifteenth page is Scene8_1.
 		public const string JumpTo8_1 = OpenMenu + "tap button_pages\nwait 1\ntap Thumbnail15\ntap PagesPicture\nwait 4\n";

@@ -6,13 +6,13 @@ namespace Tests
 	public class PurchaseTests
 	{
 		// Turning from Scene8_1 while the book is locked asks to buy it; the store refuses, so the book stays locked and
-		// the page stays. Cancel asks nothing of the store.
+		// the page stays, and only the menu that is there now answers the refusal. Cancel asks nothing of the store.
 		[Fact]
 		public void RefusedPurchaseKeepsTheBookLocked()
 		{
 			using (Game game = new Game())
 			{
-				game.Run(Steps.ToFirstPage);
+				game.Run(Steps.ToFirstPage + Steps.Restart);
 				string seen = game.Run(Steps.JumpTo8_1 + Steps.TurnTo9_1 + "find DialogWindow(Clone)/Text\nfind BtnCancelText\nfind BtnContinueText\ntap BtnCancel\nwait 2");
 				Assert.Contains("[scene] loaded Scene8_1", seen);
 				Assert.Contains("text=\"Buy the whole book to read on?\"", seen);
@@ -23,6 +23,7 @@ namespace Tests
 				seen = game.Run(Steps.TurnTo9_1 + "tap BtnContinue\nwait 2\nscene\nprefs");
 				Assert.Contains("[store] onPurchaseItem 001", seen);
 				Assert.Contains("[store] purchaseFailed 001", seen);
+				Assert.Equal(1, Steps.Count(seen, "purchaseFailed = 001"));
 				Assert.Contains("[scene] Scene8_1", seen);
 				Assert.DoesNotContain("[scene] loaded", seen);
 				Assert.DoesNotContain("Lock", seen);
@@ -59,7 +60,7 @@ namespace Tests
 			using (Game game = new Game())
 			{
 				// Start again first: the menu is left and built again before the purchase.
-				game.Run(Steps.ToFirstPage + "pause\nresume\nwait 1\ntap BtnCancel\nwait 1\n" + Steps.ToFirstPage);
+				game.Run(Steps.ToFirstPage + Steps.Restart);
 				string seen = Steps.BuyTheBook(game) + game.Run("prefs\nscene");
 				Assert.Contains("[store] purchaseSuccessful 001", seen);
 				Assert.Contains("[prefs] LockBook=0", seen);
