@@ -27,7 +27,7 @@ public class ScreenShotController : MonoBehaviour
 	{
 		yield return new WaitForEndOfFrame();
 		
-		result = new Texture2D(Globals.ScreenHeight, Globals.ScreenWidth, TextureFormat.RGB24, false);
+		result = new Texture2D(Globals.ScreenWidth, Globals.ScreenHeight, TextureFormat.RGB24, false);
 		result.ReadPixels(new Rect(0, 0, Globals.ScreenWidth, Globals.ScreenHeight), 0, 0);
         result.Apply();
 		
@@ -56,8 +56,8 @@ public class ScreenShotController : MonoBehaviour
 				AudioListener audioListener = tempCameras[i].GetComponent<AudioListener>();
 				if (audioListener != null) audioListener.enabled = false;
 			}
-			else if (waitForPostRenderEvent)
-			{ 	//if no camera clone is used, the original camera must receive a postrender event
+			if (waitForPostRenderEvent)
+			{ 	//the camera, clone or original, must receive a postrender event
 				tempCameras[i].gameObject.AddComponent<CameraPostRenderNotifier>().eventPostRender += OnPostRenderEvent;
 			}
 				
@@ -77,6 +77,7 @@ public class ScreenShotController : MonoBehaviour
 			tempCameras[i].targetTexture = null;
 			
 			if (useCameraClones) Destroy(tempCameras[i].gameObject);
+			else if (waitForPostRenderEvent) Destroy(tempCameras[i].GetComponent<CameraPostRenderNotifier>());
 			
 		}
 	}
