@@ -51,11 +51,13 @@ public class AnimateMaterialColor : MonoBehaviour
        
 
         float t = 0;
+        float lastTime = Time.realtimeSinceStartup;
         while (t <= 1)
         {
-            // Dividing by timeScale keeps the duration in real seconds; t passes 1 on the last
-            // frame so the final colour is reached.
-            t += Mathf.Clamp01(Time.deltaTime / Time.timeScale / this.animDelay);
+            // Steps of real time keep the duration in real seconds whatever the time scale, 0 too;
+            // t passes 1 on the last frame so the final colour is reached.
+            t += Mathf.Clamp01((Time.realtimeSinceStartup - lastTime) / this.animDelay);
+            lastTime = Time.realtimeSinceStartup;
 
             this.targetMaterial.color = Color.Lerp(this.fromColor, toColor, t);
             yield return null;

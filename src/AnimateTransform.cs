@@ -33,7 +33,7 @@ public class AnimateTransform : MonoBehaviour
 
         transAnimControl.toPosition = toPosition;
         transAnimControl.animDelay = _animDelay;
-        // FromCurrentPos: Start reads the current local position as the start point.
+        // FromCurrentPos: Start reads the current position as the start point.
         transAnimControl.animMode = AnimMode.FromCurrentPos;
         transAnimControl.eventsTarget = animEventsTarget;
         transAnimControl.eventFinishedAnim = onAnimFinished;
@@ -57,19 +57,21 @@ public class AnimateTransform : MonoBehaviour
         {
             // ToCurrentPos: the present position becomes the end and the object jumps to
             // fromPosition first.
-            this.toPosition = targetTransform.localPosition;
-            this.targetTransform.localPosition = this.fromPosition;
+            this.toPosition = targetTransform.position;
+            this.targetTransform.position = this.fromPosition;
         }
         else
         {
-            this.fromPosition = this.targetTransform.localPosition;
+            this.fromPosition = this.targetTransform.position;
         }
 
         float t = 0;
+        float lastTime = Time.realtimeSinceStartup;
         while (t <= 1)
         {
             // Same real-time step as the colour fade; animDelay is the duration in seconds.
-            t += Mathf.Clamp01(Time.deltaTime / Time.timeScale / this.animDelay);
+            t += Mathf.Clamp01((Time.realtimeSinceStartup - lastTime) / this.animDelay);
+            lastTime = Time.realtimeSinceStartup;
 
             this.targetTransform.position = Vector3.Lerp(this.fromPosition, this.toPosition, t);
             yield return null;
