@@ -66,23 +66,27 @@ public class SupportHD : MonoBehaviour {
 					}
 				}
 			}
-			// A fresh watcher is started on every reload, so each Awake call made from
-			// resolutionCheck or OnEnable adds another one.
-			if(continuosResolutionCheck) StartCoroutine(resolutionCheck());
+			// The watcher is started afresh on every reload, so the Awake calls made from
+			// resolutionCheck or OnEnable leave one running.
+			if(continuosResolutionCheck) {
+				StopCoroutine("resolutionCheck");
+				StartCoroutine("resolutionCheck");
+			}
 		} else {
 			// Shows the captured last page that Cover.renderTexture stores.
 			renderer.material.mainTexture = eBookSystem.renderLastPage;
 		}
 
-		if(renderer.material.mainTexture!=null) AutoScale();
+		if(renderer.sharedMaterial.mainTexture!=null) AutoScale();
 	}
 
 	private void AutoScale(){
 		if(autoScale) {
 			Vector3 scaleFix = this.transform.localScale;
 			// Keeps the texture aspect. A 1024x512 texture with a y scale of 3 gives an x scale of
-			// 6.
-			scaleFix.x = (float) renderer.material.mainTexture.width / (float) renderer.material.mainTexture.height * Mathf.Max(scaleFix.y,scaleFix.z);
+			// 6. sharedMaterial is the one this renderer draws with (its own copy once material has
+			// made one), and reading it makes no copy.
+			scaleFix.x = (float) renderer.sharedMaterial.mainTexture.width / (float) renderer.sharedMaterial.mainTexture.height * Mathf.Max(scaleFix.y,scaleFix.z);
 			this.transform.localScale=scaleFix;
 		}
 	}
