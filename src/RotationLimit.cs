@@ -31,13 +31,13 @@ public class RotationLimit : MonoBehaviour {
             if (deltaRotation.x > deltaRotationLimit.x)
             {
                 rotationLimitReached = true;
-                newRotationAngles.x = deltaRotationLimit.x;
+                newRotationAngles.x = initialRotation.x + deltaRotationLimit.x;
             }
             // If the delta rotation exceeds the range, clamp the new rotation angle to the rotation limit.
             else if (deltaRotation.x < -deltaRotationLimit.x)
             {
                 rotationLimitReached = true;
-                newRotationAngles.x = 360.0f - deltaRotationLimit.x;
+                newRotationAngles.x = initialRotation.x - deltaRotationLimit.x;
             }
         }
 
@@ -49,13 +49,13 @@ public class RotationLimit : MonoBehaviour {
             if (deltaRotation.y > deltaRotationLimit.y)
             {
                 rotationLimitReached = true;
-                newRotationAngles.y = deltaRotationLimit.y;
+                newRotationAngles.y = initialRotation.y + deltaRotationLimit.y;
             }
             // If the delta rotation exceeds the range, clamp the new rotation angle to the rotation limit.
             else if (deltaRotation.y < -deltaRotationLimit.y)
             {
                 rotationLimitReached = true;
-                newRotationAngles.y = 360.0f - deltaRotationLimit.y;
+                newRotationAngles.y = initialRotation.y - deltaRotationLimit.y;
             }
         }
 
@@ -67,13 +67,13 @@ public class RotationLimit : MonoBehaviour {
             if (deltaRotation.z > deltaRotationLimit.z)
             {
                 rotationLimitReached = true;
-                newRotationAngles.z = deltaRotationLimit.z;
+                newRotationAngles.z = initialRotation.z + deltaRotationLimit.z;
             }
             // If the delta rotation exceeds the range, clamp the new rotation angle to the rotation limit.
             else if (deltaRotation.z < -deltaRotationLimit.z)
             {
                 rotationLimitReached = true;
-                newRotationAngles.z = 360.0f - deltaRotationLimit.z;
+                newRotationAngles.z = initialRotation.z - deltaRotationLimit.z;
             }
         }
 
