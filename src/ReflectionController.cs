@@ -71,7 +71,7 @@ public class ReflectionController : MonoBehaviour
 	
 	void OnDisable()
 	{
-		DestroyImmediate(cam.gameObject, false);
+		if (cam) DestroyImmediate(cam.gameObject, false);
 		DestroyImmediate (renderTex, false);
 	}
 	
