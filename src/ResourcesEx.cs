@@ -620,11 +620,12 @@ public class ResourcesEx : MonoBehaviour
                 continue;
             }
 
-            yield return StartCoroutine(StartDownloadOneAssetbundle(lr.assetBundle, lr.abc,
-                (abName) =>
+            // Downloaded or failed, the asset's callbacks are called (with null on a failure).
+            Action<string> onDone = (abName) =>
                 {
                     CallbackAssetDownloaded(lr.assetName);
-                }, (abName) => CallbackAssetDownloaded(lr.assetName)));
+                };
+            yield return StartCoroutine(StartDownloadOneAssetbundle(lr.assetBundle, lr.abc, onDone, onDone));
 
             //NOW dequeue
             pendingRequests.Dequeue();
