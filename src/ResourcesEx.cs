@@ -481,17 +481,17 @@ public class ResourcesEx : MonoBehaviour
     {
         List<KEY_TYPE> delKeyList = new List<KEY_TYPE>();
 
-        foreach (var var in dict)
+        foreach (var pair in dict)
         {
-            if (var.Value.CompareTo(deleteValue) == 0)
+            if (pair.Value.CompareTo(deleteValue) == 0)
             {
-                delKeyList.Add(var.Key);
+                delKeyList.Add(pair.Key);
             }
         }
 
-        foreach (var var in delKeyList)
+        foreach (var key in delKeyList)
         {
-            dict.Remove(var);
+            dict.Remove(key);
         }
     }
 
