@@ -706,11 +706,11 @@ public class ResourcesEx : MonoBehaviour
         }
 
         tryDownloadingBundleName.Add(assetbundleName);
-        UnityEngine.Object assetbundle = ResourcesEx.Load(assetName, (Object) =>
+        UnityEngine.Object firstAsset = ResourcesEx.Load(assetName, (asset) =>
         {
             tryDownloadingBundleName.Remove(assetbundleName);
 
-            if (Object != null)
+            if (asset != null)
             {
                 onLoaded();
             }
@@ -720,14 +720,14 @@ public class ResourcesEx : MonoBehaviour
             }
         });
 
-        if (assetbundle == null)
+        if (firstAsset == null)
         {
             return null;
         }
 
         tryDownloadingBundleName.Remove(assetbundleName);
         onLoaded();
-        return assetbundle;
+        return firstAsset;
     }
 
     public static void DownloadFile(string url, string destPath, Action onSuccess, Action<string> onFail)
