@@ -206,13 +206,13 @@ public class PlayerCarController : AICarController {
         float t = 0;
 
         if (isLastPathPercentSaved) {
-            float _percPercent = currentPathPercent;
+            float currentPercent = currentPathPercent;
 
-            if (_percPercent < lastSavedPathPercent) {
-                _percPercent++;
+            if (currentPercent < lastSavedPathPercent) {
+                currentPercent++;
             }
 
-            t = lastSavedPathPercent + (_percPercent - lastSavedPathPercent) * 0.5f;
+            t = lastSavedPathPercent + (currentPercent - lastSavedPathPercent) * 0.5f;
 
             if (t > 1) {
                 t -= 1;
