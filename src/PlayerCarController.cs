@@ -39,7 +39,7 @@ public class PlayerCarController : AICarController {
         layerStartSensor = LayerMask.NameToLayer("StartSensor");
 
         rigidbody.mass = 4000;
-        nitroCooldownTime = 5f + ((float)Globals.selectedRaceDifficulty) * 1.5f;
+        nitroCooldownTime = 5f + Globals.selectedRaceDifficulty * 1.5f;
         wheelsSuspensionForce = 9200;
 
         isPlayerCar = true;
