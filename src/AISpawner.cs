@@ -170,7 +170,7 @@ public class AISpawner : MonoBehaviour
         // index-aligned and are removed from together.
         for (int i = 0; i < 4; i++)
         { // Shared for all
-            availableAICars.Add((object)AIPrefabs[i]);
+            availableAICars.Add(AIPrefabs[i]);
             availableCarShadowPrefabs.Add(carShadowPrefabNames[i]);
         }
         int uniqueAICarIdx = 0;
@@ -190,7 +190,7 @@ public class AISpawner : MonoBehaviour
             // with offset 1 gives 4 + (8 % 4) = 4.
             uniqueAICarIdx = 4 + ((indexShifts[CustomCarManager.selectedCar.customCarIndex - 1] + rndOffset) % leftover);
         }
-        availableAICars.Add((object)AIPrefabs[uniqueAICarIdx]);
+        availableAICars.Add(AIPrefabs[uniqueAICarIdx]);
         availableCarShadowPrefabs.Add(carShadowPrefabNames[uniqueAICarIdx]);
 
         for (int i = 0; i < spawnPoints.Length - 1; i++)
@@ -208,7 +208,7 @@ public class AISpawner : MonoBehaviour
             AICarController.setDifficulty(Globals.selectedRaceDifficulty); // the car difficulty should be set after race difficulty is
             AICarController.waypointStartIdx = startWaypointIdx;
             AICarController.audioSrc.Stop();
-            AICarController.SetupShadowCaster((string)availableCarShadowPrefabs[randomAICarIdx]);
+            AICarController.SetupShadowCaster(availableCarShadowPrefabs[randomAICarIdx]);
             AICarController.engineSndEmitter = AICarController.thisRenderer.gameObject.AddComponent<EngineSndEmitter>();
             EngineSndEmitter.registeredCars.Add(AICarController);
             // Path choices refill once every path has been used.
