@@ -204,13 +204,13 @@ public class AISpawner : MonoBehaviour
             int randomAICarIdx = UnityEngine.Random.Range(0, availableAICars.Count);
             GameObject AICarPrefab = (GameObject)availableAICars[randomAICarIdx];
             GameObject AICar = (GameObject)GameObject.Instantiate(AICarPrefab, spawnPoints[i].position, spawnPoints[i].rotation);
-            AICarController AICarController = AICar.GetComponent<AICarController>();
-            AICarController.setDifficulty(Globals.selectedRaceDifficulty); // the car difficulty should be set after race difficulty is
-            AICarController.waypointStartIdx = startWaypointIdx;
-            AICarController.audioSrc.Stop();
-            AICarController.SetupShadowCaster(availableCarShadowPrefabs[randomAICarIdx]);
-            AICarController.engineSndEmitter = AICarController.thisRenderer.gameObject.AddComponent<EngineSndEmitter>();
-            EngineSndEmitter.registeredCars.Add(AICarController);
+            AICarController aiCarController = AICar.GetComponent<AICarController>();
+            aiCarController.setDifficulty(Globals.selectedRaceDifficulty); // the car difficulty should be set after race difficulty is
+            aiCarController.waypointStartIdx = startWaypointIdx;
+            aiCarController.audioSrc.Stop();
+            aiCarController.SetupShadowCaster(availableCarShadowPrefabs[randomAICarIdx]);
+            aiCarController.engineSndEmitter = aiCarController.thisRenderer.gameObject.AddComponent<EngineSndEmitter>();
+            EngineSndEmitter.registeredCars.Add(aiCarController);
             // Path choices refill once every path has been used.
             if (availablePaths.Count <= 0)
             {
@@ -230,20 +230,20 @@ public class AISpawner : MonoBehaviour
             {
                 randomPathIdx = UnityEngine.Random.Range(availablePaths.Count / 2, availablePaths.Count);
             }
-            AICarController.waypointPaths.Clear();
-            AICarController.waypointPaths.Add(paths[(int)availablePaths[randomPathIdx]]);
-            AICarController.usesCatchUp = true;
-            AICarController.carToWaitFor = playerCarController;
+            aiCarController.waypointPaths.Clear();
+            aiCarController.waypointPaths.Add(paths[(int)availablePaths[randomPathIdx]]);
+            aiCarController.usesCatchUp = true;
+            aiCarController.carToWaitFor = playerCarController;
             availablePaths.RemoveAt(randomPathIdx);
             availableAICars.RemoveAt(randomAICarIdx);
             availableCarShadowPrefabs.RemoveAt(randomAICarIdx);
 
             // AI cars are added to the race positions before the player, who is added last.
-            GameManager.Instance.carsRacePositions.Add(AICarController);
-            AICarController.sndEngineRev = ResourcesEx.Load("Race/Sounds/Fx/Engines/" + GenericCarController.sndEngineRevNames[UnityEngine.Random.Range(0, GenericCarController.sndEngineRevNames.Length)]) as AudioClip;
+            GameManager.Instance.carsRacePositions.Add(aiCarController);
+            aiCarController.sndEngineRev = ResourcesEx.Load("Race/Sounds/Fx/Engines/" + GenericCarController.sndEngineRevNames[UnityEngine.Random.Range(0, GenericCarController.sndEngineRevNames.Length)]) as AudioClip;
             if (Globals.soundFxOn)
             {
-                AICarController.StartCoroutine("StartEngineRev");
+                aiCarController.StartCoroutine("StartEngineRev");
             }
         }
 
