@@ -129,9 +129,9 @@ public class EndRaceMenuController : MonoBehaviour
 	{
 		// Saved before ShowEndRaceMenu because Awake on a fresh instance resets activeCup to
 		// bronze.
-		EnumEndRaceCups a = EndRaceMenuController.activeCup;
+		EnumEndRaceCups savedCup = EndRaceMenuController.activeCup;
 		ShowEndRaceMenu(false);
-		endRaceMenu.ActivateCup (a);
+		endRaceMenu.ActivateCup (savedCup);
 		endRaceMenu.racePosText.text = racePosition + "7";
 	}
 	
