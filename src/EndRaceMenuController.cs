@@ -98,7 +98,7 @@ public class EndRaceMenuController : MonoBehaviour
 		}
 
 		// Only GOLD_CUP counts as a win; bronze, silver and NONE all show the lose icon and text.
-		if ((int)activeCup < (int)EnumEndRaceCups.GOLD_CUP || activeCup == EnumEndRaceCups.NONE ){
+		if (activeCup < EnumEndRaceCups.GOLD_CUP || activeCup == EnumEndRaceCups.NONE ){
 			endRaceIcons[0].active = true;
 			endRaceIcons[1].active = false;
 			LocalizableText text = xForm.Find("text_endrace").GetComponent<LocalizableText>();
