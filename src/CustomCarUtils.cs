@@ -351,14 +351,14 @@ public class CustomCarUtils {
 
                 break;
             case PartType.HEADLIGHTS:
-                string materialPath = string.Empty;
-                materialPath = pathPartsSkinsHigh + partHeadlights + customCarIndex + "_diffuse_" + newPart.skinIdx;
+                string headlightsTexturePath = string.Empty;
+                headlightsTexturePath = pathPartsSkinsHigh + partHeadlights + customCarIndex + "_diffuse_" + newPart.skinIdx;
 
                 Transform chassisDummy = carConfig.customCar.Find("mesh");
-                Texture2D headLightsMaterial = ResourcesEx.Load (materialPath) as Texture2D;
+                Texture2D headlightsTexture = ResourcesEx.Load (headlightsTexturePath) as Texture2D;
                 // Material slot 1 of the chassis mesh holds the headlights, as set up in
                 // CreateCustomCarFromConfig.
-                chassisDummy.renderer.materials[1].mainTexture = headLightsMaterial;
+                chassisDummy.renderer.materials[1].mainTexture = headlightsTexture;
 
                 carConfig.parts[(int)newPart.type] = newPart;
                 break;
