@@ -478,7 +478,7 @@ public class FavoriteCarsManager : MonoBehaviour
         {
             return;
         }
-        this.EventButtonsGuiTouchEnded(guiButtons[3] as GuiButton);
+        this.EventButtonsGuiTouchEnded(guiButtons[3]);
 		
     }
 	
