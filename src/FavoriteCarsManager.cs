@@ -95,9 +95,7 @@ public class FavoriteCarsManager : MonoBehaviour
             Vector3 oldPos = child.position;
             // Pulls each child toward the GUI camera's x in proportion to how much narrower the
             // screen is than the base aspect; at equal ratios the factor is 0 and nothing moves.
-            var newPosition_x = oldPos.x - (oldPos.x - guiButtons[0].guiCamera.transform.position.x) * (1 - Globals.screenAspectRatio / Globals.baseAspectRatio);
-
-            oldPos.x = newPosition_x;
+            oldPos.x = oldPos.x - (oldPos.x - guiButtons[0].guiCamera.transform.position.x) * (1 - Globals.screenAspectRatio / Globals.baseAspectRatio);
             child.position = oldPos;
         }
 
