@@ -6,7 +6,7 @@ public class CarCustomization {
     /// <summary>
     /// Six slots, one per PartType value, so a part's slot is its type number.
     /// </summary>
-    public CarPart[] parts = new CarPart[6];
+    public CarPart[] parts = new CarPart[(int)PartType.COUNT];
     
     public CarCustomization() { }
     
@@ -15,12 +15,12 @@ public class CarCustomization {
     /// </summary>
     public CarCustomization(int _customCarId) {
         customCarId = _customCarId;//custom cars are based off the losts car prefab index.
-        parts[0] = PartsListData.GetPartTypeWithIdx(PartType.SKIN_CHASSIS, 0);
+        parts[(int)PartType.SKIN_CHASSIS] = PartsListData.GetPartTypeWithIdx(PartType.SKIN_CHASSIS, 0);
         // The chassis prefab index is the car id, so the chassis mesh matches the car.
-        parts[0].prefabIdx = customCarId;//for setting a custom chassis
-        parts[1] = PartsListData.defaultParts[1];
-        parts[5] = PartsListData.GetPartTypeWithIdx(PartType.WHEEL, 0);        
-        parts[4] = PartsListData.GetPartTypeWithIdx(PartType.AIRLERON, 0);      
+        parts[(int)PartType.SKIN_CHASSIS].prefabIdx = customCarId;//for setting a custom chassis
+        parts[(int)PartType.HEADLIGHTS] = PartsListData.defaultParts[(int)PartType.HEADLIGHTS];
+        parts[(int)PartType.WHEEL] = PartsListData.GetPartTypeWithIdx(PartType.WHEEL, 0);        
+        parts[(int)PartType.AIRLERON] = PartsListData.GetPartTypeWithIdx(PartType.AIRLERON, 0);      
     }
     
     

@@ -256,7 +256,7 @@ public class CustomCarManager : MonoBehaviour
 		carTitleLC.updateText();
 		
 		//init selected items array
-		selectedItems = new ListItem[6];
+		selectedItems = new ListItem[(int)PartType.COUNT];
 		for(int i=0; i < selectedItems.Length; i++)
 			selectedItems[i] = null;
 			
@@ -718,7 +718,7 @@ public class CustomCarManager : MonoBehaviour
 		// the skin index of part 0.
 		string mesh_path = "Race/Prefabs/PlayerCars/car_" + selectedCar.customCarIndex + "_pose";
 		string eyes_mat_path = "MyCar/Materials/PlayerCars/eyes_mat";
-		string eyes_texture_path = "MyCar/Textures/parts/HD/eyes_" + selectedCar.customCarIndex + "_diffuse_" + customCarConfig.parts[0].skinIdx;
+		string eyes_texture_path = "MyCar/Textures/parts/HD/eyes_" + selectedCar.customCarIndex + "_diffuse_" + customCarConfig.parts[(int)PartType.SKIN_CHASSIS].skinIdx;
 		
 		GameObject bodyObject = customCarConfig.customCar.Find("mesh").gameObject;
 		GameObject objTemp = Instantiate(ResourcesEx.Load(mesh_path)) as GameObject;

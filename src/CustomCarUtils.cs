@@ -41,12 +41,12 @@ public class CustomCarUtils {
         CarPart airleroneDefaultPart =  PartsListData.GetPartTypeWithIdx(PartType.AIRLERON, 0);       
         airleroneDefaultPart.CopyFrom(PartsListData.defaultCarAirlerons[selectedCar.customCarIndex - 1]);                               
         //Update Airlerons: hardcoded some code to solve asynchronous loading of Localization and other scripts used in the code
-        PartsListData.defaultParts[4] =  PartsListData.GetPartTypeWithIdx(PartType.AIRLERON, 0);
+        PartsListData.defaultParts[(int)PartType.AIRLERON] =  PartsListData.GetPartTypeWithIdx(PartType.AIRLERON, 0);
 
         if(carConfig == null)
             carConfig = new CarCustomization(selectedCar.customCarIndex);
         // The chassis prefab index always follows the selected car, whatever the saved file held.
-        carConfig.parts[0].prefabIdx = selectedCar.customCarIndex;
+        carConfig.parts[(int)PartType.SKIN_CHASSIS].prefabIdx = selectedCar.customCarIndex;
 
         // The chassis is built first because every later part is placed by finding a named child
         // of it.
@@ -587,6 +587,6 @@ public class CustomCarUtils {
         }
 
         //in NoVersionTag there were no possibility to change them, so fix them by defaults
-        carConfig.parts[1] = PartsListData.defaultParts[1];//headlights
+        carConfig.parts[(int)PartType.HEADLIGHTS] = PartsListData.defaultParts[(int)PartType.HEADLIGHTS];//headlights
     }
 }
