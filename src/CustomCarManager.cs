@@ -1123,7 +1123,7 @@ public class CustomCarManager : MonoBehaviour
 			}
 			else
 			{
-				locution.clip = LocalizationManager.GetLocution(locutionNames[locutionCounter], "MyCar/") as AudioClip;
+				locution.clip = LocalizationManager.GetLocution(locutionNames[locutionCounter], "MyCar/");
 				locution.Play();
 				locutionCounter++;
 			}
