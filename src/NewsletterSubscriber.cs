@@ -20,9 +20,9 @@ public class NewsletterSubscriber : MonoBehaviour {
 		
 		// The e-mail is escaped for the inner request's attribute, then again for the <user> text that carries it.
 		string email = System.Security.SecurityElement.Escape(System.Security.SecurityElement.Escape(userMail));
-		string urlRequest = @"<?xml version=""1.0"" encoding=""utf-8""?><soap12:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soap12=""http://www.w3.org/2003/05/soap-envelope""><soap12:Body><OptInSingle xmlns=""http://ws.newsletter.example/WebService/ExampleOpt""><user>&lt;?xml version=&quot;1.0&quot; encoding=&quot;UTF-8&quot;?&gt;&lt;EmailSubmissionRequest xmlns=&apos;http://schema.provider.example/NEWSLETTER&apos; email=&apos;"+email+@"&apos; bundleID=&apos;"+ bundleId +@"&apos; deviceID=&apos;"+deviceId+@"&apos; deviceName=&apos;"+deviceName+@"&apos;&gt;&lt;/EmailSubmissionRequest&gt;</user></OptInSingle></soap12:Body></soap12:Envelope>";
+		string xmlRequest = @"<?xml version=""1.0"" encoding=""utf-8""?><soap12:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soap12=""http://www.w3.org/2003/05/soap-envelope""><soap12:Body><OptInSingle xmlns=""http://ws.newsletter.example/WebService/ExampleOpt""><user>&lt;?xml version=&quot;1.0&quot; encoding=&quot;UTF-8&quot;?&gt;&lt;EmailSubmissionRequest xmlns=&apos;http://schema.provider.example/NEWSLETTER&apos; email=&apos;"+email+@"&apos; bundleID=&apos;"+ bundleId +@"&apos; deviceID=&apos;"+deviceId+@"&apos; deviceName=&apos;"+deviceName+@"&apos;&gt;&lt;/EmailSubmissionRequest&gt;</user></OptInSingle></soap12:Body></soap12:Envelope>";
 		
-		return  (new System.Text.UTF8Encoding()).GetBytes(urlRequest);
+		return  (new System.Text.UTF8Encoding()).GetBytes(xmlRequest);
 	}
 	
 	public Coroutine DoSubscribe()
