@@ -2000,35 +2000,35 @@ public class Menu3D : MonoBehaviour
 					InfoCamSubscribe = selectedInfoDlg.transform.Find ("GuiAreaSubscribeCameraIphone").gameObject;
 				}
 				
-				Transform scud1 = selectedInfoDlg.transform.Find ("GuiAreaSubscribe/gui_help_subscribe_check");
-				Transform scud2 = selectedInfoDlg.transform.Find ("GuiAreaSubscribe/gui_help_subscribe_disabled");
-				Transform scud3 = selectedInfoDlg.transform.Find ("GuiAreaSubscribe/text_subscribe_6_disabled");
-				Transform scud4 = selectedInfoDlg.transform.Find ("GuiAreaSubscribe/text_subscribe_7");
-				Transform scud5 = selectedInfoDlg.transform.Find ("GuiAreaSubscribe/text_subscribe_mail");
+				Transform checkboxTransform = selectedInfoDlg.transform.Find ("GuiAreaSubscribe/gui_help_subscribe_check");
+				Transform submitOffTransform = selectedInfoDlg.transform.Find ("GuiAreaSubscribe/gui_help_subscribe_disabled");
+				Transform submitOffTextTransform = selectedInfoDlg.transform.Find ("GuiAreaSubscribe/text_subscribe_6_disabled");
+				Transform enterMailTextTransform = selectedInfoDlg.transform.Find ("GuiAreaSubscribe/text_subscribe_7");
+				Transform mailTextTransform = selectedInfoDlg.transform.Find ("GuiAreaSubscribe/text_subscribe_mail");
 				
-				if(scud1){
-					subscribeCheckbox = scud1.gameObject;
+				if(checkboxTransform){
+					subscribeCheckbox = checkboxTransform.gameObject;
 				}
 				
 				subscribeSubmitOn = selectedInfoDlg.transform.Find ("GuiAreaSubscribe/gui_help_subscribe_submit").gameObject;
 				subscribeSubmitOnText = selectedInfoDlg.transform.Find ("GuiAreaSubscribe/text_subscribe_6").gameObject;
 				
-				if(scud2)
+				if(submitOffTransform)
 				{
-					subscribeSubmitOff = scud2.gameObject;
+					subscribeSubmitOff = submitOffTransform.gameObject;
 				}
 				
-				if(scud3){
-					subscribeSubmitOffText = scud3.gameObject;
+				if(submitOffTextTransform){
+					subscribeSubmitOffText = submitOffTextTransform.gameObject;
 				}
 				
-				if(scud4){
-					subscribeEnterMailText = scud4.gameObject;
+				if(enterMailTextTransform){
+					subscribeEnterMailText = enterMailTextTransform.gameObject;
 				}
 				
-				if(scud5)
+				if(mailTextTransform)
 				{
-					subscribeMailText = scud5.GetComponent<TextMesh>();
+					subscribeMailText = mailTextTransform.GetComponent<TextMesh>();
 				}
 				
 				InfoHelpRenderer = InfoCamHelp.GetComponent<GuiAreaRenderer>();
