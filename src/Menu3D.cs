@@ -3035,11 +3035,9 @@ public class Menu3D : MonoBehaviour
 	}
 	
 	private void UpdateKeyboardInputText() {
-		Menu3D thisInstance = this;
-		
 		string newText = activeKeyboard.text.Trim();
 		subscribeMailText.text = newText;
-		thisInstance.infoUserMail = newText;
+		infoUserMail = newText;
 		
 		if (infoUserMail.Length > 19) {
 			subscribeMailText.text = infoUserMail.Substring(0, 19);
