@@ -1562,13 +1562,9 @@ public class Menu3D : MonoBehaviour
 			for (int i = 0; i < InfoIphoneButtons.Length; i++) {
 				if (InfoIphoneButtons[i]) {
 					if (i != index) {
-						var temp = ResourcesEx.Load("Menu/Textures/header_"+Globals.resType.ToLower());
-						
-						InfoIphoneButtons[i].renderer.material.mainTexture =temp as Texture2D;
+						InfoIphoneButtons[i].renderer.material.mainTexture = ResourcesEx.Load("Menu/Textures/header_"+Globals.resType.ToLower()) as Texture2D;
 					} else {
-						var temp = ResourcesEx.Load("Menu/Textures/header_hit_"+Globals.resType.ToLower());
-						
-						InfoIphoneButtons[i].renderer.material.mainTexture = temp as Texture2D;
+						InfoIphoneButtons[i].renderer.material.mainTexture = ResourcesEx.Load("Menu/Textures/header_hit_"+Globals.resType.ToLower()) as Texture2D;
 					}
 				}
 			}
@@ -1684,13 +1680,9 @@ public class Menu3D : MonoBehaviour
 
 		if (chapterPageIndex != -1 && chapterIndex != -1) {
 			if (!hasRecord) {
-				var temp = ResourcesEx.Load("Menu/Materials/page_thumb_off_hd") as Material;
-				
-				pagesSubwindow.transform.FindChild("Thumbnails/Thumbnails"+chapterIndex+"/Thumbnail"+chapterPageIndex).renderer.material = temp;
+				pagesSubwindow.transform.FindChild("Thumbnails/Thumbnails"+chapterIndex+"/Thumbnail"+chapterPageIndex).renderer.material = ResourcesEx.Load("Menu/Materials/page_thumb_off_hd") as Material;
 			} else {
-				var temp = ResourcesEx.Load("Menu/Materials/page_thumb_off_record_"+Globals.resType) as Material;
-				
-				pagesSubwindow.transform.FindChild("Thumbnails/Thumbnails"+chapterIndex+"/Thumbnail"+chapterPageIndex).renderer.material = temp;
+				pagesSubwindow.transform.FindChild("Thumbnails/Thumbnails"+chapterIndex+"/Thumbnail"+chapterPageIndex).renderer.material = ResourcesEx.Load("Menu/Materials/page_thumb_off_record_"+Globals.resType) as Material;
 			}
 		}
 		
@@ -1727,8 +1719,7 @@ public class Menu3D : MonoBehaviour
 		
 		for (int i = 0; i < chaptersPages[index-1].Length; i++) {
 			if (PlayerPrefs.GetInt("HasRecord"+(index-1)+"_"+i, 0) == 1) {
-				var temp = ResourcesEx.Load("Menu/Materials/page_thumb_off_record_"+Globals.resType) as Material;
-				pagesSubwindow.transform.FindChild("Thumbnails/Thumbnails"+index+"/Thumbnail"+(i+1)).renderer.material = temp;
+				pagesSubwindow.transform.FindChild("Thumbnails/Thumbnails"+index+"/Thumbnail"+(i+1)).renderer.material = ResourcesEx.Load("Menu/Materials/page_thumb_off_record_"+Globals.resType) as Material;
 			}
 		}
 		
@@ -2083,14 +2074,12 @@ public class Menu3D : MonoBehaviour
 								
 				raceButtonDisabled = false;
 
-					var temp = ResourcesEx.Load("Menu/Textures/racing_color_"+Globals.resType.ToLower());						
-					raceButton.renderer.material.mainTexture = temp as Texture2D;
+					raceButton.renderer.material.mainTexture = ResourcesEx.Load("Menu/Textures/racing_color_"+Globals.resType.ToLower()) as Texture2D;
 			} else {
 				
 				raceButtonDisabled = true;
 				
-					var temp = ResourcesEx.Load("Menu/Textures/racing_gray_"+Globals.resType.ToLower());						
-					raceButton.renderer.material.mainTexture = temp as Texture2D;
+					raceButton.renderer.material.mainTexture = ResourcesEx.Load("Menu/Textures/racing_gray_"+Globals.resType.ToLower()) as Texture2D;
 			}
 			
 			
@@ -2099,14 +2088,12 @@ public class Menu3D : MonoBehaviour
 				
 				myCarButtonDisabled = false;
 				
-					var temp = ResourcesEx.Load("Menu/Textures/mycar_color_"+Globals.resType.ToLower());						
-					myCarButton.renderer.material.mainTexture = temp as Texture2D;
+					myCarButton.renderer.material.mainTexture = ResourcesEx.Load("Menu/Textures/mycar_color_"+Globals.resType.ToLower()) as Texture2D;
 			} else {
 				
 				myCarButtonDisabled = true;
 				
-					var temp = ResourcesEx.Load("Menu/Textures/mycar_gray_"+Globals.resType.ToLower());						
-					myCarButton.renderer.material.mainTexture = temp as Texture2D;
+					myCarButton.renderer.material.mainTexture = ResourcesEx.Load("Menu/Textures/mycar_gray_"+Globals.resType.ToLower()) as Texture2D;
 			}
 			iTween.MoveTo(gameObject, iTween.Hash("y", -1.7f, "time", 0.5f, "oncomplete", "completeButtonTouch"));
 		} else {
