@@ -32,7 +32,7 @@ public class Scene19_3 : StoryScene
 				if(CustomInput.GetTouch(0).phase == TouchPhase.Ended){
 					RaycastHit hit;
 					Ray ray = Camera.mainCamera.ScreenPointToRay(CustomInput.GetTouch(0).position);
-					LayerMask touchCaller = (LayerMask) (1 << LayerMask.NameToLayer("StoryTouchable"));
+					LayerMask touchCaller = 1 << LayerMask.NameToLayer("StoryTouchable");
 										
 					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchCaller.value)){	
 						if(!buttonTouched && hit.collider.gameObject.name == "Car_Zoom"){

@@ -32,7 +32,7 @@ public class Scene18_1 : StoryScene
 				if(CustomInput.GetTouch(0).phase == TouchPhase.Ended){
 					RaycastHit hit;
 					Ray ray = Camera.mainCamera.ScreenPointToRay(CustomInput.GetTouch(0).position);
-					LayerMask touchCaller = (LayerMask) (1 << LayerMask.NameToLayer("StoryTouchable"));
+					LayerMask touchCaller = 1 << LayerMask.NameToLayer("StoryTouchable");
 										
 					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchCaller.value )){	
 						// Tapping during playback is ignored both by the busy flag and by the
@@ -107,7 +107,7 @@ public class Scene18_2 : StoryScene
 				if(CustomInput.GetTouch(0).phase == TouchPhase.Ended){
 					RaycastHit hit;
 					Ray ray = Camera.mainCamera.ScreenPointToRay(CustomInput.GetTouch(0).position);
-					LayerMask touchCaller = (LayerMask) (1 << LayerMask.NameToLayer("StoryTouchable"));
+					LayerMask touchCaller = 1 << LayerMask.NameToLayer("StoryTouchable");
 										
 					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchCaller.value)){	
 						// There is no audio-playing check here; the 7 s path tween alone keeps the
