@@ -20,7 +20,7 @@ public class Cover : MonoBehaviour {
 		eBookSystem.autoTurnPages = (PlayerPrefs.GetInt("AutoTurnPages", 0) == 1) ? true : false;
 		eBookSystem.youngReader = (PlayerPrefs.GetInt("YoungReader", 0) == 1) ? true : false;
 		eBookSystem.readToMe = (PlayerPrefs.GetInt("ReadToMe", 1) == 1) ? true : false;
-		locutor.clip = LocalizationManager.GetLocution("Cover") as UnityEngine.AudioClip;
+		locutor.clip = LocalizationManager.GetLocution("Cover");
 
 		if(DeviceInfo.isDeviceOfType("motorola milestone")) {
 			Debug.Log("Device motorola milestone detected! Reducing all textures to half size!");
@@ -31,7 +31,7 @@ public class Cover : MonoBehaviour {
 	
 	public IEnumerator Start () {
 		backgroundMusic = GameObject.Find("BackgroundMusic");
-		if((bool)backgroundMusic) {
+		if(backgroundMusic) {
 			if(PlayerPrefs.GetInt("MusicOn", 1) == 0) backgroundMusic.audio.Stop();
 			else backgroundMusic.audio.Play();
 		}

@@ -172,12 +172,12 @@ public class Scene20_4 : StoryScene
         UnityEngine.Object bundle = ResourcesEx.TryLoadAssetBundle("MyCar",
 				()=>{
 						// Destroy the old Dontdestroyable menu objects, only when the level loads
-						GameObject menuContainer = (GameObject)GameObject.Find("Menu Container");
+						GameObject menuContainer = GameObject.Find("Menu Container");
 						if (menuContainer)
 						{
 							Destroy(menuContainer);
 						}
-						GameObject menuCamera = (GameObject)GameObject.Find("Menu Camera");
+						GameObject menuCamera = GameObject.Find("Menu Camera");
 						if (menuCamera)
 						{
 							Destroy(menuCamera);

@@ -90,7 +90,7 @@ public class StoryScene : MonoBehaviour {
 		while(currentIdx < nbOfTextLines-5) {
 			yield return new WaitForSeconds(3.0f);
 			foreach(GameObject textObject in texts) {
-				LocalizableText textComponent=(LocalizableText)textObject.GetComponent<LocalizableText>();
+				LocalizableText textComponent=textObject.GetComponent<LocalizableText>();
 				textComponent.indexOfMultilineText++;
 				textComponent.updateText(currentIdx+4);
 			}
@@ -166,7 +166,7 @@ public class StoryScene : MonoBehaviour {
 						HighlightText.goBaby = false;
 						playRecording();
 					} else if(!eBookSystem.record) {
-						locution.clip = (AudioClip)LocalizationManager.GetLocution(locutionNames[locutionCounter]);
+						locution.clip = LocalizationManager.GetLocution(locutionNames[locutionCounter]);
 						locution.Play();
 						locutionCounter++;
 						HighlightText.goBaby = true;
