@@ -135,8 +135,8 @@ public class eBookSystem : MonoBehaviour {
 			rightArrow.gameObject.active = rightArrowStartOn;
 		}
 		if(record){
-			GameObject nav = GameObject.Find("Menu Container");
-			Menu3D menu = nav.GetComponent<Menu3D>();
+			GameObject menuContainer = GameObject.Find("Menu Container");
+			Menu3D menu = menuContainer.GetComponent<Menu3D>();
 			menu.showRecordingMenu(true);
 		}
 		sceneContainer.GetComponent<StoryScene>().StartAnimations();
