@@ -50,9 +50,9 @@ public class Scene16_1 : StoryScene
 				if(CustomInput.GetTouch(0).phase == TouchPhase.Ended){
 					RaycastHit hit;
 					Ray ray = Camera.mainCamera.ScreenPointToRay(CustomInput.GetTouch(0).position);
-					LayerMask touchCaller = 1 << LayerMask.NameToLayer("StoryTouchable");
+					LayerMask touchable = 1 << LayerMask.NameToLayer("StoryTouchable");
 										
-					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchCaller.value )){	
+					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchable.value )){	
 						// Tapping the flashes first hides the activity button and stops its pulse,
 						// then replays the flash sequence.
 						if(!buttonTouched && hit.collider.gameObject.name == "Photoflashes" && !photoflashes.audio.isPlaying){

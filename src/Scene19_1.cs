@@ -33,9 +33,9 @@ public class Scene19_1 : StoryScene
 				if(CustomInput.GetTouch(0).phase == TouchPhase.Ended){
 					RaycastHit hit;
 					Ray ray = Camera.mainCamera.ScreenPointToRay(CustomInput.GetTouch(0).position);
-					LayerMask touchCaller = 1 << LayerMask.NameToLayer("StoryTouchable");
+					LayerMask touchable = 1 << LayerMask.NameToLayer("StoryTouchable");
 										
-					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchCaller.value )){
+					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchable.value )){
 						
 						// Both cars share one busy flag, so while either one is playing the other
 						// ignores taps.

@@ -35,9 +35,9 @@ public class Scene1_2 : StoryScene
 				if(CustomInput.GetTouch(0).phase == TouchPhase.Ended){
 					RaycastHit hit;
 					Ray ray = Camera.mainCamera.ScreenPointToRay(CustomInput.GetTouch(0).position);
-					LayerMask touchCaller = 1 << LayerMask.NameToLayer("StoryTouchable");
+					LayerMask touchable = 1 << LayerMask.NameToLayer("StoryTouchable");
 										
-					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchCaller.value )){	
+					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchable.value )){	
 						if(!buttonTouched && hit.collider.gameObject.name == "Background_Higlights"){
 		                   StartCoroutine(background_highlights(0f));
 

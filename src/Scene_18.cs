@@ -32,9 +32,9 @@ public class Scene18_1 : StoryScene
 				if(CustomInput.GetTouch(0).phase == TouchPhase.Ended){
 					RaycastHit hit;
 					Ray ray = Camera.mainCamera.ScreenPointToRay(CustomInput.GetTouch(0).position);
-					LayerMask touchCaller = 1 << LayerMask.NameToLayer("StoryTouchable");
+					LayerMask touchable = 1 << LayerMask.NameToLayer("StoryTouchable");
 										
-					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchCaller.value )){	
+					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchable.value )){	
 						// Tapping during playback is ignored both by the busy flag and by the
 						// audio still playing.
 						if(!buttonTouched && hit.collider.gameObject.name == "Photoflashes" && !photoflashes.audio.isPlaying){
@@ -107,9 +107,9 @@ public class Scene18_2 : StoryScene
 				if(CustomInput.GetTouch(0).phase == TouchPhase.Ended){
 					RaycastHit hit;
 					Ray ray = Camera.mainCamera.ScreenPointToRay(CustomInput.GetTouch(0).position);
-					LayerMask touchCaller = 1 << LayerMask.NameToLayer("StoryTouchable");
+					LayerMask touchable = 1 << LayerMask.NameToLayer("StoryTouchable");
 										
-					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchCaller.value)){	
+					if(Physics.Raycast(ray, out hit, Mathf.Infinity, touchable.value)){	
 						// There is no audio-playing check here; the 7 s path tween alone keeps the
 						// page busy.
 						if(!buttonTouched && hit.collider.gameObject.name == "Car_Zoom"){
