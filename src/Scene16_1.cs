@@ -182,16 +182,16 @@ public class Scene16_1 : StoryScene
         {
             // The menu objects are destroyed just before the level switch, so a page that does not
             // load it keeps them; each is skipped if not found.
-            GameObject find = GameObject.Find("Menu Container");
-            if (find)
+            GameObject toDestroy = GameObject.Find("Menu Container");
+            if (toDestroy)
             {
-                Destroy(find);
+                Destroy(toDestroy);
             }
             
-            find = GameObject.Find("Menu Camera");
-            if (find)
+            toDestroy = GameObject.Find("Menu Camera");
+            if (toDestroy)
             {
-                Destroy(find);
+                Destroy(toDestroy);
             }
 
             Application.LoadLevel("myCar");
