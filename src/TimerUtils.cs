@@ -87,8 +87,8 @@ public class TimerUtils {
 	}
 	
 	public long pastTime (long startTime) {
-		long ticksStart = DateTime.UtcNow.Ticks;
-		long pastTime = ticksStart - startTime;
+		long ticksNow = DateTime.UtcNow.Ticks;
+		long pastTime = ticksNow - startTime;
 		return pastTime;
 	}
 	
