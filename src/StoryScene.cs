@@ -262,9 +262,7 @@ public class StoryScene : MonoBehaviour {
 			setupTouchHighlight();
 		}
 
-		int result = (int)randomIndexList.Dequeue();
-		 
-		return result;
+		return (int)randomIndexList.Dequeue();
 	}
 	
 	protected virtual void setupTouchHighlight() {
@@ -279,9 +277,7 @@ public class StoryScene : MonoBehaviour {
         for (int i = 0; i < numLights; i++)
 		{
 			// The order is always sequential; subclasses may override this to change it.
-			int randomIndex = i;
-			
-			randomIndexList.Enqueue(randomIndex);
+			randomIndexList.Enqueue(i);
 		}
 	}
 	

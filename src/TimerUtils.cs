@@ -69,10 +69,8 @@ public class TimerUtils {
 	
 	public DateTime ConvertTicks2Date (long tick)
 	{
-		DateTime date = DateTime.MinValue;
 		// Integer division drops sub-second ticks before the seconds are added.
-		date = TimeZone.CurrentTimeZone.ToLocalTime (timeStamp).AddSeconds ((double)(tick / 10000000));
-		return date;
+		return TimeZone.CurrentTimeZone.ToLocalTime (timeStamp).AddSeconds ((double)(tick / 10000000));
 	}
 
 	public double ConvertDate2Ticks (DateTime dt)	{
@@ -88,8 +86,7 @@ public class TimerUtils {
 	
 	public long pastTime (long startTime) {
 		long ticksNow = DateTime.UtcNow.Ticks;
-		long pastTime = ticksNow - startTime;
-		return pastTime;
+		return ticksNow - startTime;
 	}
 	
 	public string pastTime2String () {
