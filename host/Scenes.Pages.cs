@@ -87,7 +87,7 @@ namespace Host
 			{ "FrancescoPath", new Vector3[] { new Vector3(0f, -5f, 0f), new Vector3(8f, -3f, 0f), new Vector3(16f, -1f, 0f) } },
 		};
 
-		// The page's class: Scene4_2 for "Scene4_2" (Scene18_1 and Scene18_2 live in Scene_18.cs).
+		// The page's class: Scene4_2 for "Scene4_2".
 		static Type PageClass(string scene)
 		{
 			return typeof(StoryScene).Assembly.GetType(scene);
