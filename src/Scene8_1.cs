@@ -212,8 +212,8 @@ public class Scene8_1 : StoryScene {
 					}
 				});
 			
-			((LocalizableText)alarmDialogue.btnCancelText.GetComponent<LocalizableText>()).keyText = "CANCEL";
-			((LocalizableText)alarmDialogue.btnContinueText.GetComponent<LocalizableText>()).keyText = "BUTTON_OK";
+			alarmDialogue.btnCancelText.GetComponent<LocalizableText>().keyText = "CANCEL";
+			alarmDialogue.btnContinueText.GetComponent<LocalizableText>().keyText = "BUTTON_OK";
 			
 			alarmPurchase = false;
 			
