@@ -476,25 +476,6 @@ public class ResourcesEx : MonoBehaviour
         assetDownloadedCallback.Clear();
     }
 
-    static public void DeleteDictionaryValue<KEY_TYPE, VALUE_TYPE>(Dictionary<KEY_TYPE, VALUE_TYPE> dict, VALUE_TYPE deleteValue)
-    where VALUE_TYPE : IComparable
-    {
-        List<KEY_TYPE> delKeyList = new List<KEY_TYPE>();
-
-        foreach (var pair in dict)
-        {
-            if (pair.Value.CompareTo(deleteValue) == 0)
-            {
-                delKeyList.Add(pair.Key);
-            }
-        }
-
-        foreach (var key in delKeyList)
-        {
-            dict.Remove(key);
-        }
-    }
-
     public static void LoadAssetBundleNameMapping()
     {
         FileStream file = File.Open(assetBundleNameMapFilePath, FileMode.Open);
